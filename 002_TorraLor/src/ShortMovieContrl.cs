@@ -1,0 +1,56 @@
+using UnityEngine;
+using RenderHeads.Media.AVProVideo;
+using System.IO;
+using UnityEngine.SceneManagement;
+public class ShortMovieContrl : MonoBehaviour
+{
+    MediaPlayer frontMediaPlayer;
+
+    /// <summary>
+    /// Prefers tutorial.mp4 and falls back to main.mp4 in the installed game folder; if neither
+    /// exists nothing opens and no listener is added.
+    /// </summary>
+    void OnEnable()
+    {
+        frontMediaPlayer = GetComponent<MediaPlayer>();
+        string path1 = string.Empty;
+        path1 = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/tutorial.mp4";
+
+        string path2 = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/main.mp4";
+
+        if (File.Exists(path1))
+        {
+            frontMediaPlayer.Events.AddListener(OnVideoEvent);
+            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, path1, true);
+        }
+        else if (File.Exists(path2))
+        {
+            frontMediaPlayer.Events.AddListener(OnVideoEvent);
+            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, path2, true);
+        }
+
+    }
+
+
+    public void OnVideoEvent(MediaPlayer mp, MediaPlayerEvent.EventType et, ErrorCode errorCode)
+    {
+        switch (et)
+        {
+            // Play starts on ReadyToPlay and Rewind on FinishedPlaying, so the clip loops.
+            case MediaPlayerEvent.EventType.ReadyToPlay:
+                mp.Control.Play();
+                break;
+            case MediaPlayerEvent.EventType.FinishedPlaying:
+                mp.Control.Rewind();
+                break;
+
+        }
+    }
+    /// <summary>
+    /// Closes the video so re-enabling opens it afresh.
+    /// </summary>
+    private void OnDisable()
+    {
+        frontMediaPlayer.CloseVideo();
+    }
+}
