@@ -1,0 +1,6 @@
+// Stand-in for NGUI's UIPanel: the alpha applied to the widgets below it.
+using UnityEngine;
+
+public class UIPanel : MonoBehaviour {
+	public float alpha = 1;
+}
