@@ -1,4 +1,5 @@
 // Stand-in for NGUI's UICamera: the selected object and the stack of dialogs that took the selection.
+// Selecting an object hovers it ("OnHover", as keyboard navigation does) and clicks it when its UIKeyNavigation says clickOnSelect.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +13,7 @@ public class UICamera : MonoBehaviour {
 		set {
 			selected = value;
 			if (value == null) return;
+			value.SendMessage("OnHover", SendMessageOptions.DontRequireReceiver);
 			UIKeyNavigation nav = value.GetComponent<UIKeyNavigation>();
 			if (nav != null && nav.clickOnSelect) value.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
