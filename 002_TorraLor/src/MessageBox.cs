@@ -1,0 +1,95 @@
+using UnityEngine;
+
+// The modal message box: one object made on first use and kept across scenes. It shows a message with
+// an OK button, or OK and Cancel; OnOk/OnCancel are its buttons' clicks and close it before running the
+// handler. While shown it is the current UICamera dialog. Escape clicks Cancel unless escCancel was
+// set false for this box.
+public class MessageBox : MonoBehaviour
+{
+	public delegate void ClickHandler();
+
+	// A message starting with this is shown left-aligned (a long text such as a system post).
+	const string LeftMark = "@<<<";
+
+	static MessageBox _instance;
+
+	public string title = string.Empty;
+	public string message = string.Empty;
+	public bool alignLeft;
+	public string okText = string.Empty;
+	public string cancelText;   // null: an OK-only box
+	public ClickHandler onOk;
+	public ClickHandler onCancel;
+	public bool escCancel = true;
+
+	public static MessageBox instance {
+		get {
+			if (_instance == null) {
+				GameObject go = new GameObject("MessageBox");
+				Object.DontDestroyOnLoad(go);
+				_instance = go.AddComponent<MessageBox>();
+				go.SetActive(false);
+			}
+			return _instance;
+		}
+	}
+
+	// The title of the next box.
+	public void SetTitle(string t) {
+		title = t;
+	}
+
+	public void ShowOK(string msg, string okText, ClickHandler onOk) {
+		Show(msg, okText, null, onOk, null);
+	}
+
+	public void ShowOkCancel(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel) {
+		Show(msg, okText, cancelText, onOk, onCancel);
+	}
+
+	public bool IsShow() {
+		return gameObject.activeSelf;
+	}
+
+	public void OnOk() {
+		ClickHandler h = onOk;
+		Close();
+		if (h != null)
+			h();
+	}
+
+	public void OnCancel() {
+		ClickHandler h = onCancel;
+		Close();
+		if (h != null)
+			h();
+	}
+
+	void Update() {
+		if (escCancel && Input.GetKeyDown(KeyCode.Escape))
+			OnCancel();
+	}
+
+	void Show(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel) {
+		alignLeft = msg.StartsWith(LeftMark);
+		message = alignLeft ? msg.Substring(LeftMark.Length) : msg;
+		this.okText = okText;
+		this.cancelText = cancelText;
+		this.onOk = onOk;
+		this.onCancel = onCancel;
+		if (!IsShow()) {
+			UICamera.PushSelection(gameObject);
+			gameObject.SetActive(true);
+		}
+	}
+
+	void Close() {
+		if (IsShow()) {
+			gameObject.SetActive(false);
+			UICamera.PopSelection();
+		}
+		title = string.Empty;
+		escCancel = true;
+		onOk = onCancel = null;
+	}
+}
