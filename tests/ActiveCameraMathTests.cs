@@ -42,6 +42,7 @@ public class ActiveCameraMathTests {
 		Assert.Equal(new byte[] { 236, 58 }, y(Op.Or));
 		Assert.Equal(new byte[] { 172, 56 }, y(Op.Xor));
 		Assert.Equal(new byte[] { 200, 10 }, y(Op.AddParam1));
+		Assert.Equal(new byte[] { 100, 50 }, y(Op.None));
 
 		Func<Op, byte, byte, byte[]> s = (op, p1, p2) => { var d = new byte[] { 200, 3 }; m.operateYScalar(d, p1, p2, op); return d; };
 		Assert.Equal(new byte[] { 8, 3 }, s(Op.AndParam1, 0x0f, 0));

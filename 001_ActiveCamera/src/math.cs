@@ -405,7 +405,7 @@ namespace ActiveCamera {
 			
 			switch(operate) {
 			case MathOperation.None:
-				src.CopyTo(dst, 0);
+				Array.Copy(src, dst, dst.Length);
 				break;
 			case MathOperation.And:
 				for(int count = 0; count < dst.Length; ++count) {
