@@ -1,0 +1,104 @@
+// Stand-in for the Unity engine (UnityEngine.GameObject): components, activation, look-ups by name and SendMessage.
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine {
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+	public sealed class GameObject : Object {
+		internal List<Component> components = new List<Component>();
+		internal Transform tr;
+		internal bool active = true, persistent;
+
+		public GameObject(string name) {
+			this.name = name;
+			Engine.objects.Add(this);
+			Engine.Attach(typeof(Transform), this);
+		}
+
+		public Transform transform { get { return tr; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return active; } }
+		public bool activeInHierarchy { get { return !destroyed && active && (tr.parentT is null || tr.parentT.gameObject.activeInHierarchy); } }
+
+		// Active objects only.
+		public static GameObject Find(string name) {
+			foreach (var go in Engine.objects) if (go.name == name && go.activeInHierarchy) return go;
+			return null;
+		}
+
+		public void SetActive(bool value) {
+			if (active == value) return;
+			active = value;
+			Engine.SyncTree(this);
+		}
+
+		public T AddComponent<T>() where T : Component {
+			return (T)Engine.Add(typeof(T), this);
+		}
+
+		public T GetComponent<T>() {
+			foreach (var c in components) if (c is T t) return t;
+			return default;
+		}
+
+		public T[] GetComponents<T>() {
+			var list = new List<T>();
+			foreach (var c in components) if (c is T t) list.Add(t);
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>() {
+			var list = new List<T>();
+			InChildren(list, true);
+			return list.Count > 0 ? list[0] : default;
+		}
+
+		// Self first, then children depth-first; inactive objects are skipped.
+		internal void InChildren<T>(List<T> list, bool first) {
+			if (!activeInHierarchy) return;
+			foreach (var c in components) {
+				if (c is T t) {
+					list.Add(t);
+					if (first) return;
+				}
+			}
+			foreach (var child in tr.children) {
+				child.gameObject.InChildren(list, first);
+				if (first && list.Count > 0) return;
+			}
+		}
+
+		public void SendMessage(string methodName) {
+			Send(methodName, null, false, SendMessageOptions.RequireReceiver);
+		}
+		public void SendMessage(string methodName, SendMessageOptions options) {
+			Send(methodName, null, false, options);
+		}
+		public void SendMessage(string methodName, object value) {
+			Send(methodName, value, true, SendMessageOptions.RequireReceiver);
+		}
+
+		// Every component with a matching method gets the call; the argument is passed when the method takes one.
+		void Send(string methodName, object value, bool hasValue, SendMessageOptions options) {
+			bool received = false;
+			if (activeInHierarchy) {
+				foreach (var c in components.ToArray()) {
+					if (c.destroyed) continue;
+					object[] args = null;
+					MethodInfo m = hasValue ? Engine.Find(c.GetType(), methodName, 1) : null;
+					if (m != null) {
+						var p = m.GetParameters()[0].ParameterType;
+						if (value is null ? !p.IsValueType : p.IsInstanceOfType(value)) args = new[] { value };
+						else m = null;
+					}
+					m = m ?? Engine.Find(c.GetType(), methodName, 0);
+					if (m == null) continue;
+					received = true;
+					Engine.Call(c, m, args);
+				}
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver) Engine.Error("SendMessage " + methodName + " has no receiver!");
+		}
+	}
+}
