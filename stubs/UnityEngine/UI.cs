@@ -1,0 +1,86 @@
+// Stand-in for the Unity engine (UnityEngine.UI widgets and UnityEngine.Events): widget state only, nothing drawn; clicks come through onClick.Invoke().
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+
+	public class UnityEvent {
+		List<UnityAction> calls = new List<UnityAction>();
+
+		public void AddListener(UnityAction call) {
+			calls.Add(call);
+		}
+
+		public void Invoke() {
+			foreach (UnityAction call in calls.ToArray()) call();
+		}
+	}
+}
+
+namespace UnityEngine.UI {
+	using UnityEngine.Events;
+
+	public abstract class UIBehaviour : MonoBehaviour {}
+
+	public abstract class Graphic : UIBehaviour {
+		public Color color { get; set; } = new Color(1, 1, 1, 1);
+		public bool raycastTarget { get; set; } = true;
+
+		// Not faded over time: the target colour is taken at once (its alpha only with useAlpha).
+		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) {
+			color = new Color(targetColor.r, targetColor.g, targetColor.b, useAlpha ? targetColor.a : color.a);
+		}
+	}
+
+	public abstract class MaskableGraphic : Graphic {}
+
+	public class Text : MaskableGraphic {
+		public string text { get; set; }
+	}
+
+	public class Image : MaskableGraphic {
+		float fill = 1;
+
+		public Sprite sprite { get; set; }
+		public float fillAmount { get { return fill; } set { fill = Math.Clamp(value, 0f, 1f); } }
+	}
+
+	public class RawImage : MaskableGraphic {
+		public Texture texture { get; set; }
+		public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+	}
+
+	public class Selectable : UIBehaviour {
+		// Not Unity: what the event system would hold as its selected object after Select().
+		public static GameObject selectedObject { get; private set; }
+
+		public bool interactable { get; set; } = true;
+		public Image image { get; set; }
+
+		public void Select() {
+			selectedObject = gameObject;
+		}
+	}
+
+	public class Button : Selectable {
+		public class ButtonClickedEvent : UnityEvent {}
+
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+	}
+
+	public class Toggle : Selectable {
+		public bool isOn { get; set; }
+	}
+
+	public class Slider : Selectable {
+		float v;
+
+		public RectTransform fillRect { get; set; }
+		public float value { get { return v; } set { v = Math.Clamp(value, 0f, 1f); } }
+	}
+
+	public class CanvasScaler : UIBehaviour {
+		public float matchWidthOrHeight { get; set; }
+	}
+}
