@@ -1,29 +1,22 @@
 using UnityEngine;
 using privodex.fenvitix.fs;
 
-/// <summary>
-/// A step of the game's flow, run by the PlayMaker state that holds it (through LogicalFlowCaller):
-/// OnEnter, OnUpdate each frame and OnExit come from that state; GoNext moves the flow on.
-/// </summary>
-public class LogicalFlowAction : MonoBehaviour
-{
-    public PlayMakerFSM fsmTarget;
-    public LogicalFlowCaller currentCaller;
+// A step of the game's flow, run by the PlayMaker state that holds it (through LogicalFlowCaller):
+// OnEnter, OnUpdate each frame and OnExit come from that state; GoNext moves the flow on.
+public class LogicalFlowAction : MonoBehaviour {
+	public PlayMakerFSM fsmTarget;
+	public LogicalFlowCaller currentCaller;
 
-    public virtual void OnEnter()
-    {
-    }
+	public virtual void OnEnter() {
+	}
 
-    public virtual void OnUpdate()
-    {
-    }
+	public virtual void OnUpdate() {
+	}
 
-    public virtual void OnExit()
-    {
-    }
+	public virtual void OnExit() {
+	}
 
-    public void GoNext()
-    {
-        currentCaller.GoNext();
-    }
+	public void GoNext() {
+		currentCaller.GoNext();
+	}
 }

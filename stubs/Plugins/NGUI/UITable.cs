@@ -16,7 +16,7 @@ public class UITable : MonoBehaviour {
 			Transform t = transform.GetChild(i);
 			if (!t.gameObject.activeSelf) continue;
 			t.localPosition = new Vector3(0, y, 0);
-			UIWidget w = t.GetComponentInChildren<UIWidget>();
+			UIWidget w = t.gameObject.GetComponentInChildren<UIWidget>();
 			if (w != null) y -= w.height;
 		}
 	}
