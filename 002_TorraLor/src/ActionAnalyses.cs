@@ -13,7 +13,7 @@ public class ActionAnalyses : MonoBehaviour
 		get {
 			if (_instance == null) {
 				GameObject go = new GameObject("ActionAnalyses");
-				Object.DontDestroyOnLoad(go);
+				UnityEngine.Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<ActionAnalyses>();
 			}
 			return _instance;
