@@ -97,7 +97,8 @@ public class NWWW
 				w.sink.Close();
 				if (w.error == null) {
 					foreach (string old in Directory.GetFiles(CacheFolder(), key + "_*"))
-						File.Delete(old);
+						if (!old.EndsWith(".part"))
+							File.Delete(old);
 					File.Move(file + ".part", file);
 				} else {
 					File.Delete(file + ".part");
