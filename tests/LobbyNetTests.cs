@@ -70,10 +70,12 @@ public abstract class LobbyServerTest : IDisposable {
 		Assert.True(done(), string.Join("\n", EngineHost.Errors));
 	}
 
+	// The POSTs the server stored (first line: path and query; then the JSON body), once count are complete.
 	protected string[] Posted(int count) {
 		string dir = Path.Combine(data, "posted");
-		StepUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir).Length >= count);
-		return Directory.GetFiles(dir).OrderBy(f => f).Select(File.ReadAllText).ToArray();
+		Func<string[]> read = () => Directory.Exists(dir) ? Directory.GetFiles(dir).OrderBy(f => f).Select(File.ReadAllText).ToArray() : new string[0];
+		StepUntil(() => read().Count(p => JSON.JsonDecode(p.Split('\n', 2).Last()) != null) >= count);
+		return read();
 	}
 }
 
