@@ -60,6 +60,18 @@ public abstract class LobbyServerTest : IDisposable {
 		return new Texture2D(w, h, TextureFormat.RGBA32, false).EncodeToPNG();
 	}
 
+	// An MP4 header only: moov > mvhd (version 0), timescale 1000, duration 1500 ms.
+	protected static byte[] Mp4() {
+		byte[] mp4 = new byte[36];
+		mp4[3] = 36;
+		Encoding.ASCII.GetBytes("moov").CopyTo(mp4, 4);
+		mp4[11] = 28;
+		Encoding.ASCII.GetBytes("mvhd").CopyTo(mp4, 12);
+		mp4[30] = 0x03; mp4[31] = 0xE8;
+		mp4[34] = 0x05; mp4[35] = 0xDC;
+		return mp4;
+	}
+
 	// Frames go on (the requests run on workers) until done, for at most 5 s of real time.
 	protected static void StepUntil(Func<bool> done) {
 		Stopwatch sw = Stopwatch.StartNew();
@@ -270,17 +282,7 @@ public class LobbyNetTests : LobbyServerTest {
 
 	[Fact]
 	public void MoviePlaysFromTheServerOrOpensInTheBrowser() {
-		// moov > mvhd (version 0): timescale 1000, duration 1500 ms
-		byte[] mvhd = new byte[28];
-		byte[] mp4 = new byte[36];
-		Encoding.ASCII.GetBytes("mvhd").CopyTo(mvhd, 4);
-		mvhd[3] = 28;
-		mvhd[22] = 0x03; mvhd[23] = 0xE8;
-		mvhd[26] = 0x05; mvhd[27] = 0xDC;
-		mp4[3] = 36;
-		Encoding.ASCII.GetBytes("moov").CopyTo(mp4, 4);
-		mvhd.CopyTo(mp4, 8);
-		Put("vod/ad.mp4", mp4);
+		Put("vod/ad.mp4", Mp4());
 		ADmoviectrl movie = ADmoviectrl.instance;
 		movie.init();
 		movie.Playmovie(host + "/vod/ad.mp4");

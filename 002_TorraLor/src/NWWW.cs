@@ -90,8 +90,10 @@ public class NWWW
 			string key = Hash(url);
 			string file = CacheFolder() + "/" + key + "_" + version;
 			if (!File.Exists(file)) {
+				// each load has its own part file: tiles showing the same image load it at once
+				string part = file + "." + Guid.NewGuid().ToString("N") + ".part";
 				Directory.CreateDirectory(CacheFolder());
-				w.Begin(new FileStream(file + ".part", FileMode.Create, FileAccess.Write), null);
+				w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 				while (!w.Poll(null))
 					yield return null;
 				w.sink.Close();
@@ -99,9 +101,9 @@ public class NWWW
 					foreach (string old in Directory.GetFiles(CacheFolder(), key + "_*"))
 						if (!old.EndsWith(".part"))
 							File.Delete(old);
-					File.Move(file + ".part", file);
+					File.Move(part, file, true);
 				} else {
-					File.Delete(file + ".part");
+					File.Delete(part);
 				}
 			}
 			if (w.error == null)

@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
+using privodex.fenvitix.fs;
+using UnityEngine;
+using Xunit;
+
+// Issue 5's jobs: entry and lobby refresh, tag tabs, course install, delete and my lessons, the old tile
+// and the clock, through the lobby scene as the Inspector wires it.
+public class LobbyFlowTests : LobbyServerTest {
+	// The tab prefab's wiring: turning its toggle on clicks the tab.
+	public class TabWire : MonoBehaviour {
+		void Awake() {
+			GetComponent<UIToggle>().onChange = new List<EventDelegate> { new EventDelegate(GetComponent<UITabItem>().Click) };
+		}
+	}
+
+	Lobby lobby;
+	LobbyUI ui;
+	PlayMakerFSM fsm;
+	string md5;
+	MessageBox box;
+
+	public LobbyFlowTests() {
+		box = MessageBox.instance;
+		GameManager.installGames.Clear();
+		GameManager.gamelist.Clear();
+		GameManager.mygamelist.Clear();
+		// GameManager's install loop lives on the object its static constructor made; after an engine
+		// reset, the host runs it again.
+		if (GameObject.Find("GameManager") == null)
+			runner.StartCoroutine(GameManager.DoGameDownloadAndInstall(runner));
+		byte[] zip = Zip(("package.json", "{\"name\":\"八段锦\",\"code\":\"C1\"}"), ("Version.txt", "1.0"));
+		md5 = Convert.ToHexString(MD5.HashData(zip)).ToLowerInvariant();
+		Put("files/c1.zip", zip);
+		Put("files/main.mp4", Mp4());
+		foreach (string img in new[] { "head", "banner", "c1", "guide" })
+			Put("img/" + img + ".png", Png(2, 2));
+		string pkg = "{'url':'{H}/files/c1.zip','version':'1.1','md5':'{M}','image_url':'{H}/img/c1.png','image_version':'1','guide_image_url':'{H}/img/guide.png','size':1048576,'main_vod':{'url':'{H}/files/main.mp4','size':36}}";
+		Func<string, string, string, string> game = (name, code, layout) => "{'name':'" + name + "','code':'" + code + "','popular':3,'id':'" + code + "','layout_id':'" + layout +
+			"','params':'time=6','paid':false,'free':true,'type':{'value':4},'layout':{'value':1},'games_package':" + pkg + "}";
+		Json("learners/info.json", "{'status':true,'detail':{'nickname':'小明','vip':1,'head_image_url':'{H}/img/head.png','banner_url':'{H}/img/banner.png'}}");
+		Json("learners/games.json", "{'status':true,'detail':{'games':[{'code':'C1'}]}}");
+		Json("learners/statistics.json", "{'status':true,'detail':{'statistics':{'days':3}}}");
+		Json("learners/posts/top/system.json", "{'status':true,'detail':{'posts':[{'title':'公告','content':'欢迎'}]}}");
+		Json("learners/games/tags.json", "{'status':true,'results':[{'name':'推荐','games':[" + game("八段锦", "C1", "L1") + "," + game("五禽戏", "C2", "C2") + "]},{'name':'瑜伽','games':[]}]}");
+		Json("learners/games/C1/package.json", "{'status':true,'result':" + pkg + "}");
+		Json("learners/games/C2/package.json", "{'status':true,'result':" + pkg + "}");
+	}
+
+	void Json(string path, string text) {
+		Put(path, text.Replace('\'', '"').Replace("{H}", host).Replace("{M}", md5));
+	}
+
+	static byte[] Zip(params (string name, string text)[] files) {
+		MemoryStream ms = new MemoryStream();
+		using (ZipOutputStream z = new ZipOutputStream(ms)) {
+			foreach (var f in files) {
+				z.PutNextEntry(new ZipEntry("c1/" + f.name));
+				byte[] b = Encoding.UTF8.GetBytes(f.text);
+				z.Write(b, 0, b.Length);
+			}
+		}
+		return ms.ToArray();
+	}
+
+	static T Make<T>(string name, Transform parent) where T : Component {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	static UIGameListItem Tile(Transform parent) {
+		UIGameListItem t = Make<UIGameListItem>("tile", parent);
+		Transform tr = t.transform;
+		t.gameObject.AddComponent<UIKeyNavigation>();
+		t.gameObject.AddComponent<UIButton>();
+		t.textLabel = Make<UILabel>("name", tr);
+		t.mainTexture = Make<UITexture>("image", tr);
+		t.cornerTexture = Make<UITexture>("corner", tr);
+		t.star = Make<UILabel>("star", tr);
+		t.progressLabel = Make<UILabel>("progress", tr);
+		t.percentSprite = Make<UIProgressBar>("bar", tr);
+		t.download = Make<Transform>("loading", tr).gameObject;
+		t.jindutiao = Make<Transform>("progressBar", tr).gameObject;
+		t.playbtn = Make<Transform>("play", tr).gameObject;
+		t.infopage = Make<Transform>("info", tr).gameObject;
+		Make<UITexture>("BluriningTexture", Make<Transform>("GameObject", t.infopage.transform));
+		t.infopic = Make<UITexture>("pic", t.infopage.transform);
+		Make<Transform>("exit", t.infopic.transform);
+		t.dlbtn = Make<BoxCollider>("download", t.infopage.transform).gameObject;
+		t.dlbtn.AddComponent<UIKeyNavigation>();
+		Make<UILabel>("label", t.dlbtn.transform);
+		t.trainbtn = Make<UIButton>("train", t.infopage.transform);
+		t.tutorialbtn = Make<UIButton>("tutorial", t.infopage.transform);
+		t.infopage.SetActive(false);
+		t.jindutiao.SetActive(false);
+		t.playbtn.SetActive(false);
+		return t;
+	}
+
+	// A course list: list (UIScrollView) > clip > root (UITable) > tiles.
+	static UIGameList List(string name, Transform parent) {
+		UIGameList l = Make<UIGameList>(name, parent);
+		l.gameObject.AddComponent<UIScrollView>();
+		l.uianchor = l.gameObject.AddComponent<UIAnchor>();
+		l.root = Make<UITable>("root", Make<Transform>("clip", l.transform));
+		l.itemPrototype = Tile(l.transform);
+		l.itemPrototype.gameObject.SetActive(false);
+		return l;
+	}
+
+	void BuildLobby() {
+		GameObject flow = new GameObject("flow");
+		LobbyEntry entry = flow.AddComponent<LobbyEntry>();
+		lobby = flow.AddComponent<Lobby>();
+		ui = Make<LobbyUI>("lobbyUI", null);
+		Transform u = ui.transform;
+		lobby.landScapeUI = ui;
+		ui.nickname = Make<UILabel>("nick", u);
+		ui.icon = Make<UITexture>("icon", u);
+		ui.icon.gameObject.AddComponent<UIKeyNavigation>();
+		ui.banner = Make<UITexture>("banner", u);
+		ui.vipImg = Make<UISprite>("vip", u);
+		ui.vipImg.gameObject.SetActive(false);
+		ui.gameListHelper = Make<UIKeyNavigation>("listKeys", u);
+		ui.tagHelper = Make<UIKeyNavigation>("tagKeys", u);
+		ui.tagHelper.onUp = ui.icon.gameObject;
+		ui.vipBtnHelper = Make<UIKeyNavigation>("vipKeys", u);
+		ui.userDialog = Make<UserDialog>("user", u);
+		ui.userDialog.nickname = Make<UILabel>("nick", ui.userDialog.transform);
+		ui.userDialog.statistics = Make<UILabel>("stats", ui.userDialog.transform);
+		ui.userDialog.gameObject.SetActive(false);
+		ui.myInfoUI = Make<UIWidget>("mine", u);
+		for (int i = 0; i < 9; i++)
+			Make<UIKeyNavigation>("row" + i, ui.myInfoUI.transform);
+		ui.tagList = Make<UITab>("tags", u);
+		ui.tagList.root = Make<UITable>("table", ui.tagList.transform);
+		ui.tagList.scrollView = ui.tagList.gameObject.AddComponent<UIScrollView>();
+		UITabItem tab = Make<UITabItem>("tab", u);
+		Make<UITexture>("bg", tab.transform).height = 60;
+		tab.label = Make<UILabel>("label", tab.transform);
+		tab.gameObject.AddComponent<UIToggle>();
+		tab.gameObject.AddComponent<UIKeyNavigation>();
+		tab.gameObject.AddComponent<BoxCollider>();
+		tab.gameObject.AddComponent<TabWire>();
+		tab.gameObject.SetActive(false);
+		ui.tagList.itemPrototype = tab;
+		ui.tagList.onTabChange.Add(new EventDelegate(lobby.ActiveTagTab));
+		ui.gameListNormal = List("list", u);
+		lobby.lastgames = new[] { Tile(u).gameObject, Tile(u).gameObject };
+		fsm = flow.AddComponent<PlayMakerFSM>();
+		fsm.AddState("Entry", new LogicalFlowCaller(entry));
+		fsm.AddState("Lobby", new LogicalFlowCaller(lobby));
+		fsm.AddState("Game");
+		fsm.AddTransition("Entry", "Next", "Lobby");
+		fsm.AddTransition("Lobby", "Next", "Game");
+	}
+
+	// Entry, then the first (full) refresh, which ends with the system post.
+	void EnterLobby() {
+		PlayerPrefs.SetString("old", "x");
+		BuildLobby();
+		StepUntil(() => box.IsShow() && !AppStatus.instance.gameObject.activeSelf);
+		box.OnOk();
+	}
+
+	[Fact]
+	public void EntryAndRefreshLoadTheLearnerAndTheCatalogue() {
+		EnterLobby();
+		Assert.Equal("", PlayerPrefs.GetString("old", ""));
+		Assert.Equal("Lobby", fsm.ActiveStateName);
+		Assert.Equal("小明", ui.nickname.text);
+		Assert.Equal(2, ui.icon.mainTexture.width);
+		Assert.NotNull(ui.banner.mainTexture);
+		Assert.True(ui.vipImg.gameObject.activeSelf);
+		Assert.Equal("days: 3", ui.userDialog.statistics.text);
+		Assert.Equal(new[] { "C1" }, BrarezaSetting.currUser.userGames);
+		Assert.Equal(2, GameManager.gamelist["推荐"].Count);
+		Assert.False(BrarezaSetting.currUser.newuser);
+
+		// A returning learner: the profile is kept, only the statistics are fetched again; no second post.
+		Json("learners/statistics.json", "{'status':true,'detail':{'statistics':{'days':4}}}");
+		Json("learners/info.json", "{'status':true,'detail':{'nickname':'改名'}}");
+		lobby.OnEnter();
+		StepUntil(() => ui.userDialog.statistics.text == "days: 4" && !AppStatus.instance.gameObject.activeSelf);
+		Assert.Equal("小明", ui.nickname.text);
+		Assert.False(box.IsShow());
+	}
+
+	[Fact]
+	public void SilentServerGetsRetryOrQuitAfter15Seconds() {
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		Environment.SetEnvironmentVariable("API_HOST", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+		try {
+			BuildLobby();
+			EngineHost.RunFor(14, 0.5f);
+			Assert.False(box.IsShow());
+			EngineHost.RunFor(2, 0.5f);
+			Assert.Equal("网络连接不稳定\n请重新连接网络后重试", box.message);
+			Assert.False(AppStatus.instance.gameObject.activeSelf);
+			box.OnCancel();
+			Assert.True(EngineHost.QuitRequested);
+		} finally {
+			silent.Stop();
+		}
+	}
+
+	[Fact]
+	public void TabsListCoursesAndMyPageShowsRecentOnes() {
+		EnterLobby();
+		Assert.Equal(new[] { "我的", "推荐", "瑜伽" }, ui.tagList.items.Select(t => t.text));
+		Assert.Equal("推荐", ui.tagList.activeItem.text);
+		Assert.Equal(new[] { "八段锦", "五禽戏" }, ui.gameListNormal.items.Select(t => t.textLabel.text));
+		Assert.Equal(ui.gameListNormal.items[0].gameObject, ui.gameListHelper.onRight);
+
+		PlayerPrefs.SetString("lastgames", "C2;L1");
+		ui.tagList.items[0].active = true;
+		Assert.True(ui.myInfoUI.gameObject.activeSelf);
+		Assert.False(ui.gameListNormal.gameObject.activeSelf);
+		Assert.Equal("五禽戏", lobby.lastgames[0].GetComponent<UIGameListItem>().textLabel.text);
+		Assert.Equal("八段锦", lobby.lastgames[1].GetComponent<UIGameListItem>().textLabel.text);
+
+		lobby.Config();
+		Assert.Contains(Posted(3), p => p.Contains("\"点击设置\""));
+		lobby.GoBBS();
+		lobby.GoShop();
+		Assert.Equal(host + "/learners/tokens/authenticate?tokens=tok1&redirect=/shop", EngineHost.OpenedUrls[1]);
+		lobby.GoExit();
+		Assert.Equal("您确定要退出吗？", box.message);
+		Assert.False(box.escCancel);
+	}
+
+	UIGameListItem OpenCourse(int index) {
+		UIGameListItem tile = ui.gameListNormal.items[index];
+		tile.Click();
+		StepUntil(() => tile.infopage.activeSelf && !AppStatus.instance.gameObject.activeSelf);
+		return tile;
+	}
+
+	void Install(UIGameListItem tile) {
+		tile.dlbtn.SendMessage("OnClick");
+		Assert.Equal("是否要下载并安装此更新", box.message);
+		box.OnOk();
+		StepUntil(() => tile.progressLabel.text == "安装成功 ");
+	}
+
+	[Fact]
+	public void CourseDownloadsUnpacksAndRegisters() {
+		EnterLobby();
+		UIGameListItem tile = OpenCourse(0);
+		Assert.Equal("下载课程(1M)", tile.dlbtn.GetComponentInChildren<UILabel>().text);
+		Install(tile);
+		string dir = Application.persistentDataPath + "/GameInstall/" + md5;
+		Assert.Equal(UIGameListItem.ItemStatus.CanPlay, tile.gameStatus);
+		Assert.Equal(1f, tile.percentSprite.value);
+		Assert.True(File.Exists(dir + "/package.json"));
+		Assert.Equal(Mp4(), File.ReadAllBytes(dir + "/main.mp4"));
+		Assert.False(File.Exists(Application.persistentDataPath + "/tmp/C1.zip"));
+		Assert.Contains("\"L1\"", File.ReadAllText(Application.persistentDataPath + "/GameInstall/GameInstall.data"));
+		Assert.Contains("L1", GameManager.mygamelist);
+		Assert.Contains(Posted(3), p => p.StartsWith("/learners/actions") && p.Contains("\"action\":3"));
+	}
+
+	[Fact]
+	public void CachedZipNewerVersionSharedPackageAndFailedDownload() {
+		EnterLobby();
+		// A cached zip with the right MD5 is used; the server has none.
+		Directory.CreateDirectory(Application.persistentDataPath + "/tmp");
+		File.Move(Path.Combine(data, "files/c1.zip"), Application.persistentDataPath + "/tmp/C2.zip");
+		UIGameListItem c2 = OpenCourse(1);
+		Install(c2);
+		Assert.True(File.Exists(GameManager.installGames[md5].path + "/Version.txt"));
+
+		// The same package listed by L1: installed without a download (TipInstall).
+		UIGameListItem c1 = ui.gameListNormal.items[0];
+		c1.SetGame(GameManager.GetGameInfo("L1"));
+		Assert.Equal(UIGameListItem.ItemStatus.NeedContinue, c1.gameStatus);
+		c1.TipInstall(null);
+		Assert.Equal(new object[] { "C2", "L1" }, GameManager.installGames[md5].gameID.ToArray());
+
+		// A newer catalogue version asks for an update.
+		GameManager.installGames[md5].version = 1;
+		c1.SetGame(GameManager.GetGameInfo("L1"));
+		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+
+		// The zip cannot be had: the failure notice, then NeedUpdate.
+		GameManager.installGames.Clear();
+		c1 = OpenCourse(0);
+		Install(c1);
+		Assert.Equal("下载失败, 请稍候再试", box.message);
+		box.OnOk();
+		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+	}
+
+	[Fact]
+	public void DeleteKeepsASharedPackageAndMyLessonsListInstalledCourses() {
+		Directory.CreateDirectory(Application.persistentDataPath + "/GameInstall/" + md5);
+		InstalledGame ig = new InstalledGame { md5 = md5, name = "八段锦", version = 1001000 };
+		ig.gameID.Add("L1");
+		ig.gameID.Add("C2");
+		GameManager.installGames[md5] = ig;
+		EnterLobby();
+		mylesson lessons = Make<mylesson>("lessons", null);
+		lessons.deletKeyNavigation = Make<UIKeyNavigation>("deleteButton", null);
+		UIGameList[] pages = new UIGameList[2];
+		foreach (string name in new[] { "mylesson", "deletelesson" }) {
+			Transform page = Make<Transform>(name, null);
+			Make<UILabel>("label", Make<Transform>("title", page));
+			Make<UILabel>("DiskLabel", Make<Transform>("text", Make<Transform>("TopPanel", page)));
+			Make<UISprite>("DiskBar", page.Find("TopPanel/text"));
+			pages[name == "mylesson" ? 0 : 1] = List("list", page);
+		}
+		lessons.activepage(pages[0]);
+		Assert.Equal("我的课程（2）", pages[0].transform.parent.GetChild(0).GetChild(0).GetComponent<UILabel>().text);
+		Assert.StartsWith("剩余空间：", pages[0].transform.parent.Find("TopPanel/text/DiskLabel").GetComponent<UILabel>().text);
+		Assert.Equal(pages[0].items[0].gameObject, lessons.deletKeyNavigation.onDown);
+
+		lessons.activepage(pages[1]);
+		pages[1].items[0].DeleteGame();
+		box.OnOk();
+		StepUntil(() => pages[1].items.Count == 1);
+		Assert.Equal(new object[] { "C2" }, ig.gameID.ToArray());
+		Assert.True(Directory.Exists(ig.path));
+
+		pages[1].items[0].DeleteGame();
+		box.OnOk();
+		StepUntil(() => pages[1].items.Count == 0);
+		Assert.False(Directory.Exists(ig.path));
+		Assert.Equal("删除课程(0)", pages[1].transform.parent.GetChild(0).GetChild(0).GetComponent<UILabel>().text);
+		Assert.DoesNotContain(md5, File.ReadAllText(Application.persistentDataPath + "/GameInstall/GameInstall.data"));
+	}
+
+	[Fact]
+	public void OldTileInstallsAndPlaysAndTheClockShowsTheTime() {
+		EnterLobby();
+		GameItem old = Make<GameItem>("old", null);
+		old.gameIcon = Make<UITexture>("icon", old.transform);
+		old.status = Make<UILabel>("status", old.transform);
+		old.gameObject.AddComponent<UIButton>();
+		old.lobby = lobby;
+		// The old tile finds its course by code through GetGameInfo (a layout id lookup): C2's are equal.
+		old.SetGame(GameManager.GetGameInfo("C2"));
+		Assert.Equal("未安装", old.status.text);
+		old.Select();
+		box.OnOk();
+		Assert.Equal("等待下载中 ", old.status.text);
+		StepUntil(() => old.status.text == "安装成功 ");
+		Assert.Equal(2, old.gameIcon.mainTexture.width);
+		old.Select();
+		Assert.Equal("C2", GameInformation.currGame.code);
+		Assert.Equal("Game", fsm.ActiveStateName);
+
+		timer clock = Make<timer>("clock", null);
+		clock.timerui = Make<UILabel>("time", clock.transform);
+		EngineHost.Step();
+		Assert.Contains(clock.timerui.text, new[] { DateTime.Now.AddMinutes(-1).ToString("HH:mm"), DateTime.Now.ToString("HH:mm") });
+	}
+}
