@@ -383,7 +383,7 @@ public class MotionDetector : MonoBehaviour
             {
                 newFrame.totalSimilar = 0;
                 newFrame.totalCnt = 0;
-                if (TachiSetting._debugMotion)
+                if (BrarezaSetting._debugMotion)
                 {
                     Debug.Log(string.Format("======= {0} =======", newFrame.name));
                 }
@@ -442,7 +442,7 @@ public class MotionDetector : MonoBehaviour
             {
                 IntPtr recTexPtr = recTex.GetNativeTexturePtr();
                 IntPtr recArrPtr = loadedImageArr.getImage(keyIdx);
-                NativeCamera.arrayBit1ToTexture(recTexPtr, imageSize, recArrPtr);
+                Camera.arrayBit1ToTexture(recTexPtr, imageSize, recArrPtr);
 
                 // draw rect of moving object when playing rec video 
                 if(Application.isEditor)

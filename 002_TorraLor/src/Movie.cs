@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using NativeCamera;
+using Camera = NativeCamera.Camera;
 
 /// <summary>
 /// Drives one of three jobs against a movie: record key-frame silhouettes to a file, record while

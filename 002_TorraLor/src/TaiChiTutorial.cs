@@ -97,7 +97,7 @@ public class TaiChiTutorial : LogicalFlowAction
 
     IEnumerator doSimpleCommit()
     {
-        string tokens = TachiSetting.currUser.token;
+        string tokens = BrarezaSetting.currUser.token;
         string gameName = "A2";
         string evtID = string.Empty;
         // Whole minutes watched, e.g. 150000 ms gives 2; the timeStr below then divides minutes by
@@ -133,7 +133,7 @@ public class TaiChiTutorial : LogicalFlowAction
         // and key, and sign covers the same values.
         GameResult r = new GameResult
         {
-            user = TachiSetting.currUser.username,
+            user = BrarezaSetting.currUser.username,
             playDateTime = now,
             gameName = gameName,
             gameTime = gameTime,

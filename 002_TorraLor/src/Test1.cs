@@ -1,5 +1,6 @@
 using UnityEngine;
 using NativeCamera;
+using Camera = NativeCamera.Camera;
 
 /// <summary>
 /// Test scene that opens a camera and logs movement found by shake inside a 200x200 area at the
