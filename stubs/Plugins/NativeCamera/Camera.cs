@@ -30,6 +30,7 @@ namespace NativeCamera {
 
 		public static Size size { get { return opSize; } }
 
+		// The size the motion is measured at; open sets it to the opened size.
 		public static Size innersize {
 			set {
 				inner = value;
@@ -116,9 +117,10 @@ namespace NativeCamera {
 			target.Apply();
 		}
 
-		// Motion in an area (camera pixels): the number of moved pixels at the inner size, their centre
-		// (camera pixels) and the direction the motion goes (gradient of the fading trail).
+		// Motion in an area (camera pixels) of the frame due now: the number of moved pixels at the inner
+		// size, their centre (camera pixels) and the direction the motion goes (gradient of the fading trail).
 		public static int shake(Point areaPos, Size areaSize, out Point center, out Point direction) {
+			processShakeData();
 			center = new Point(areaPos.x + areaSize.w / 2, areaPos.y + areaSize.h / 2);
 			direction = new Point(0, 0);
 			if (diff == null) return 0;
@@ -155,7 +157,7 @@ namespace NativeCamera {
 		static void start(Size size) {
 			opened = true;
 			opSize = size;
-			if (inner.w == 0) inner = size;
+			inner = size;
 			openTime = Time.time;
 			shown = processed = -1;
 			fail(0, string.Empty);
