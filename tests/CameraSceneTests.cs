@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,8 +21,9 @@ public class CameraSceneTests {
 		return w.ToString();
 	}
 
-	static Color32[] Shown(string view) {
-		return ((Texture2D)GameObject.Find(view).GetComponent<Renderer>().material.mainTexture).GetPixels32();
+	// Movie gives its views their textures under a property id the stand-in does not show, so they are read from it.
+	static Color32[] Shown(Movie m, string texture) {
+		return ((Texture2D)typeof(Movie).GetField(texture, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m)).GetPixels32();
 	}
 
 	[Fact]
@@ -34,8 +36,8 @@ public class CameraSceneTests {
 		Assert.InRange(rec.getBitMat(5).count(), 100, 900);
 
 		MotionRig.Reset();
-		MotionRig.RunMovie(dir, Movie.JobType.CheckRecord);
-		Assert.Equal(Shown("Key"), Shown("Key2"));
+		Movie check = MotionRig.RunMovie(dir, Movie.JobType.CheckRecord);
+		Assert.Equal(Shown(check, "keyTexture"), Shown(check, "key2Texture"));
 
 		MotionRig.Reset();
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", MotionRig.Moving());
@@ -52,11 +54,12 @@ public class CameraSceneTests {
 		string log = Logged("Test1", () => { GameObject g = new GameObject("Screen"); g.AddComponent<GUITexture>(); g.AddComponent<Test1>(); }, 0.45f);
 		Assert.Contains("rtn=0, errStr=", log);
 		Assert.Contains("Camera Size = 640 x 480", log);
-		Match m = Regex.Match(log, @"shake=(\d+), center=\((\d+),(\d+)\), direction=(-?\d+),(-?\d+)");
-		Assert.True(m.Success, log);
-		Assert.InRange(int.Parse(m.Groups[2].Value), 20, 120);
-		Assert.InRange(int.Parse(m.Groups[3].Value), 60, 120);
-		Assert.True(int.Parse(m.Groups[4].Value) > 0, m.Value);
+		// The centre follows the square to the right, and so does the direction once the trail fades behind it.
+		MatchCollection m = Regex.Matches(log, @"shake=\d+, center=\((\d+),(\d+)\), direction=\((-?\d+),(-?\d+)\)");
+		int X(int i, int g) => int.Parse(m[i].Groups[g].Value);
+		Assert.True(m.Count > 4, log);
+		Assert.True(X(0, 1) < X(m.Count - 1, 1) && X(m.Count - 1, 1) < 200 && X(0, 2) > 60 && X(0, 2) < 120, log);
+		Assert.True(X(m.Count - 1, 3) > 0 && X(m.Count - 1, 4) == 0, log);
 	}
 
 	[Fact]

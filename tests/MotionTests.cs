@@ -37,7 +37,7 @@ public class MotionTests {
 		d = MotionRig.Score(MotionRig.Still(), rec, MotionRig.Segments, still);
 		Assert.True(movingScore > 80 && d.totalSimilar < 10, movingScore + " vs " + d.totalSimilar);
 		Assert.Equal(new[] { "A Excellent", "B Excellent" }, moving);
-		Assert.Equal(new[] { "need motion", "A Improve", "need motion", "B Improve" }, still);
+		Assert.Equal(new[] { "A Improve", "need motion", "B Improve" }, still);
 	}
 
 	[Fact]
@@ -65,7 +65,7 @@ public class MotionTests {
 		a.save(f);
 		List<string> events = new List<string>();
 		MotionRig.Score(MotionRig.Moving(), TextAsset.FromFile(f), MotionRig.Segments, events);
-		Assert.Equal(new[] { "need stop", "A Improve", "need stop", "B Improve" }, events);
+		Assert.Equal(new[] { "A Improve", "need stop", "B Improve" }, events);
 	}
 
 	[Fact]

@@ -39,7 +39,9 @@ public static class MotionScenes {
 	}
 
 	static Renderer View(string name) {
-		return new GameObject(name).AddComponent<MeshRenderer>();
+		Renderer r = new GameObject(name).AddComponent<MeshRenderer>();
+		r.material = new Material(new Shader());
+		return r;
 	}
 }
 

@@ -15,7 +15,8 @@ namespace NativeCamera {
 		static readonly math m = new math();
 		static bool opened;
 		static string[] files;
-		static Texture2D[] loaded;
+		static Texture2D[] loaded;	// the folder's frames at the opened size, loaded when first due
+		static byte[][] ys;			// and their brightness at the inner size
 		static Texture source;
 		static Size opSize, inner;
 		static float openTime;
@@ -35,6 +36,7 @@ namespace NativeCamera {
 			set {
 				inner = value;
 				prev = diff = null;
+				if (ys != null) ys = new byte[ys.Length][];
 			}
 		}
 
@@ -48,6 +50,7 @@ namespace NativeCamera {
 				.OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).ToArray();
 			if (files.Length == 0) return fail(3, "no PNG or PPM frames in " + dir);
 			loaded = new Texture2D[files.Length];
+			ys = new byte[files.Length][];
 			start(size);
 			return 0;
 		}
@@ -62,6 +65,7 @@ namespace NativeCamera {
 			opened = false;
 			files = null;
 			loaded = null;
+			ys = null;
 			source = null;
 			prev = diff = null;
 		}
@@ -80,7 +84,8 @@ namespace NativeCamera {
 		public static void update(Texture2D target) {
 			if (!opened) return;
 			shown = frameNow();
-			target.SetPixels32(grab(frame(shown), target.width, target.height));
+			Texture f = frame(shown);
+			target.SetPixels32(f.width == target.width && f.height == target.height && f is Texture2D t ? t.GetPixels32() : grab(f, target.width, target.height));
 			target.Apply();
 		}
 
@@ -88,13 +93,14 @@ namespace NativeCamera {
 		public static void processShakeData() {
 			if (!opened || frameNow() == processed) return;
 			processed = frameNow();
-			feed(grab(frame(processed), opSize.w, opSize.h));
+			feed(brightness(processed));
 		}
 
 		// Takes the texture's current picture into the motion image now.
 		public static void setShakeTexture(Texture source) {
 			Camera.source = source;
-			feed(grab(source, opSize.w, opSize.h));
+			files = null;
+			feed(brightness(0));
 		}
 
 		// The motion of the last `level` frames, blurred by `blur`, scaled to the target, darkened `thick` times.
@@ -170,8 +176,22 @@ namespace NativeCamera {
 		static Texture frame(int n) {
 			if (files == null) return source;
 			int i = n % files.Length;
-			if (loaded[i] == null) loaded[i] = Texture2D.LoadFromFile(files[i]);
+			if (loaded[i] == null) {
+				loaded[i] = new Texture2D(opSize.w, opSize.h, TextureFormat.RGBA32, false);
+				loaded[i].SetPixels32(grab(Texture2D.LoadFromFile(files[i]), opSize.w, opSize.h));
+			}
 			return loaded[i];
+		}
+
+		// Brightness at the inner size, rows from the top.
+		static byte[] brightness(int n) {
+			if (files != null && ys[n % files.Length] != null) return ys[n % files.Length];
+			byte[] full = new byte[opSize.w * opSize.h], y = new byte[inner.w * inner.h];
+			m.color32ToY(full, files == null ? grab(source, opSize.w, opSize.h) : ((Texture2D)frame(n)).GetPixels32(), opSize.w, opSize.h, ConvertDirection.UpDown);
+			if (inner.w <= opSize.w && inner.h <= opSize.h) m.downscaleY(y, full, inner.w, inner.h, opSize.w, opSize.h);
+			else m.upscaleY(y, full, inner.w, inner.h, opSize.w, opSize.h);
+			if (files != null) ys[n % files.Length] = y;
+			return y;
 		}
 
 		// The picture of a texture at w x h, as the engine copies it (Graphics.Blit).
@@ -188,12 +208,8 @@ namespace NativeCamera {
 			return grabTex.GetPixels32();
 		}
 
-		// New brightness at the inner size; moved pixels become 255, older marks halve.
-		static void feed(Color32[] px) {
-			byte[] full = new byte[opSize.w * opSize.h], y = new byte[inner.w * inner.h];
-			m.color32ToY(full, px, opSize.w, opSize.h, ConvertDirection.UpDown);
-			if (inner.w <= opSize.w && inner.h <= opSize.h) m.downscaleY(y, full, inner.w, inner.h, opSize.w, opSize.h);
-			else m.upscaleY(y, full, inner.w, inner.h, opSize.w, opSize.h);
+		// Moved pixels become 255, older marks halve.
+		static void feed(byte[] y) {
 			if (prev == null) diff = new byte[y.Length];
 			else m.absDiff(diff, y, prev, DiffThreshold);
 			prev = y;
