@@ -31,7 +31,7 @@ namespace NativeCamera {
 
 		public static Size size { get { return opSize; } }
 
-		// The size the motion is measured at; open sets it to the opened size.
+		// The size the motion is measured at; it stays over close and open (the opened size until set).
 		public static Size innersize {
 			set {
 				inner = value;
@@ -103,7 +103,7 @@ namespace NativeCamera {
 			feed(brightness(0));
 		}
 
-		// The motion of the last `level` frames, blurred by `blur`, scaled to the target, darkened `thick` times.
+		// The marks of the last level + 1 frames, blurred by `blur`, scaled to the target, `thick` times stronger.
 		public static void updateShadow(Texture2D target, int thick, int blur, int level) {
 			int tw = target.width, th = target.height;
 			byte[] o = new byte[tw * th];
@@ -163,7 +163,7 @@ namespace NativeCamera {
 		static void start(Size size) {
 			opened = true;
 			opSize = size;
-			inner = size;
+			if (inner.w == 0) inner = size;
 			openTime = Time.time;
 			shown = processed = -1;
 			fail(0, string.Empty);
