@@ -85,7 +85,8 @@ public abstract class LobbyServerTest : IDisposable {
 	// The POSTs the server stored (first line: path and query; then the JSON body), once count are complete.
 	protected string[] Posted(int count) {
 		string dir = Path.Combine(data, "posted");
-		Func<string[]> read = () => Directory.Exists(dir) ? Directory.GetFiles(dir).OrderBy(f => f).Select(File.ReadAllText).ToArray() : new string[0];
+		Func<string, string> text = f => { try { return File.ReadAllText(f); } catch (IOException) { return ""; } };   // still being written
+		Func<string[]> read = () => Directory.Exists(dir) ? Directory.GetFiles(dir).OrderBy(f => f).Select(text).ToArray() : new string[0];
 		StepUntil(() => read().Count(p => JSON.JsonDecode(p.Split('\n', 2).Last()) != null) >= count);
 		return read();
 	}
