@@ -191,7 +191,7 @@ public class GameStart : LogicalFlowAction {
             gameName = package.nameTexture;
         }
 
-        MainGameUI gameUI = this.gameUI.mainGameUI;
+        MainGameUI ui = this.gameUI.mainGameUI;
         if (gameName != null)
         {
             layout.gameName.text = package.name;
@@ -203,9 +203,9 @@ public class GameStart : LogicalFlowAction {
 			// An empty path skips that view. Only the front video passes gaming.OnStop, so the end
 			// of the front video ends the session.
 			if(frontVideoPath.Length>0)
-                gameUI.frontVideo.playVideo(frontVideoPath, 0, 0, false, gaming.OnStop);
+                ui.frontVideo.playVideo(frontVideoPath, 0, 0, false, gaming.OnStop);
 			if(sideVideoPath.Length>0)
-                gameUI.sideVideo.playVideo(sideVideoPath, 0, 0, false, null);
+                ui.sideVideo.playVideo(sideVideoPath, 0, 0, false, null);
 
             detector.StartDetect(package.training.recordBytes, package.training.recordFrame);
 			int index;

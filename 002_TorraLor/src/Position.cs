@@ -28,7 +28,7 @@ public class Position : LogicalFlowAction
 	void Awake()
 	{
 		// The camera index falls back to 0 when the saved camera is not found.
-		detector.Init(GameConfig.currCameraIndex);
+		detector.Init(GameConfig.currCameraIndex, null, 4f / 3f, null, null);
 		return;
 	}
 	

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using HutongGames.PlayMaker;
 using System;
 using UnityEngine.SceneManagement;
-using ActiveCam;
+using ActiveCamera;
 using Debug = UnityEngine.Debug;
 using System.Collections.Generic;
 using System.IO;

@@ -39,7 +39,7 @@ public class TaiChiTutorial : LogicalFlowAction
             // The second argument is 1 for tutorial mode and 2 for normal mode.
             ActionAnalyses.instance.UploadData(Loading.myGameCode, 1, string.Empty);
         }
-        else if (GameMode.gameMode == GameMode.GameModeType.Normal)
+        else if (GameMode.gameMode == GameMode.GameModeType.Train)
         {
             GoNext();
 
