@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The rules the lesson jobs rest on that need no lobby or fitness class: the purchase notice and the GIF.
+public class LessonRuleTests {
+	static void Reset() {
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tl-" + Guid.NewGuid().ToString("N"))).FullName);
+	}
+
+	static Texture2D Solid(int w, int h, Color32 c) {
+		Texture2D t = new Texture2D(w, h, TextureFormat.RGBA32, false);
+		Color32[] px = new Color32[w * h];
+		Array.Fill(px, c);
+		t.SetPixels32(px);
+		return t;
+	}
+
+	[Fact]
+	public void PurchaseNoticeLetsOnlyAPaidCourseGoOn() {
+		Reset();
+		PurchaseUI p = new GameObject("Purchase").AddComponent<PurchaseUI>();
+		p.noCameraNotice = new GameObject("NoCamera");
+		p.notPaidNotice = new GameObject("NotPaid");
+		p.startButton = new GameObject("Start").AddComponent<Button>();
+		p.startButton.onClick.AddListener(p.StartGame);
+		int started = 0, back = 0;
+		p.OnStartGame += () => started++;
+		p.OnBackTolobby += () => back++;
+
+		p.SetNoCameraPaidValue(true, false);
+		Assert.Equal((true, false, false), (p.notPaidNotice.activeSelf, p.noCameraNotice.activeSelf, p.startButton.gameObject.activeSelf));
+		p.startButton.onClick.Invoke();
+		Assert.Equal(0, started);
+
+		p.SetNoCameraPaidValue(true, true);
+		Assert.Equal((false, true, true), (p.notPaidNotice.activeSelf, p.noCameraNotice.activeSelf, p.startButton.gameObject.activeSelf));
+		p.startButton.onClick.Invoke();
+		p.BackToLobby();
+		Assert.Equal((1, 1), (started, back));
+	}
+
+	[Fact]
+	public void RecordWritesWhatItsCameraRendersAsAGif() {
+		Reset();
+		GameObject g = new GameObject("GifCamera");
+		Camera cam = g.AddComponent<Camera>();
+		cam.targetTexture = new RenderTexture(64, 48, 16);
+		Record rec = g.AddComponent<Record>();
+		rec.enabled = false;
+		Graphics.Blit(Solid(64, 48, new Color32(255, 0, 0, 255)), cam.targetTexture);
+		rec.Start();
+		EngineHost.RunFor(1.5f, 0.05f);
+		Assert.False(File.Exists(Application.persistentDataPath + "/GifCapture.gif"));
+		Graphics.Blit(Solid(64, 48, new Color32(0, 0, 255, 255)), cam.targetTexture);
+		EngineHost.RunFor(2f, 0.05f);
+
+		using (SixLabors.ImageSharp.Image<Rgba32> gif = SixLabors.ImageSharp.Image.Load<Rgba32>(Application.persistentDataPath + "/GifCapture.gif")) {
+			Assert.Equal((64, 48, 30), (gif.Width, gif.Height, gif.Frames.Count));
+			Assert.Equal(new Rgba32(255, 0, 0, 255), gif.Frames[0][10, 10]);
+			Assert.Equal(new Rgba32(0, 0, 255, 255), gif.Frames[29][10, 10]);
+			Assert.Equal(10, gif.Frames[1].Metadata.GetGifMetadata().FrameDelay);
+		}
+	}
+}
