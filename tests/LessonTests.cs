@@ -1,0 +1,238 @@
+using System;
+using System.Collections;
+using System.IO;
+using RenderHeads.Media.AVProVideo;
+using UnityEngine;
+using Xunit;
+
+// Issue 6: video lessons, driven as the scenes drive them (LessonRig builds the scenes).
+public class LessonTests {
+	static string Clock(float seconds) {
+		return string.Format("{0:D2}:{1:D2}", (int)seconds / 60, (int)seconds % 60);
+	}
+
+	[Fact]
+	public void LaunchingACourseHandsItsPackageToTheGameScene() {
+		LessonRig.Reset();
+		DownloadableGame g = LessonRig.Install(true);
+		GamePackage got = null;
+		EngineHost.RegisterScene("Game", () => got = GameStart.currPackage);
+		LessonRig.Item(g).Dotrain(null);
+		EngineHost.RunFor(0.5f);
+		string root = Application.persistentDataPath + "/GameInstall/" + LessonRig.Md5;
+		Assert.Equal(("Game", GameMode.GameModeType.Train, "L100", "C100"), (EngineHost.ActiveSceneName, GameMode.gameMode, Loading.loadGameCode, Loading.myGameCode));
+		Assert.Equal(("晨练", root + "/main.mp4", root + "/tutorial.mp4", 3), (got.name, got.training.front, got.tutorial.front, got.training.recordFrame.Length));
+		Assert.Equal(2f, (float)((ArrayList)got.photoTimeGroup[1])[0]);
+
+		Loading.LoadLevel("Main");
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+
+		// A fitness game (type other than 3, 4, 6) loads the scene named by its id from its bundle; none is installed.
+		LessonRig.Item(LessonRig.Install(true, 5)).DoPlay();
+		EngineHost.RunFor(0.5f);
+		Assert.Equal(("101", 1), (Loading.nextLevel, Loading.mGametime));
+		Assert.True(MessageBox.instance.IsShow());
+		Assert.Equal("游戏包上传错误", MessageBox.instance.message);
+	}
+
+	[Fact]
+	public void TrainingSessionFollowsTheFrontVideoUntilItEnds() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		EngineHost.RunFor(3f);
+		MainGameUI m = s.main;
+		privodex.fenvitix.fs.GameUILayout l = m.trainLayouts[1];
+		Assert.Equal("Gaming", s.fsm.ActiveStateName);
+		Assert.True(s.detector.openCameraSuccess && s.detector.IsDetecting());
+		Assert.Same(l, m.currentTrainLayout);
+		Assert.Equal((true, false, "晨练"), (l.gameObject.activeSelf, m.trainLayouts[0].gameObject.activeSelf, l.gameName.text));
+		Assert.True(m.frontVideo.Control.IsPlaying());
+		Assert.EndsWith("/main.mp4", m.frontVideo.m_VideoPath);
+		Assert.Equal(0f, m.sideVideo.Info.GetDurationMs()); // two-screen mode closes the side video
+		float[] shots = (float[])s.gaming.takeShotTime.Clone();
+		Array.Sort(shots);
+		Assert.Equal(new float[] { 1, 2, 3 }, shots);
+		Assert.Equal(Clock((8000 - m.frontVideo.Control.GetCurrentTimeMs()) / 1000f), l.time.text);
+		Assert.Matches(@"^\d\d%$", l.similar.text);
+		Assert.InRange(l.segmentTime.fillAmount, 0.01f, 1f);
+		Assert.True(l.tip.fsm.activeSelf); // segment A was graded at 2 s
+		Assert.NotNull(l.tip.texture.texture);
+
+		EngineHost.RunFor(5.5f);
+		Assert.Equal("Result", s.fsm.ActiveStateName);
+		Assert.True(File.Exists(Application.persistentDataPath + "/GifCapture.gif"));
+		Assert.Equal(2, ScreenShot.instance.capturePhotos.Count);
+	}
+
+	[Fact]
+	public void HelpReplaysTheTutorialPartOfTheLastSegmentThenTrainsItsGroupAgain() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		EngineHost.RunFor(2.6f);
+		MainGameUI m = s.main;
+		s.gaming.GoHelp();
+		EngineHost.RunFor(0.3f);
+		Assert.Equal(GameMode.GameModeType.Help, GameMode.gameMode);
+		Assert.True(m.help.activeSelf && m.frontVideo.Control.IsPaused() && m.helpVideo.Control.IsPlaying());
+		Assert.EndsWith("/tutorial.mp4", m.helpVideo.m_VideoPath);
+		Assert.InRange(m.helpVideo.Control.GetCurrentTimeMs(), 10000, 10400);
+		Assert.Equal((0, MotionSegment.Result.NoResult), (s.detector.segments[0].totalCnt, s.detector.segments[0].result));
+
+		EngineHost.RunFor(2.2f);
+		Assert.Equal(GameMode.GameModeType.Train, GameMode.gameMode);
+		Assert.False(m.help.activeSelf);
+		Assert.True(m.frontVideo.Control.IsPlaying());
+		Assert.InRange(m.frontVideo.Control.GetCurrentTimeMs(), 0, 500); // group 1 starts at 0 s
+	}
+
+	[Fact]
+	public void PauseStopsTheVideosAndExitQueuesAZeroResult() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		EngineHost.RunFor(1f);
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Step();
+		MediaPlayer front = s.main.frontVideo;
+		Assert.Equal("Pause", s.fsm.ActiveStateName);
+		Assert.True(front.Control.IsPaused() && s.pause.pause.activeSelf);
+		Assert.Equal(("课程锻炼暂停中", "继续锻炼", "退出锻炼"), (s.pause.label.text, s.pause.leftText.text, s.pause.rightText.text));
+		float at = front.Control.GetCurrentTimeMs();
+		EngineHost.RunFor(0.5f);
+		Assert.Equal(at, front.Control.GetCurrentTimeMs());
+
+		s.pause.leftBtn.onClick.Invoke();
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Gaming", s.fsm.ActiveStateName);
+		Assert.False(s.pause.pause.activeSelf);
+		Assert.True(front.Control.GetCurrentTimeMs() > at + 300);
+
+		s.gaming.Pause();
+		s.pause.Exit();
+		EngineHost.Step();
+		GameResult r = Assert.Single(ResultCommiter.instance.queue);
+		Assert.Equal(("C100", 0, 0, false, "learner"), (r.gameName, r.gameScore, r.calorie, r.isWatchVideo, r.user));
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+
+		// From a tutorial, the pause dialog's right button starts training.
+		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial);
+		s.fsm.SendEvent("Pause");
+		Assert.Equal(("返回大厅", "开始锻炼"), (s.pause.leftText.text, s.pause.rightText.text));
+		s.pause.rightBtn.onClick.Invoke();
+		EngineHost.RunFor(1f);
+		Assert.NotSame(s, LessonRig.Scene);
+		Assert.Equal((GameMode.GameModeType.Train, "Gaming"), (GameMode.gameMode, LessonRig.Scene.fsm.ActiveStateName));
+		Assert.True(LessonRig.Scene.main.frontVideo.Control.IsPlaying());
+	}
+
+	[Fact]
+	public void ResultRanksTheSessionAndUploadsItWithPhotosAndTheGif() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		EngineHost.RunFor(9.5f);
+		ResultUI ui = s.resultUI;
+		Assert.Equal("Result", s.fsm.ActiveStateName);
+		Assert.True(ui.gameObject.activeSelf && !s.main.gameObject.activeSelf);
+		int score = int.Parse(ui.score.text);
+		Assert.InRange(score, 0, 10000);
+		Assert.Equal(((int)(score / 10000f * 65)).ToString(), ui.calorie.text);
+		Assert.Equal("00:08", ui.time.text);
+		Assert.NotNull(ui.rankTex.texture);
+		Assert.StartsWith("运动吧认证：晨练", s.result.info.text);
+		Assert.IsType<RenderTexture>(ui.photoButtons[1].photo.texture);
+		Assert.NotNull(ui.gifPlayer.GifTexture);
+
+		s.result.DoFinish();
+		EngineHost.Step();
+		GameResult r = Assert.Single(ResultCommiter.instance.queue);
+		Assert.Equal(("C100", score, 0), (r.gameName, r.gameScore, r.gameTime));
+		Assert.Equal(ResultCommiter.signParam(score.ToString(), "0", ui.calorie.text, r.playDateTime, r.key, "C100", "tok"), r.sign);
+		Assert.Equal(3, r.photoString.Count);
+		Assert.Equal(File.ReadAllBytes(Application.persistentDataPath + "/GifCapture.gif"), Convert.FromBase64String(r.photoString[0]));
+		Assert.Equal(0x89, Convert.FromBase64String(r.photoString[1])[0]); // PNG
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+	}
+
+	[Fact]
+	public void TutorialPlaysWithItsProgressBarAndLeadsToTrainingOrTheLobby() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Tutorial);
+		MediaPlayer v = s.main.tutorialVideo;
+		EngineHost.RunFor(2f);
+		Assert.Equal("Tutorial", s.fsm.ActiveStateName);
+		Assert.True(s.taiChi.tutorialUI.activeSelf && v.Control.IsPlaying());
+		Assert.Equal((Clock(v.Control.GetCurrentTimeMs() / 1000f), v.Control.GetCurrentTimeMs() / 60000), (s.bar.nowtime.text, s.bar.us.value));
+		float at = v.Control.GetCurrentTimeMs();
+		EngineHost.PressKey(KeyCode.RightArrow);
+		EngineHost.Step();
+		Assert.InRange(v.Control.GetCurrentTimeMs(), at + 30000, at + 30100);
+		EngineHost.PressKey(KeyCode.LeftArrow);
+		EngineHost.Step();
+		Assert.InRange(v.Control.GetCurrentTimeMs(), at + 20000, at + 20200);
+		EngineHost.PressKey(KeyCode.Space);
+		EngineHost.Step();
+		Assert.True(v.Control.IsPaused());
+		s.taiChi.OnBackLobby();
+		EngineHost.Step();
+		GameResult r = Assert.Single(ResultCommiter.instance.queue);
+		Assert.True(r.isWatchVideo);
+		EngineHost.RunFor(0.2f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+
+		// The old Tutorial step: its start button goes on; the tutorial panel's Play then starts training.
+		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial, true);
+		Assert.Equal(("Tutorial", "晨练"), (s.fsm.ActiveStateName, s.tutorial.gameNameText.text));
+		s.tutorial.PauseShow();
+		s.tutorial.StartGame.onClick.Invoke();
+		EngineHost.RunFor(0.2f);
+		Assert.Equal("Gaming", s.fsm.ActiveStateName);
+		Assert.False(s.main.frontVideo.Control.IsPlaying());
+		s.main.currentTutorialUI.Play();
+		EngineHost.RunFor(0.5f);
+		Assert.Equal(GameMode.GameModeType.Train, GameMode.gameMode);
+		Assert.True(s.main.frontVideo.Control.IsPlaying() && s.main.currentTrainLayout.gameObject.activeSelf);
+
+		// ShortMovieContrl plays the course's clip (main.mp4 when there is no tutorial.mp4) in a loop.
+		File.Delete(Application.persistentDataPath + "/GameInstall/" + LessonRig.Md5 + "/tutorial.mp4");
+		GameObject clip = new GameObject("clip");
+		clip.SetActive(false);
+		MediaPlayer mp = clip.AddComponent<MediaPlayer>();
+		clip.AddComponent<ShortMovieContrl>();
+		clip.SetActive(true);
+		EngineHost.RunFor(9f);
+		Assert.EndsWith("/main.mp4", mp.m_VideoPath);
+		Assert.True(mp.Control.IsPlaying());
+		Assert.InRange(mp.Control.GetCurrentTimeMs(), 100, 1500);
+	}
+
+	[Fact]
+	public void AnUnpaidCourseStopsAtThePurchaseNotice() {
+		LessonRig.Reset();
+		LessonScene s = LessonRig.Play(false, GameMode.GameModeType.Train);
+		PurchaseUI p = s.main.purchaseUI;
+		Assert.Equal("GameStart", s.fsm.ActiveStateName);
+		Assert.True(p.gameObject.activeSelf && p.notPaidNotice.activeSelf);
+		p.startButton.onClick.Invoke();
+		EngineHost.RunFor(1f);
+		Assert.Equal("GameStart", s.fsm.ActiveStateName);
+		Assert.False(s.detector.IsDetecting());
+		Assert.True(string.IsNullOrEmpty(s.main.frontVideo.m_VideoPath));
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+
+		// A paid course without a camera goes on only from the notice's start button.
+		LessonRig.Reset();
+		Environment.SetEnvironmentVariable("CAMERA_FRAMES", null);
+		s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		p = s.main.purchaseUI;
+		Assert.True(p.noCameraNotice.activeSelf && !p.notPaidNotice.activeSelf);
+		Assert.Equal("GameStart", s.fsm.ActiveStateName);
+		p.startButton.onClick.Invoke();
+		EngineHost.RunFor(0.3f);
+		Assert.Equal("Gaming", s.fsm.ActiveStateName);
+		Assert.True(s.main.frontVideo.Control.IsPlaying());
+	}
+}
