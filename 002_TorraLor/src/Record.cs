@@ -6,15 +6,13 @@ using SixLabors.ImageSharp.Formats.Gif;
 using SixLabors.ImageSharp.PixelFormats;
 using UnityEngine;
 
-// The GIF recorder on a camera: Start takes `seconds` of frames from what the camera renders into (its
-// targetTexture; the screen when it has none), `fps` a second, scaled to `width` pixels wide, and
-// writes them to persistentDataPath/GifCapture.gif. Unity also sends Start when the component first
+// The GIF recorder on a camera: Start takes 3 s of frames from what the camera renders into (its
+// targetTexture; the screen when it has none), 10 a second, at most 320 pixels wide, and writes them
+// to persistentDataPath/GifCapture.gif. Unity also sends Start when the component first
 // runs, so a scene that should record only when asked keeps the component disabled; a second Start
 // begins the recording again.
 public class Record : MonoBehaviour {
-	public float seconds = 3f;
-	public int fps = 10;
-	public int width = 320;
+	const int Frames = 30, Fps = 10, Width = 320;
 
 	public void Start() {
 		StopAllCoroutines();
@@ -24,11 +22,10 @@ public class Record : MonoBehaviour {
 	IEnumerator DoRecord() {
 		Camera cam = GetComponent<Camera>();
 		List<Image<Rgba32>> frames = new List<Image<Rgba32>>();
-		int count = Math.Max(1, (int)Math.Round(seconds * fps));
-		for (int i = 0; i < count; i++) {
+		for (int i = 0; i < Frames; i++) {
 			yield return new WaitForEndOfFrame();
 			frames.Add(Grab(cam != null ? cam.targetTexture : null));
-			if (i < count - 1) yield return new WaitForSeconds(1f / fps);
+			if (i < Frames - 1) yield return new WaitForSeconds(1f / Fps);
 		}
 		Write(frames, Application.persistentDataPath + "/GifCapture.gif");
 	}
@@ -44,7 +41,7 @@ public class Record : MonoBehaviour {
 		RenderTexture.active = old;
 		Color32[] px = tex.GetPixels32();
 		Destroy(tex);
-		int w = Math.Min(width, sw), h = Math.Max(1, sh * w / sw);
+		int w = Math.Min(Width, sw), h = Math.Max(1, sh * w / sw);
 		Image<Rgba32> img = new Image<Rgba32>(w, h);
 		for (int y = 0; y < h; y++) {
 			int row = (sh - 1 - y * sh / h) * sw;
@@ -59,10 +56,10 @@ public class Record : MonoBehaviour {
 	void Write(List<Image<Rgba32>> frames, string path) {
 		using (Image<Rgba32> gif = frames[0]) {
 			gif.Metadata.GetGifMetadata().RepeatCount = 0;
-			gif.Frames.RootFrame.Metadata.GetGifMetadata().FrameDelay = 100 / fps;
+			gif.Frames.RootFrame.Metadata.GetGifMetadata().FrameDelay = 100 / Fps;
 			for (int i = 1; i < frames.Count; i++) {
 				ImageFrame<Rgba32> f = gif.Frames.AddFrame(frames[i].Frames.RootFrame);
-				f.Metadata.GetGifMetadata().FrameDelay = 100 / fps;
+				f.Metadata.GetGifMetadata().FrameDelay = 100 / Fps;
 				frames[i].Dispose();
 			}
 			gif.SaveAsGif(path);
