@@ -301,7 +301,6 @@ static class LessonRig {
 		f.AddState("End");
 		f.AddTransition("Position", "Next", "Tutorial");
 		f.AddTransition("Tutorial", "Next", "GameStart");
-		f.AddTransition("Tutorial", "Pause", "Pause");
 		f.AddTransition("GameStart", "Next", "Gaming");
 		f.AddTransition("Gaming", "Next", "Result");
 		f.AddTransition("Gaming", "Pause", "Pause");

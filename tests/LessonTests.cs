@@ -115,9 +115,12 @@ public class LessonTests {
 		EngineHost.RunFor(0.5f);
 		Assert.Equal("Main", EngineHost.ActiveSceneName);
 
-		// From a tutorial, the pause dialog's right button starts training.
-		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial);
-		s.fsm.SendEvent("Pause");
+		// Paused while a tutorial plays (the Tutorial step went on), the dialog's right button starts training.
+		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial, true);
+		s.tutorial.Quit();
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Step();
+		Assert.Equal(("Pause", "观看视频暂停中"), (s.fsm.ActiveStateName, s.pause.label.text));
 		Assert.Equal(("返回大厅", "开始锻炼"), (s.pause.leftText.text, s.pause.rightText.text));
 		s.pause.rightBtn.onClick.Invoke();
 		EngineHost.RunFor(1f);
