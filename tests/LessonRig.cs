@@ -317,6 +317,7 @@ static class LessonRig {
 		it.mainTexture = C<UITexture>("image", t);
 		it.cornerTexture = C<UITexture>("corner", t);
 		it.star = C<UILabel>("star", t);
+		it.download = O("download", t);
 		it.infopic = C<UITexture>("infopic", t);
 		O("exit", it.infopic.transform);
 		it.infopage = O("infopage", t);
