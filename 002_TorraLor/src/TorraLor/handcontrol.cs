@@ -11,8 +11,8 @@ namespace TorraLor
 		public Material m_outside;
 		public GameObject ani;
 		public GameObject control;
-		MotionTekCamera.ShakeArea sa1 = null;
-		MotionTekCamera.ShakeArea sa2 = null;
+		TortaLinCamera.ShakeArea sa1 = null;
+		TortaLinCamera.ShakeArea sa2 = null;
 		float start_time = 0;
 		bool f = false;
 		int count;
@@ -23,8 +23,8 @@ namespace TorraLor
 		void disappear(){
 			// The shake areas are unregistered before Destroy so the camera stops tracking them
 			// after this target is gone.
-			MotionTekManager.instance.webCamera.shakeAreas.Remove(sa1);
-			MotionTekManager.instance.webCamera.shakeAreas.Remove(sa2);
+			TortaLinManager.instance.webCamera.shakeAreas.Remove(sa1);
+			TortaLinManager.instance.webCamera.shakeAreas.Remove(sa2);
 			Destroy(gameObject);
 		}
 
@@ -53,7 +53,7 @@ namespace TorraLor
 				xx = 5;
 			}
 
-			sa1 = new MotionTekCamera.ShakeArea ();
+			sa1 = new TortaLinCamera.ShakeArea ();
 			// Camera-space rect for this target's area: x is mapped from the range -xx..+xx onto a
 			// 560-wide span. sa1 sits 90 right of sa2, so the two 80-wide areas are 10 apart.
 			// Example: x=0, xx=5 gives a=370 for sa1 and 280 for sa2.
@@ -62,14 +62,14 @@ namespace TorraLor
 			// (higher world y gives a smaller b). Example: y=20, yy=5 gives b=200.
 			b = (float)(yy-(gameObject.transform.position.y-20))/(yy*2)*400;
 			sa1.position = new Rect (a,b,80,80) ;                                                   
-			MotionTekManager.instance.webCamera.shakeAreas.Add (sa1);
+			TortaLinManager.instance.webCamera.shakeAreas.Add (sa1);
 			sa1.useCenter = true;
 			sa1.useDirection =true;
-			sa2 = new MotionTekCamera.ShakeArea ();
+			sa2 = new TortaLinCamera.ShakeArea ();
 			a = (gameObject.transform.position.x+xx)/(xx*2)*560;
 			b = (float)(yy-(gameObject.transform.position.y-20))/(yy*2)*400;
 			sa2.position = new Rect (a,b,80,80) ;                                                   
-			MotionTekManager.instance.webCamera.shakeAreas.Add (sa2);
+			TortaLinManager.instance.webCamera.shakeAreas.Add (sa2);
 			sa2.useCenter = true;
 			sa2.useDirection =true;
 

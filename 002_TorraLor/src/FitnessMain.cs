@@ -1,0 +1,6 @@
+// The fitness games' entry (gaps/own.md 2.9): startStateEvent names the event the game's flow starts with next
+// time; QuitGame sets "LobbyMain" to go back to the lobby.
+public class FitnessMain
+{
+	public static string startStateEvent = string.Empty;
+}
