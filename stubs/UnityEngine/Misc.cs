@@ -11,19 +11,32 @@ namespace UnityEngine {
 		}
 	}
 
-	// Plays by clock: time is the seconds since Play on Time.time.
+	// Plays by clock: time is the seconds since Play on Time.time, less the time spent paused.
 	public class AudioSource : Behaviour {
-		float start;
-		bool playing;
+		float start, pausedAt;
+		bool playing, paused;
 
 		public AudioClip clip { get; set; }
 
 		public void Play() {
 			playing = true;
+			paused = false;
 			start = Time.time;
 		}
 
-		public float time { get { return playing ? Time.time - start : 0; } }
+		public void Pause() {
+			if (!playing || paused) return;
+			paused = true;
+			pausedAt = Time.time;
+		}
+
+		public void UnPause() {
+			if (!paused) return;
+			paused = false;
+			start += Time.time - pausedAt;
+		}
+
+		public float time { get { return playing ? (paused ? pausedAt : Time.time) - start : 0; } }
 	}
 
 	public class TextAsset : Object {

@@ -3,7 +3,12 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class Shader : Object {}
+	// No shader files exist here: every name is found (TortaLinCamera's "Unlit/Texture").
+	public class Shader : Object {
+		public static Shader Find(string name) {
+			return new Shader { name = name };
+		}
+	}
 
 	public class Material : Object {
 		internal Dictionary<string, Color> colors = new Dictionary<string, Color>();
