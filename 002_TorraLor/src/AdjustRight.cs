@@ -82,7 +82,6 @@ public class AdjustRight : LogicalFlowAction
 
     public override void OnUpdate()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (TortaLinManager.instance.webCamera.shakeAreas[0].shake > shakeValue)
             {
