@@ -75,7 +75,7 @@ public class TortaLinCamera : MonoBehaviour
 		}
 		if (!cameraTexture || cameraTexture.width != size.w || cameraTexture.height != size.h)
 			cameraTexture = new Texture2D(size.w, size.h, TextureFormat.RGBA32, false);
-		// The Kinect's picture goes through the texture into the motion measurement.
+		// The Kinect's picture reaches the motion measurement through the texture.
 		if (kinectOpened)
 			NCamera.openWebcamTexture(cameraTexture, size);
 		NCamera.innersize = new NSize(size.w / 2, size.h / 2);
@@ -102,18 +102,13 @@ public class TortaLinCamera : MonoBehaviour
 	{
 		if (state != State.NC_OPEN)
 			return;
-		bool drawn = false;
-		if (kinectOpened) {
+		bool drawn = kinectOpened || NCamera.newFrame;
+		if (kinectOpened)
 			Kinect.update(cameraTexture);
-			NCamera.setShakeTexture(cameraTexture);
-			drawn = true;
-		} else {
-			if (NCamera.newFrame) {
-				NCamera.update(cameraTexture);
-				drawn = true;
-			}
-			NCamera.processShakeData();
-		}
+		else if (drawn)
+			NCamera.update(cameraTexture);
+		// The motion is taken before the picture is mirrored.
+		NCamera.processShakeData();
 		if (isMirror && drawn)
 			mirror(cameraTexture);
 
