@@ -55,7 +55,7 @@ public class FitnessJobTests {
 	// The course and what Loading sets around the scene (for "Exercise" or a fitness game's level); the camera sees `frames`.
 	void Course(string level, bool paid, Func<int, int, int, bool> frames) {
 		FitnessRig.Reset();
-		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "param", "time=1" } };
+		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid } };
 		GameManager.gamelist["fitness"] = new List<DownloadableGame> { new DownloadableGame(h) };
 		Loading.loadGameCode = "L4";
 		Loading.myGameCode = "C4";
@@ -227,7 +227,7 @@ public class FitnessJobTests {
 		EngineHost.RunFor(2.5f);
 		Assert.Equal(0f, right.circleAmount);
 		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
-		FitnessRig.RightHand(true);
+		FitnessRig.RightHand();
 		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		EngineHost.RunFor(2.3f);
 		Assert.Equal("AdjustRight", fsm.ActiveStateName);

@@ -44,8 +44,8 @@ static class FitnessRig {
 	}
 
 	// A hand waving inside AdjustRight's area (410,125,74,74).
-	public static string RightHand(bool waving) {
-		return Frames(8, Square(104, waving ? 2 : 0, 36));
+	public static string RightHand() {
+		return Frames(8, Square(104, 2, 36));
 	}
 
 	// The fitness camera with one shake area, opened as AdjustLeft opens it.
