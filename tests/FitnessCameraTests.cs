@@ -34,7 +34,7 @@ public class FitnessCameraTests {
 		foreach (bool mirror in new[] { false, true }) {
 			FitnessRig.Reset();
 			// The mirrored camera sees the same hands from the other side.
-			FitnessRig.Frames(8, mirror ? (k, x, y) => hands(k, 159 - x, y) : hands);
+			FitnessRig.Sees(mirror ? (k, x, y) => hands(k, 159 - x, y) : hands);
 			TortaLinManager.instance.webCamera.isMirror = mirror;
 			TortaLinCamera cam = FitnessRig.Open(areas);
 			EngineHost.RunFor(0.4f);

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using HutongGames.PlayMaker;
-using OldMoatGames;
-using privodex.fenvitix.fs;
 using QUARORIO_EXERCISE;
 using QUARORIO_GAME1.uiControl;
 using TorraLor;
@@ -12,25 +9,19 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7's jobs, driven through the fitness scene ("NewGameUI", or the Exercise's) as the tests lay it out.
+// Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
 public class FitnessJobTests {
-	// A PlayMaker action that runs a call when its state is entered (the pause dialog's FSM calls ShowPause).
-	class Call : FsmStateAction {
-		Action a;
-		public Call(Action a) { this.a = a; }
-		public override void OnEnter() { a(); }
-	}
-
-	PlayMakerFSM fsm;
-	FitnessGameLogical game;
-	AdjustLeft left;
-	AdjustRight right;
-	FitnessGaming gaming;
-	FitnessResult result;
-	FitnessResultUI resultUI;
-	PurchaseUI purchase;
-	Exercise_Control exercise;
-	QUARORIO_GAME1.soundControl sound;
+	FitnessScene s;
+	PlayMakerFSM fsm => s.fsm;
+	FitnessGameLogical game => s.game;
+	AdjustLeft left => s.left;
+	AdjustRight right => s.right;
+	FitnessGaming gaming => s.gaming;
+	FitnessResult result => s.result;
+	FitnessResultUI resultUI => s.resultUI;
+	PurchaseUI purchase => s.purchase;
+	Exercise_Control exercise => s.exercise;
+	QUARORIO_GAME1.soundControl sound => s.sound;
 	AudioClip clip;
 	List<string> heard = new List<string>();
 
@@ -67,8 +58,13 @@ public class FitnessJobTests {
 		FitnessGaming.disableESC = ex;
 		AdjustLeft.useMainUIElementsInGame = !ex;
 		AdjustLeft.useCameraTexture = false;
-		clip = MovieTexture.FromFolder(FitnessRig.Frames(8, frames), 15).audioClip;
-		EngineHost.RegisterScene("NewGameUI", () => Build(ex));
+		clip = MovieTexture.FromFolder(FitnessRig.Sees(frames), 15).audioClip;
+		EngineHost.RegisterScene("NewGameUI", () => {
+			s = new FitnessScene().Level(ex, clip).NewGameUI();
+			s.events.onGame.AddListener(() => heard.Add("game"));
+			s.events.onResult.AddListener(() => heard.Add("result"));
+			s.events.onReturnToGame.AddListener(() => heard.Add("resume"));
+		});
 		EngineHost.LoadScene("NewGameUI");
 		gaming.showMainUI = !ex;
 		if (ex) {
@@ -79,121 +75,6 @@ public class FitnessJobTests {
 			AdjustRight.adjustEndEventTarget = null;
 			Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
 		}
-	}
-
-	void Build(bool ex) {
-		// The game's side: its link objects, its camera plane, its sound.
-		receiveUIEvent ev = Add<receiveUIEvent>("receiveUIEvent");
-		ev.onGame.AddListener(() => heard.Add("game"));
-		ev.onResult.AddListener(() => heard.Add("result"));
-		ev.onReturnToGame.AddListener(() => heard.Add("resume"));
-		Go("WebCamera", Go("hitcon").transform).AddComponent<MeshRenderer>();
-		Add<Refactoring.uiControl>("MainControl");
-		sound = Add<QUARORIO_GAME1.soundControl>("soundControl");
-		sound.bgm = sound.gameObject.AddComponent<AudioSource>();
-		sound.effect = sound.gameObject.AddComponent<AudioSource>();
-		sound.bgClips = sound.effectClips = new[] { clip, clip };
-		if (ex) {
-			exercise = Add<Exercise_Control>("Exercise_UI");
-			exercise.cameraView = Add<RawImage>("view");
-			exercise.countLabel = Add<Text>("count");
-		}
-
-		// The common UI and its flow.
-		Transform canvas = Add<CanvasScaler>("Canvas").transform;
-		GameObject logic = Go("FitnessLogic");
-		fsm = logic.AddComponent<PlayMakerFSM>();
-		game = logic.AddComponent<FitnessGameLogical>();
-		game.GifWaterText = Add<Text>("gifWater", canvas);
-		Camera gifCam = Add<Camera>("GifCamera");
-		gifCam.gameObject.AddComponent<Record>().enabled = false;
-		game.gifCamera = gifCam;
-
-		purchase = Add<PurchaseUI>("Purchase", canvas);
-		purchase.noCameraNotice = Go("noCamera", purchase.transform);
-		purchase.notPaidNotice = Go("notPaid", purchase.transform);
-		purchase.startButton = Add<Button>("start", purchase.transform);
-		purchase.gameObject.SetActive(false);
-		Image ring = Add<Image>("ring", canvas);
-		left = logic.AddComponent<AdjustLeft>();
-		right = logic.AddComponent<AdjustRight>();
-		game.adjustRight = right;
-		left.purchaseUI = purchase;
-		left.circle = right.circle = Go("circle", canvas);
-		left.mainUI = right.mainUI = Go("mainUI", canvas);
-		left.levelup = Go("levelup", canvas);
-		left.right = Go("rightHint", canvas);
-		right.right = Add<Image>("right", canvas);
-		left.peopleAniLeftHand = right.peopleAniLeftHand = Add<Image>("leftHand", canvas);
-		left.peopleAniRightHand = right.peopleAniRightHand = Add<Image>("rightHand", canvas);
-		left.CircleParticle2 = right.CircleParticle2 = Go("particle", null, false);
-		left.circleCircle = right.circleCircle = ring;
-		left.arrow = right.arrow = Go("arrow", canvas).transform;
-		right.cameraTexture = Add<UITexture>("camTex", canvas);
-
-		gaming = logic.AddComponent<FitnessGaming>();
-		gaming.mainUI = Go("gameUI", canvas);
-		gaming.topUI = Go("topUI", canvas, false);
-		gaming.GifCamera = gifCam.gameObject;
-		gaming.levelUp = Add<LevelUp>("levelUp", canvas);
-		gaming.levelUp.label = Add<Text>("levelUpText", canvas);
-		gaming.scoreUI = Add<ScoreUI>("score", canvas);
-		gaming.scoreUI.scoreLabel = gaming.scoreUI.gameObject.AddComponent<Text>();
-		gaming.timeUI = Add<TimeUI>("time", canvas);
-		gaming.timeUI.timeLabel = gaming.timeUI.gameObject.AddComponent<Text>();
-		gaming.levelUI = Add<LevelUI>("level", canvas);
-		gaming.levelUI.levelLabel = gaming.levelUI.gameObject.AddComponent<Text>();
-		gaming.progress = Add<Slider>("progress", canvas);
-		gaming.progress.fillRect = Add<Image>("fill", gaming.progress.transform).gameObject.AddComponent<RectTransform>();
-
-		FitnessPause pause = Add<FitnessPause>("Pause", canvas);
-		pause.pauseUI = Go("pauseUI", canvas, false);
-		pause.Levelup = Add<UIPanel>("levelPanel", canvas);
-		PlayMakerFSM dialog = pause.gameObject.AddComponent<PlayMakerFSM>();
-		dialog.AddState("Idle");
-		dialog.AddState("Show", new Call(pause.ShowPause));
-		dialog.AddState("Shown");
-		dialog.AddTransition("Idle", "Next", "Show");
-		dialog.AddTransition("Show", "Next", "Shown");
-		dialog.AddTransition("Shown", "Next", "Show");
-
-		result = logic.AddComponent<FitnessResult>();
-		result.waterText = Add<Text>("waterText", canvas);
-		result.waterImage = Add<RawImage>("waterImage", canvas);
-		result.waterCamera = Add<Camera>("waterCamera", Go("waterRig", null, false).transform);
-		resultUI = result.FitnessResultUi = Go("ResultUI", canvas, false).AddComponent<FitnessResultUI>();
-		Transform r = resultUI.transform;
-		resultUI.photos = new ResultPhotoButton[3];
-		for (int i = 0; i < 3; i++) {
-			resultUI.photos[i] = Add<ResultPhotoButton>("photo" + i, r);
-			resultUI.photos[i].photo = resultUI.photos[i].gameObject.AddComponent<RawImage>();
-			resultUI.photos[i].select = resultUI.photos[i].gameObject.AddComponent<Toggle>();
-		}
-		resultUI.gifPlayer = Add<AnimatedGifPlayer>("gif", r);
-		resultUI.gifUpload = Add<Toggle>("gifUpload", r);
-		resultUI.gifGameObject = resultUI.gifPlayer.gameObject;
-		resultUI.levelSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-		resultUI.PlusSprites = new[] { new Sprite(), new Sprite() };
-		resultUI.timeLabel = Add<Text>("timeLabel", r);
-		resultUI.scoreLabel = Add<Text>("scoreLabel", r);
-		resultUI.calorieLabel = Add<Text>("calorieLabel", r);
-		resultUI.rankItems = new[] { new FitnessResultUI.RankItem { level = Add<Image>("rank", r), plus = Add<Image>("plus", r) } };
-		resultUI.commitButton = Add<Button>("commit", r).gameObject;
-		resultUI.commitButtonLabel = resultUI.commitButton.AddComponent<Text>();
-
-		fsm.AddState("Start");
-		fsm.AddState("AdjustLeft", new LogicalFlowCaller(left));
-		fsm.AddState("AdjustRight", new LogicalFlowCaller(right));
-		fsm.AddState("Gaming", new LogicalFlowCaller(gaming));
-		fsm.AddState("Result", new LogicalFlowCaller(result));
-		fsm.AddState("Pause", new LogicalFlowCaller(pause));
-		fsm.AddState("Quit");
-		fsm.AddTransition("Start", "Next", "AdjustLeft");
-		fsm.AddTransition("AdjustLeft", "Next", "AdjustRight");
-		fsm.AddTransition("AdjustRight", "Next", "Gaming");
-		fsm.AddTransition("Gaming", "Result", "Result");
-		fsm.AddTransition("Gaming", "Pause", "Pause");
-		fsm.AddTransition("Pause", "Next", "Quit");
 	}
 
 	// Steps until the flow is in that state (at most 10 s).
@@ -240,7 +121,7 @@ public class FitnessJobTests {
 		game.endDisappearRight();
 		Assert.Equal("-", exercise.countLabel.text);
 		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
-		FitnessRig.Frames(8, (k, x, y) => FitnessRig.Square(104 + 2 * Math.Min(k % 8, 3), 0, 36)(k, x, y));
+		FitnessRig.Sees((k, x, y) => FitnessRig.Square(104 + 2 * Math.Min(k % 8, 3), 0, 36)(k, x, y));
 		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		EngineHost.RunFor(2f);
 		Assert.InRange(game.gameCalorie, 2, 6);

@@ -1,34 +1,20 @@
 // Camera frames and the fitness camera for the fitness tests, made as a host would make them.
 using System;
-using System.IO;
-using System.Text;
 using UnityEngine;
 
 static class FitnessRig {
-	public static string Temp() {
-		return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "fit-" + Guid.NewGuid().ToString("N"))).FullName;
-	}
-
 	public static string Reset() {
 		EngineHost.Reset();
-		string dir = Temp();
+		string dir = MotionRig.Temp();
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
 		GameConfig.camerasize = 0;
 		GameConfig.defaultCamera = string.Empty;
 		return dir;
 	}
 
-	// Camera folders for CAMERA_FRAMES: n PPM frames of 160x120 (the camera shows them at 640x480), dark where dark(frame, x, y).
-	public static string Frames(int n, Func<int, int, int, bool> dark) {
-		string dir = Temp();
-		byte[] head = Encoding.ASCII.GetBytes("P6\n160 120\n255\n");
-		for (int k = 0; k < n; k++) {
-			byte[] f = new byte[head.Length + 160 * 120 * 3];
-			head.CopyTo(f, 0);
-			for (int i = 0; i < 160 * 120; i++)
-				f[head.Length + i * 3] = f[head.Length + i * 3 + 1] = f[head.Length + i * 3 + 2] = dark(k, i % 160, i / 160) ? (byte)20 : (byte)220;
-			File.WriteAllBytes(Path.Combine(dir, k.ToString("D3") + ".ppm"), f);
-		}
+	// The camera (CAMERA_FRAMES) shows 8 frames (MotionRig.Frames, shown at 640x480), dark where dark(frame, x, y); returns their folder.
+	public static string Sees(Func<int, int, int, bool> dark) {
+		string dir = MotionRig.Frames(8, dark);
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", dir);
 		return dir;
 	}
@@ -40,12 +26,12 @@ static class FitnessRig {
 
 	// A hand waving inside AdjustLeft's area (110,125,74,74), or still there.
 	public static string LeftHand(bool waving) {
-		return Frames(8, Square(29, waving ? 2 : 0, 36));
+		return Sees(Square(29, waving ? 2 : 0, 36));
 	}
 
 	// A hand waving inside AdjustRight's area (410,125,74,74).
 	public static string RightHand() {
-		return Frames(8, Square(104, 2, 36));
+		return Sees(Square(104, 2, 36));
 	}
 
 	// The fitness camera with one shake area, opened as AdjustLeft opens it.

@@ -1,0 +1,156 @@
+// The fitness scenes, laid out as the Inspector wires them (the tests build them here too): "NewGameUI", the
+// common UI and flow, and a level (in the game, a course's FitnessGame or ExerciseGame bundle scene).
+using System;
+using HutongGames.PlayMaker;
+using OldMoatGames;
+using privodex.fenvitix.fs;
+using QUARORIO_EXERCISE;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FitnessScene {
+	// A PlayMaker action that runs a call when its state is entered (the pause dialog's FSM calls ShowPause).
+	class Call : FsmStateAction {
+		Action a;
+		public Call(Action a) { this.a = a; }
+		public override void OnEnter() { a(); }
+	}
+
+	public receiveUIEvent events;
+	public QUARORIO_GAME1.soundControl sound;
+	public Exercise_Control exercise;
+	public PlayMakerFSM fsm;
+	public FitnessGameLogical game;
+	public AdjustLeft left;
+	public AdjustRight right;
+	public FitnessGaming gaming;
+	public FitnessResult result;
+	public FitnessResultUI resultUI;
+	public PurchaseUI purchase;
+
+	static GameObject Go(string name, Transform parent = null, bool active = true) {
+		GameObject g = new GameObject(name);
+		g.transform.parent = parent;
+		g.SetActive(active);
+		return g;
+	}
+
+	static T Add<T>(string name, Transform parent = null) where T : Component {
+		return Go(name, parent).AddComponent<T>();
+	}
+
+	// A level (ex: the Exercise's): its link objects, its camera plane (under "hitcon"), its sound.
+	public FitnessScene Level(bool ex, AudioClip clip) {
+		events = Add<receiveUIEvent>("receiveUIEvent");
+		Go("WebCamera", Go("hitcon").transform).AddComponent<MeshRenderer>();
+		Add<Refactoring.uiControl>("MainControl");
+		sound = Add<QUARORIO_GAME1.soundControl>("soundControl");
+		sound.bgm = sound.gameObject.AddComponent<AudioSource>();
+		sound.effect = sound.gameObject.AddComponent<AudioSource>();
+		sound.bgClips = sound.effectClips = new[] { clip, clip };
+		if (ex) {
+			exercise = Add<Exercise_Control>("Exercise_UI");
+			exercise.cameraView = Add<RawImage>("view");
+			exercise.countLabel = Add<Text>("count");
+		}
+		return this;
+	}
+
+	public FitnessScene NewGameUI() {
+		Transform canvas = Add<CanvasScaler>("Canvas").transform;
+		GameObject logic = Go("FitnessLogic");
+		fsm = logic.AddComponent<PlayMakerFSM>();
+		game = logic.AddComponent<FitnessGameLogical>();
+		game.GifWaterText = Add<Text>("gifWater", canvas);
+		Camera gifCam = Add<Camera>("GifCamera");
+		gifCam.gameObject.AddComponent<Record>().enabled = false;
+		game.gifCamera = gifCam;
+
+		purchase = Add<PurchaseUI>("Purchase", canvas);
+		purchase.noCameraNotice = Go("noCamera", purchase.transform);
+		purchase.notPaidNotice = Go("notPaid", purchase.transform);
+		purchase.startButton = Add<Button>("start", purchase.transform);
+		purchase.gameObject.SetActive(false);
+		Image ring = Add<Image>("ring", canvas);
+		left = logic.AddComponent<AdjustLeft>();
+		right = logic.AddComponent<AdjustRight>();
+		game.adjustRight = right;
+		left.purchaseUI = purchase;
+		left.circle = right.circle = Go("circle", canvas);
+		left.mainUI = right.mainUI = Go("mainUI", canvas);
+		left.levelup = Go("levelup", canvas);
+		left.right = Go("rightHint", canvas);
+		right.right = Add<Image>("right", canvas);
+		left.peopleAniLeftHand = right.peopleAniLeftHand = Add<Image>("leftHand", canvas);
+		left.peopleAniRightHand = right.peopleAniRightHand = Add<Image>("rightHand", canvas);
+		left.CircleParticle2 = right.CircleParticle2 = Go("particle", null, false);
+		left.circleCircle = right.circleCircle = ring;
+		left.arrow = right.arrow = Go("arrow", canvas).transform;
+		right.cameraTexture = Add<UITexture>("camTex", canvas);
+
+		gaming = logic.AddComponent<FitnessGaming>();
+		gaming.mainUI = Go("gameUI", canvas);
+		gaming.topUI = Go("topUI", canvas, false);
+		gaming.GifCamera = gifCam.gameObject;
+		gaming.levelUp = Add<LevelUp>("levelUp", canvas);
+		gaming.levelUp.label = Add<Text>("levelUpText", canvas);
+		gaming.scoreUI = Add<ScoreUI>("score", canvas);
+		gaming.scoreUI.scoreLabel = gaming.scoreUI.gameObject.AddComponent<Text>();
+		gaming.timeUI = Add<TimeUI>("time", canvas);
+		gaming.timeUI.timeLabel = gaming.timeUI.gameObject.AddComponent<Text>();
+		gaming.levelUI = Add<LevelUI>("level", canvas);
+		gaming.levelUI.levelLabel = gaming.levelUI.gameObject.AddComponent<Text>();
+		gaming.progress = Add<Slider>("progress", canvas);
+		gaming.progress.fillRect = Add<Image>("fill", gaming.progress.transform).gameObject.AddComponent<RectTransform>();
+
+		FitnessPause pause = Add<FitnessPause>("Pause", canvas);
+		pause.pauseUI = Go("pauseUI", canvas, false);
+		pause.Levelup = Add<UIPanel>("levelPanel", canvas);
+		PlayMakerFSM dialog = pause.gameObject.AddComponent<PlayMakerFSM>();
+		dialog.AddState("Idle");
+		dialog.AddState("Show", new Call(pause.ShowPause));
+		dialog.AddState("Shown");
+		dialog.AddTransition("Idle", "Next", "Show");
+		dialog.AddTransition("Show", "Next", "Shown");
+		dialog.AddTransition("Shown", "Next", "Show");
+
+		result = logic.AddComponent<FitnessResult>();
+		result.waterText = Add<Text>("waterText", canvas);
+		result.waterImage = Add<RawImage>("waterImage", canvas);
+		result.waterCamera = Add<Camera>("waterCamera", Go("waterRig", null, false).transform);
+		resultUI = result.FitnessResultUi = Go("ResultUI", canvas, false).AddComponent<FitnessResultUI>();
+		Transform r = resultUI.transform;
+		resultUI.photos = new ResultPhotoButton[3];
+		for (int i = 0; i < 3; i++) {
+			resultUI.photos[i] = Add<ResultPhotoButton>("photo" + i, r);
+			resultUI.photos[i].photo = resultUI.photos[i].gameObject.AddComponent<RawImage>();
+			resultUI.photos[i].select = resultUI.photos[i].gameObject.AddComponent<Toggle>();
+		}
+		resultUI.gifPlayer = Add<AnimatedGifPlayer>("gif", r);
+		resultUI.gifUpload = Add<Toggle>("gifUpload", r);
+		resultUI.gifGameObject = resultUI.gifPlayer.gameObject;
+		resultUI.levelSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+		resultUI.PlusSprites = new[] { new Sprite(), new Sprite() };
+		resultUI.timeLabel = Add<Text>("timeLabel", r);
+		resultUI.scoreLabel = Add<Text>("scoreLabel", r);
+		resultUI.calorieLabel = Add<Text>("calorieLabel", r);
+		resultUI.rankItems = new[] { new FitnessResultUI.RankItem { level = Add<Image>("rank", r), plus = Add<Image>("plus", r) } };
+		resultUI.commitButton = Add<Button>("commit", r).gameObject;
+		resultUI.commitButtonLabel = resultUI.commitButton.AddComponent<Text>();
+
+		fsm.AddState("Start");
+		fsm.AddState("AdjustLeft", new LogicalFlowCaller(left));
+		fsm.AddState("AdjustRight", new LogicalFlowCaller(right));
+		fsm.AddState("Gaming", new LogicalFlowCaller(gaming));
+		fsm.AddState("Result", new LogicalFlowCaller(result));
+		fsm.AddState("Pause", new LogicalFlowCaller(pause));
+		fsm.AddState("Quit");
+		fsm.AddTransition("Start", "Next", "AdjustLeft");
+		fsm.AddTransition("AdjustLeft", "Next", "AdjustRight");
+		fsm.AddTransition("AdjustRight", "Next", "Gaming");
+		fsm.AddTransition("Gaming", "Result", "Result");
+		fsm.AddTransition("Gaming", "Pause", "Pause");
+		fsm.AddTransition("Pause", "Next", "Quit");
+		return this;
+	}
+}
