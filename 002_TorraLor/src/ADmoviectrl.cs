@@ -1,8 +1,5 @@
-using System;
 using System.Collections;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 
@@ -43,7 +40,7 @@ public class ADmoviectrl : MonoBehaviour
 	}
 
 	IEnumerator DoPlay(string url) {
-		string file = Application.persistentDataPath + "/ADCache/" + Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(url))).ToLowerInvariant() + ".mp4";
+		string file = Application.persistentDataPath + "/ADCache/" + MyUtility.Md5(url) + ".mp4";
 		if (!File.Exists(file)) {
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			yield return StartCoroutine(NWWW.Download(url, file, null, this, null));

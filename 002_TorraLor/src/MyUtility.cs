@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Net.NetworkInformation;
+using System.Security.Cryptography;
+using System.Text;
 
 public static class MyUtility {
 	// Typed reads from a decoded JSON object.
@@ -32,6 +34,11 @@ public static class MyUtility {
 			v = v * 1000 + n;
 		}
 		return v;
+	}
+
+	// MD5 (lower-case hex) of the text's UTF-8 bytes.
+	public static string Md5(string s) {
+		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
 	}
 
 	// True when any network interface is up, loopback included: the game's server may be on

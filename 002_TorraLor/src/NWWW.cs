@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -87,7 +86,7 @@ public class NWWW
 		if (string.IsNullOrEmpty(url)) {
 			w.error = "no url";
 		} else {
-			string key = Hash(url);
+			string key = MyUtility.Md5(url);
 			string file = CacheFolder() + "/" + key + "_" + version;
 			if (!File.Exists(file)) {
 				// each load has its own part file: tiles showing the same image load it at once
@@ -114,10 +113,6 @@ public class NWWW
 
 	static string CacheFolder() {
 		return Application.persistentDataPath + "/WebCache";
-	}
-
-	static string Hash(string s) {
-		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
 	}
 
 	bool LoadTexture(string file) {

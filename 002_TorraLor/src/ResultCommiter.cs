@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 
 // Uploads session results: AddResult queues one; the loop that BeginCommit starts on this object POSTs
@@ -27,8 +25,7 @@ public class ResultCommiter : MonoBehaviour
 
 	// MD5 (lower-case hex) of the values joined in this order.
 	public static string signParam(string score, string gameTime, string calorie, string playDateTime, string key, string gameName, string token) {
-		byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(score + gameTime + calorie + playDateTime + key + gameName + token));
-		return System.Convert.ToHexString(hash).ToLowerInvariant();
+		return MyUtility.Md5(score + gameTime + calorie + playDateTime + key + gameName + token);
 	}
 
 	public void BeginCommit() {
