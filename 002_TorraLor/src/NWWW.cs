@@ -14,13 +14,13 @@ public class NWWW
 {
 	public delegate void NAsyncCallback(bool success, object data, object extra);
 
-	public string url;
 	public string text;          // a JSON reply's text
 	public Texture2D texture;    // an image reply
-	public string error;         // null when the request succeeded
 	public long dataSize;        // bytes announced by the reply (0 when unknown)
 	public long downloadedSize;  // bytes received so far
 
+	string url;
+	string error;                // null when the request succeeded
 	string contentType = string.Empty;
 	Stream sink;
 	RequestState state;
@@ -69,7 +69,6 @@ public class NWWW
 		w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 		while (!w.Poll(onProgress))
 			yield return null;
-		w.sink.Close();
 		if (w.error == null) {
 			File.Move(part, destFile, true);
 		} else {
@@ -95,7 +94,6 @@ public class NWWW
 				w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 				while (!w.Poll(null))
 					yield return null;
-				w.sink.Close();
 				if (w.error == null) {
 					foreach (string old in Directory.GetFiles(CacheFolder(), key + "_*"))
 						if (!old.EndsWith(".part"))
@@ -137,7 +135,7 @@ public class NWWW
 	}
 
 	// The request's steps run on worker threads: send the body (POST), get the response, read it in
-	// RequestState-sized pieces into sink.
+	// RequestState-sized pieces into sink, which End closes (also when the coroutine was stopped).
 	void Begin(Stream sink, string body) {
 		this.sink = sink;
 		state = new RequestState();
@@ -203,6 +201,7 @@ public class NWWW
 		}
 		if (state.m_response != null)
 			state.m_response.Close();
+		sink.Close();
 		done = true;
 	}
 }
