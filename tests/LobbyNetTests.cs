@@ -287,10 +287,12 @@ public class LobbyNetTests : LobbyServerTest {
 		ADmoviectrl movie = ADmoviectrl.instance;
 		movie.init();
 		movie.Playmovie(host + "/vod/ad.mp4");
-		StepUntil(() => ((RenderHeads.Media.AVProVideo.IMediaControl)movie.player).IsPlaying());
-		Assert.EndsWith(".mp4", movie.player.m_VideoPath);
+		RenderHeads.Media.AVProVideo.MediaPlayer player = movie.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>();
+		StepUntil(() => ((RenderHeads.Media.AVProVideo.IMediaControl)player).IsPlaying());
+		Assert.EndsWith(".mp4", player.m_VideoPath);
+		Assert.True(UICamera.IsCurrentDialog(movie.gameObject));
 		EngineHost.RunFor(2);
-		Assert.Null(movie.movieUrl);
+		Assert.False(UICamera.IsCurrentDialog(movie.gameObject));
 
 		movie.Playmovie(host + "/vod/none.mp4");
 		StepUntil(() => EngineHost.OpenedUrls.Count > 0);

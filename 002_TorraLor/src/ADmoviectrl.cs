@@ -11,8 +11,8 @@ public class ADmoviectrl : MonoBehaviour
 {
 	static ADmoviectrl _instance;
 
-	public MediaPlayer player;
-	public string movieUrl;   // the url playing, null when closed
+	MediaPlayer player;
+	string movieUrl;   // the url playing, null when closed
 
 	public static ADmoviectrl instance {
 		get {
