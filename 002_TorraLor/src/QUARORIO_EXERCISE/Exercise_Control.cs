@@ -1,6 +1,5 @@
 // The exercise game's control on "Exercise_UI" (gaps/own.md 2.9): it shows the camera picture; once calibration
 // ends ("finishAdjust") it counts the player's moves in the shake area until the session time is up, then ends it.
-// On the Remove list until FitnessGaming and FitnessGameLogical compile.
 using UnityEngine;
 using UnityEngine.UI;
 

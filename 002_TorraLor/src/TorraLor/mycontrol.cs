@@ -1,5 +1,5 @@
 // The hand-wave game's control (gaps/own.md 2.9): handcontrol targets score through it, into the common game UI's
-// score (FitnessGameLogical.gameScore). On the Remove list until FitnessGameLogical compiles.
+// score (FitnessGameLogical.gameScore).
 using UnityEngine;
 
 namespace TorraLor
