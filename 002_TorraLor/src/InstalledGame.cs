@@ -23,7 +23,7 @@ public class InstalledGame
 		md5 = t.GetValue("md5", string.Empty);
 		name = t.GetValue("name", string.Empty);
 		version = t.GetValue<int>("version", 0);
-		gameID = h["gameID"] as ArrayList ?? new ArrayList();
+		gameID = (ArrayList)h["gameID"];
 	}
 
 	public Hashtable ToHashtable() {

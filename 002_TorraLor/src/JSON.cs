@@ -9,7 +9,6 @@ public static class JSON {
 
 	// Returns null for text that is not one JSON value.
 	public static object JsonDecode(string json) {
-		if (json == null) return null;
 		int i = 0;
 		try {
 			object v = ParseValue(json, ref i);
@@ -118,7 +117,7 @@ public static class JSON {
 
 	static void Encode(object v, StringBuilder sb) {
 		if (v == null) sb.Append("null");
-		else if (v is string || v is char) EncodeString(v.ToString(), sb);
+		else if (v is string) EncodeString((string)v, sb);
 		else if (v is bool) sb.Append((bool)v ? "true" : "false");
 		else if (v is IDictionary) {
 			sb.Append('{');

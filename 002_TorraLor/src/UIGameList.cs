@@ -41,7 +41,7 @@ public class UIGameList : MonoBehaviour
 
 	// My lessons: up from the first tile goes to nav (the page's button); the delete page has no such link.
 	public void SetupLessonButtonKey(UIKeyNavigation nav, bool isMyLesson) {
-		Chain(isMyLesson && nav != null ? nav.gameObject : null);
+		Chain(isMyLesson ? nav.gameObject : null);
 	}
 
 	void Chain(GameObject top) {
