@@ -24,6 +24,7 @@ public class DownloadableGame
 	public bool free;
 	// star rating, from "popular"
 	public float star;
+	// no catalogue key: only the old GameItem tile reads it
 	public float price;
 	public int sourceSize;
 	public int mainVideoSize;
@@ -50,7 +51,6 @@ public class DownloadableGame
 		paid = t.GetValue<bool>("paid", false);
 		free = t.GetValue<bool>("free", false);
 		star = t.GetValue<float>("popular", 0);
-		price = t.GetValue<float>("price", 0);
 		sourceSize = t.GetValue<int>("size", 0);
 		mainVideoSize = t.GetValue<int>("main_vod_size", 0);
 		sideVideoSize = t.GetValue<int>("side_vod_size", 0);
