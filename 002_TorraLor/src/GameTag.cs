@@ -9,13 +9,13 @@ public class GameTag
 	// Turns the tags reply text into a list of Hashtable {"name"}.
 	public delegate ArrayList DataConverter(string responseText);
 
-	public const string MyTag = "我的";
+	const string MyTag = "我的";
 
 	public string name;
 
 	static List<GameTag> tags = new List<GameTag>();
 
-	public GameTag(string name) {
+	GameTag(string name) {
 		this.name = name;
 	}
 

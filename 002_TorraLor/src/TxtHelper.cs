@@ -3,7 +3,7 @@ using System.IO;
 
 public static class TxtHelper
 {
-	// A package's Version.txt: the client version it needs, e.g. "1.2" (first line); 0 when unreadable.
+	// A package's Version.txt: the client version it needs, e.g. "1.2" (first line); 0 when it holds no number.
 	public static float ReadVersionTxt(string path) {
 		float v;
 		string[] lines = File.ReadAllLines(path);
