@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -15,13 +14,13 @@ public class NWWW
 {
 	public delegate void NAsyncCallback(bool success, object data, object extra);
 
-	public string url;
 	public string text;          // a JSON reply's text
 	public Texture2D texture;    // an image reply
-	public string error;         // null when the request succeeded
 	public long dataSize;        // bytes announced by the reply (0 when unknown)
 	public long downloadedSize;  // bytes received so far
 
+	string url;
+	string error;                // null when the request succeeded
 	string contentType = string.Empty;
 	Stream sink;
 	RequestState state;
@@ -70,7 +69,6 @@ public class NWWW
 		w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 		while (!w.Poll(onProgress))
 			yield return null;
-		w.sink.Close();
 		if (w.error == null) {
 			File.Move(part, destFile, true);
 		} else {
@@ -87,7 +85,7 @@ public class NWWW
 		if (string.IsNullOrEmpty(url)) {
 			w.error = "no url";
 		} else {
-			string key = Hash(url);
+			string key = MyUtility.Md5(url);
 			string file = CacheFolder() + "/" + key + "_" + version;
 			if (!File.Exists(file)) {
 				// each load has its own part file: tiles showing the same image load it at once
@@ -96,7 +94,6 @@ public class NWWW
 				w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 				while (!w.Poll(null))
 					yield return null;
-				w.sink.Close();
 				if (w.error == null) {
 					foreach (string old in Directory.GetFiles(CacheFolder(), key + "_*"))
 						if (!old.EndsWith(".part"))
@@ -114,10 +111,6 @@ public class NWWW
 
 	static string CacheFolder() {
 		return Application.persistentDataPath + "/WebCache";
-	}
-
-	static string Hash(string s) {
-		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
 	}
 
 	bool LoadTexture(string file) {
@@ -142,7 +135,7 @@ public class NWWW
 	}
 
 	// The request's steps run on worker threads: send the body (POST), get the response, read it in
-	// RequestState-sized pieces into sink.
+	// RequestState-sized pieces into sink, which End closes (also when the coroutine was stopped).
 	void Begin(Stream sink, string body) {
 		this.sink = sink;
 		state = new RequestState();
@@ -208,6 +201,7 @@ public class NWWW
 		}
 		if (state.m_response != null)
 			state.m_response.Close();
+		sink.Close();
 		done = true;
 	}
 }
