@@ -1,13 +1,10 @@
-// Stand-in for the Unity engine's coroutines (YieldInstruction, WaitForSeconds, WaitForEndOfFrame, Coroutine, AsyncOperation) and their scheduler.
+// Stand-in for the Unity engine's coroutines (WaitForSeconds, WaitForEndOfFrame, Coroutine, AsyncOperation) and their scheduler.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class YieldInstruction {
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float seconds;
 
 		public WaitForSeconds(float seconds) {
@@ -15,14 +12,14 @@ namespace UnityEngine {
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction {
+	public sealed class WaitForEndOfFrame {
 	}
 
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get; internal set; }
+	public class AsyncOperation {
+		internal bool isDone;
 	}
 
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
 		internal object wait;      // what the routine last yielded

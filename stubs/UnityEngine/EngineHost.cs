@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's player loop: EngineHost lets a host step frames; Engine keeps the live objects and sends the messages.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -11,7 +10,6 @@ namespace UnityEngine {
 		public static bool QuitRequested { get; internal set; }
 		public static string ActiveSceneName { get; internal set; } = "";
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
-		public static bool IsDebugBuild { get; set; }
 		// Errors the engine logged (missing SendMessage receivers, exceptions in messages and coroutines, ...).
 		public static List<string> Errors { get; } = new List<string>();
 
@@ -65,11 +63,6 @@ namespace UnityEngine {
 			Input.pressed.Add(key);
 		}
 
-		public static void SetScreenSize(int width, int height) {
-			Screen.width = width;
-			Screen.height = height;
-		}
-
 		// What a scene name builds. Objects made by the builder get Awake/OnEnable when it returns, so it can fill fields first.
 		public static void RegisterScene(string name, Action build) {
 			Engine.scenes[name] = build;
@@ -82,13 +75,6 @@ namespace UnityEngine {
 
 		public static void ApplicationPause(bool paused) {
 			foreach (var c in Engine.components.ToArray()) if (!c.destroyed && c.go.activeInHierarchy) Engine.Message(c, "OnApplicationPause", paused);
-		}
-
-		// OnApplicationQuit to all, then everything is destroyed (OnDisable, OnDestroy) and PlayerPrefs are saved.
-		public static void Quit() {
-			foreach (var c in Engine.components.ToArray()) if (!c.destroyed && c.go.activeInHierarchy) Engine.Message(c, "OnApplicationQuit");
-			foreach (var go in Engine.objects.ToArray()) if (go.tr.parentT is null) Engine.DestroyNow(go);
-			PlayerPrefs.Save();
 		}
 
 		// For tests: drops every object (no messages), coroutine, Invoke, key, scene and read-out; time and settings back to their defaults.
@@ -109,13 +95,8 @@ namespace UnityEngine {
 			Time.now = Time.real = 0;
 			Time.deltaTime = 0;
 			Time.timeScale = 1f;
-			Screen.width = 1280;
-			Screen.height = 720;
-			Screen.sleepTimeout = -2;
-			Physics.gravity = new Vector3(0, -9.81f, 0);
 			PlayerPrefs.Forget();
 			Platform = RuntimePlatform.WindowsPlayer;
-			IsDebugBuild = false;
 			OpenedUrls.Clear();
 			Errors.Clear();
 			QuitRequested = false;
@@ -161,10 +142,10 @@ namespace UnityEngine {
 			return methods[(type, name, args)] = m;
 		}
 
-		// An exception in a script is logged and the frame goes on, as in Unity; a returned IEnumerator runs as a coroutine.
+		// An exception in a script is logged and the frame goes on, as in Unity.
 		internal static void Call(Component c, MethodInfo m, object[] args) {
 			try {
-				if (m.Invoke(c, args) is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
+				m.Invoke(c, args);
 			} catch (TargetInvocationException e) {
 				Error(e.InnerException.ToString());
 			}
@@ -248,44 +229,34 @@ namespace UnityEngine {
 			foreach (var t in go.tr.children) Tree(t.gameObject, list);
 		}
 
-		static void Kill(Component c) {
-			c.destroyed = true;
-			components.Remove(c);
-			if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-		}
-
 		// A GameObject goes with its children: OnDisable (where OnEnable ran) for all, then OnDestroy (where Awake ran).
+		// Nothing destroys a single component, so anything else (textures, ...) is only marked.
 		internal static void DestroyNow(Object o) {
 			if (o is null || o.destroyed) return;
-			if (o is GameObject go) {
-				var tree = new List<GameObject>();
-				Tree(go, tree);
-				foreach (var g in tree) {
-					foreach (var c in g.components.ToArray()) {
-						if (c.destroyed || !c.onEnabled) continue;
-						c.onEnabled = false;
-						Message(c, "OnDisable");
-					}
-				}
-				foreach (var g in tree) foreach (var c in g.components.ToArray()) if (!c.destroyed && c.awoken) Message(c, "OnDestroy");
-				foreach (var g in tree) {
-					foreach (var c in g.components) Kill(c);
-					g.destroyed = true;
-					objects.Remove(g);
-				}
-				go.tr.parentT?.children.Remove(go.tr);
-			} else if (o is Component c) {
-				if (c is Transform) return;
-				if (c.onEnabled) {
+			if (!(o is GameObject go)) {
+				o.destroyed = true;
+				return;
+			}
+			var tree = new List<GameObject>();
+			Tree(go, tree);
+			foreach (var g in tree) {
+				foreach (var c in g.components.ToArray()) {
+					if (c.destroyed || !c.onEnabled) continue;
 					c.onEnabled = false;
 					Message(c, "OnDisable");
 				}
-				if (c.awoken) Message(c, "OnDestroy");
-				Kill(c);
-				c.go.components.Remove(c);
-			} else {
-				o.destroyed = true;
 			}
+			foreach (var g in tree) foreach (var c in g.components.ToArray()) if (!c.destroyed && c.awoken) Message(c, "OnDestroy");
+			foreach (var g in tree) {
+				foreach (var c in g.components) {
+					c.destroyed = true;
+					components.Remove(c);
+					if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+				}
+				g.destroyed = true;
+				objects.Remove(g);
+			}
+			go.tr.parentT?.children.Remove(go.tr);
 		}
 
 		// Single mode destroys every root that is not DontDestroyOnLoad; the builder's objects are woken when it returns.

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.GameObject): components, activation, look-ups by name and SendMessage.
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -70,32 +69,18 @@ namespace UnityEngine {
 		}
 
 		public void SendMessage(string methodName) {
-			Send(methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			Send(methodName, null, false, options);
-		}
-		public void SendMessage(string methodName, object value) {
-			Send(methodName, value, true, SendMessageOptions.RequireReceiver);
+			SendMessage(methodName, SendMessageOptions.RequireReceiver);
 		}
 
-		// Every component with a matching method gets the call; the argument is passed when the method takes one.
-		void Send(string methodName, object value, bool hasValue, SendMessageOptions options) {
+		// Every component with a method of that name (no parameters: no caller passes a value) gets the call.
+		public void SendMessage(string methodName, SendMessageOptions options) {
 			bool received = false;
 			if (activeInHierarchy) {
 				foreach (var c in components.ToArray()) {
-					if (c.destroyed) continue;
-					object[] args = null;
-					MethodInfo m = hasValue ? Engine.Find(c.GetType(), methodName, 1) : null;
-					if (m != null) {
-						var p = m.GetParameters()[0].ParameterType;
-						if (value is null ? !p.IsValueType : p.IsInstanceOfType(value)) args = new[] { value };
-						else m = null;
-					}
-					m = m ?? Engine.Find(c.GetType(), methodName, 0);
+					var m = c.destroyed ? null : Engine.Find(c.GetType(), methodName, 0);
 					if (m == null) continue;
 					received = true;
-					Engine.Call(c, m, args);
+					Engine.Call(c, m, null);
 				}
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver) Engine.Error("SendMessage " + methodName + " has no receiver!");

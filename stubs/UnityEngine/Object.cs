@@ -38,9 +38,9 @@ namespace UnityEngine {
 			if (obj) Engine.toDestroy.Add(obj);
 		}
 
+		// Callers pass GameObjects.
 		public static void DontDestroyOnLoad(Object target) {
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go is not null) go.persistent = true;
+			((GameObject)target).persistent = true;
 		}
 
 		// Clones a GameObject hierarchy; for a component, clones its GameObject and returns the matching component.
@@ -54,14 +54,10 @@ namespace UnityEngine {
 			throw new NotSupportedException("Instantiate: only GameObjects and components can be cloned");
 		}
 
-		// Live objects on active GameObjects: the GameObjects themselves and their components.
+		// The components of that type on active GameObjects.
 		public static T[] FindObjectsOfType<T>() where T : Object {
 			var list = new List<T>();
-			foreach (var go in Engine.objects) {
-				if (!go.activeInHierarchy) continue;
-				if (go is T g) list.Add(g);
-				foreach (var c in go.components) if (c is T t) list.Add(t);
-			}
+			foreach (var go in Engine.objects) if (go.activeInHierarchy) list.AddRange(go.GetComponents<T>());
 			return list.ToArray();
 		}
 	}

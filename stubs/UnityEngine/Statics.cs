@@ -34,9 +34,10 @@ namespace UnityEngine {
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 	}
 
+	// No window: the screen is a fixed 1280 x 720.
 	public static class Screen {
-		public static int width { get; internal set; } = 1280;
-		public static int height { get; internal set; } = 720;
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
 		public static int sleepTimeout { get; set; } = -2;   // Unity's SleepTimeout.SystemSetting
 	}
 
@@ -76,10 +77,10 @@ namespace UnityEngine {
 		public static void Log(object message) {
 			Console.WriteLine(message is null ? "Null" : message.ToString());
 		}
-		public static bool isDebugBuild { get { return EngineHost.IsDebugBuild; } }
+		public static bool isDebugBuild { get { return false; } }   // a release player
 	}
 
-	// Kept in persistentDataPath/PlayerPrefs.txt, one "kind<TAB>key<TAB>value" line per key (kind i or s; tab, newline and \ escaped).
+	// Kept in persistentDataPath/PlayerPrefs.txt, one "kind<TAB>key<TAB>value" line per key (kind i or s; key and value URI-escaped).
 	public static class PlayerPrefs {
 		static Dictionary<string, object> prefs;
 		static string loadedFrom;
@@ -96,9 +97,9 @@ namespace UnityEngine {
 					foreach (var line in File.ReadAllLines(f)) {
 						var p = line.Split('\t');
 						if (p.Length != 3) continue;
-						string key = Unescape(p[1]);
-						if (p[0] == "i" && int.TryParse(p[2], out int v)) prefs[key] = v;
-						else if (p[0] == "s") prefs[key] = Unescape(p[2]);
+						string key = Uri.UnescapeDataString(p[1]), value = Uri.UnescapeDataString(p[2]);
+						if (p[0] == "i" && int.TryParse(value, out int v)) prefs[key] = v;
+						else if (p[0] == "s") prefs[key] = value;
 					}
 				}
 				return prefs;
@@ -123,28 +124,12 @@ namespace UnityEngine {
 
 		public static void Save() {
 			var b = new StringBuilder();
-			foreach (var kv in Prefs) b.Append(kv.Value is int ? "i\t" : "s\t").Append(Escape(kv.Key)).Append('\t').Append(kv.Value is int i ? i.ToString() : Escape((string)kv.Value)).Append('\n');
+			foreach (var kv in Prefs) b.Append(kv.Value is int ? "i\t" : "s\t").Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(Uri.EscapeDataString("" + kv.Value)).Append('\n');
 			File.WriteAllText(loadedFrom, b.ToString());
 		}
 
 		internal static void Forget() {
 			prefs = null;
-		}
-
-		static string Escape(string s) {
-			return (s ?? "").Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-		}
-		static string Unescape(string s) {
-			var b = new StringBuilder();
-			for (int i = 0; i < s.Length; i++) {
-				char c = s[i];
-				if (c == '\\' && i + 1 < s.Length) {
-					c = s[++i];
-					c = c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c;
-				}
-				b.Append(c);
-			}
-			return b.ToString();
 		}
 	}
 
