@@ -4,10 +4,7 @@ using System.Text;
 
 namespace UnityEngine {
 	public class AudioClip : Object {
-		public float length { get; private set; }
-
-		internal AudioClip(float length) {
-			this.length = length;
+		internal AudioClip() {
 		}
 	}
 
@@ -91,9 +88,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class GUIElement : Behaviour {}
-
-	public class GUITexture : GUIElement {
+	public class GUITexture : Behaviour {
 		public Texture texture { get; set; }
 	}
 }

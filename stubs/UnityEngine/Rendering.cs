@@ -124,7 +124,7 @@ namespace UnityEngine {
 
 	public static class GL {
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) {
-			if (clearColor && RenderTexture.active != null) Array.Fill(RenderTexture.active.pixels, Texture.ToColor32(backgroundColor));
+			if (clearColor && RenderTexture.active != null) Array.Fill(RenderTexture.active.pixels, (Color32)backgroundColor);
 		}
 	}
 }

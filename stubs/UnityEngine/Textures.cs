@@ -33,14 +33,6 @@ namespace UnityEngine {
 			ch = h;
 			return pixels;
 		}
-
-		internal static Color32 ToColor32(Color c) {
-			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-		}
-
-		internal static byte ToByte(float v) {
-			return (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
-		}
 	}
 
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -107,16 +99,22 @@ namespace UnityEngine {
 		// Not Unity: loads a PNG or PPM file (any format ImageSharp reads) as an RGBA32 texture.
 		public static Texture2D LoadFromFile(string path) {
 			using (Image<Rgba32> img = Image.Load<Rgba32>(path)) {
-				Texture2D t = new Texture2D(img.Width, img.Height, TextureFormat.RGBA32, false);
+				Texture2D t = FromFrame(img.Frames.RootFrame);
 				t.name = Path.GetFileNameWithoutExtension(path);
-				for (int y = 0; y < t.h; y++) {
-					for (int x = 0; x < t.w; x++) {
-						Rgba32 c = img[x, t.h - 1 - y];
-						t.pixels[y * t.w + x] = new Color32(c.R, c.G, c.B, c.A);
-					}
-				}
 				return t;
 			}
+		}
+
+		// Not Unity: an RGBA32 texture of an ImageSharp frame (for the plug-in stand-ins that decode images too).
+		public static Texture2D FromFrame(ImageFrame<Rgba32> f) {
+			Texture2D t = new Texture2D(f.Width, f.Height, TextureFormat.RGBA32, false);
+			for (int y = 0; y < t.h; y++) {
+				for (int x = 0; x < t.w; x++) {
+					Rgba32 c = f[x, t.h - 1 - y];
+					t.pixels[y * t.w + x] = new Color32(c.R, c.G, c.B, c.A);
+				}
+			}
+			return t;
 		}
 	}
 
@@ -185,7 +183,7 @@ namespace UnityEngine {
 			m.frames = files.Select(Texture2D.LoadFromFile).ToArray();
 			m.w = m.frames[0].w;
 			m.h = m.frames[0].h;
-			m.audioClip = new AudioClip(m.duration);
+			m.audioClip = new AudioClip();
 			return m;
 		}
 
@@ -222,8 +220,10 @@ namespace UnityEngine {
 	}
 
 	public struct WebCamDevice {
-		string n;
-		internal WebCamDevice(string name) { n = name; }
-		public string name { get { return n; } }
+		public string name { get; }
+
+		internal WebCamDevice(string name) {
+			this.name = name;
+		}
 	}
 }

@@ -21,9 +21,7 @@ namespace UnityEngine.Events {
 namespace UnityEngine.UI {
 	using UnityEngine.Events;
 
-	public abstract class UIBehaviour : MonoBehaviour {}
-
-	public abstract class Graphic : UIBehaviour {
+	public abstract class Graphic : MonoBehaviour {
 		public Color color { get; set; } = new Color(1, 1, 1, 1);
 		public bool raycastTarget { get; set; } = true;
 
@@ -33,34 +31,28 @@ namespace UnityEngine.UI {
 		}
 	}
 
-	public abstract class MaskableGraphic : Graphic {}
-
-	public class Text : MaskableGraphic {
+	public class Text : Graphic {
 		public string text { get; set; }
 	}
 
-	public class Image : MaskableGraphic {
+	public class Image : Graphic {
 		float fill = 1;
 
 		public Sprite sprite { get; set; }
 		public float fillAmount { get { return fill; } set { fill = Math.Clamp(value, 0f, 1f); } }
 	}
 
-	public class RawImage : MaskableGraphic {
+	public class RawImage : Graphic {
 		public Texture texture { get; set; }
 		public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
 	}
 
-	public class Selectable : UIBehaviour {
-		// Not Unity: what the event system would hold as its selected object after Select().
-		public static GameObject selectedObject { get; private set; }
-
+	public class Selectable : MonoBehaviour {
 		public bool interactable { get; set; } = true;
 		public Image image { get; set; }
 
-		public void Select() {
-			selectedObject = gameObject;
-		}
+		// The event system's selection: no input device moves from it and nothing reads it, so it is not kept.
+		public void Select() {}
 	}
 
 	public class Button : Selectable {
@@ -80,7 +72,7 @@ namespace UnityEngine.UI {
 		public float value { get { return v; } set { v = Math.Clamp(value, 0f, 1f); } }
 	}
 
-	public class CanvasScaler : UIBehaviour {
+	public class CanvasScaler : MonoBehaviour {
 		public float matchWidthOrHeight { get; set; }
 	}
 }

@@ -110,7 +110,7 @@ namespace NativeCamera {
 			if (!valid) return;
 			int tw = target.width, th = target.height;
 			Color32[] px = target.GetPixels32();
-			Color32 c = new Color32((byte)(color.r * 255), (byte)(color.g * 255), (byte)(color.b * 255), (byte)(color.a * 255));
+			Color32 c = color;
 			for (int y = top; y <= bottom; y++) {
 				for (int x = left; x <= right; x++) {
 					if ((y == top || y == bottom || x == left || x == right) && x < tw && y < th) px[(th - 1 - y) * tw + x] = c;

@@ -36,22 +36,12 @@ namespace OldMoatGames {
 			shownFor = 0;
 			try {
 				using (Image<Rgba32> gif = Image.Load<Rgba32>(Application.persistentDataPath + "/" + FileName)) {
-					int n = gif.Frames.Count, w = gif.Width, h = gif.Height;
+					int n = gif.Frames.Count;
 					Texture2D[] textures = new Texture2D[n];
 					delays = new float[n];
 					for (int i = 0; i < n; i++) {
-						ImageFrame<Rgba32> f = gif.Frames[i];
-						Color32[] px = new Color32[w * h];
-						// the texture's rows run bottom up
-						for (int y = 0; y < h; y++)
-							for (int x = 0; x < w; x++) {
-								Rgba32 p = f[x, h - 1 - y];
-								px[y * w + x] = new Color32(p.R, p.G, p.B, p.A);
-							}
-						textures[i] = new Texture2D(w, h, TextureFormat.RGBA32, false);
-						textures[i].SetPixels32(px);
-						textures[i].Apply();
-						int delay = f.Metadata.GetGifMetadata().FrameDelay;
+						textures[i] = Texture2D.FromFrame(gif.Frames[i]);
+						int delay = gif.Frames[i].Metadata.GetGifMetadata().FrameDelay;
 						delays[i] = delay > 0 ? delay / 100f : 0.1f;
 					}
 					frames = textures;
