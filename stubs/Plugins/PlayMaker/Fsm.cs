@@ -7,21 +7,16 @@ namespace HutongGames.PlayMaker {
 		List<FsmState> states = new List<FsmState>();
 
 		public PlayMakerFSM Owner { get; private set; }
-		public FsmState ActiveState { get; private set; }
+		internal FsmState ActiveState { get; private set; }
 		public FsmState PreviousActiveState { get; private set; }
 
-		public Fsm(PlayMakerFSM owner) {
+		internal Fsm(PlayMakerFSM owner) {
 			Owner = owner;
 		}
 
-		internal FsmState AddState(string name, FsmStateAction[] actions) {
-			FsmState s = new FsmState(name, actions);
-			foreach (FsmStateAction a in actions) {
-				a.Fsm = this;
-				a.State = s;
-			}
-			states.Add(s);
-			return s;
+		internal void AddState(string name, FsmStateAction[] actions) {
+			foreach (FsmStateAction a in actions) a.Fsm = this;
+			states.Add(new FsmState(name, actions));
 		}
 
 		internal FsmState GetState(string name) {
@@ -31,7 +26,7 @@ namespace HutongGames.PlayMaker {
 		}
 
 		internal void Start() {
-			if (states.Count > 0 && ActiveState == null) Enter(states[0]);
+			if (states.Count > 0) Enter(states[0]);
 		}
 
 		// Follows the active state's transition for the event; an event it has none for is dropped.
@@ -53,7 +48,6 @@ namespace HutongGames.PlayMaker {
 				foreach (FsmStateAction a in old.Actions) a.OnExit();
 			PreviousActiveState = old;
 			ActiveState = next;
-			foreach (FsmStateAction a in next.Actions) a.finished = false;
 			foreach (FsmStateAction a in next.Actions) {
 				if (ActiveState != next) return;
 				a.OnEnter();
@@ -65,15 +59,8 @@ namespace HutongGames.PlayMaker {
 			if (s == null) return;
 			foreach (FsmStateAction a in s.Actions) {
 				if (ActiveState != s) return;
-				if (!a.finished) a.OnUpdate();
+				a.OnUpdate();
 			}
-		}
-
-		internal void Finished(FsmState s) {
-			if (ActiveState != s) return;
-			foreach (FsmStateAction a in s.Actions)
-				if (!a.finished) return;
-			Event("FINISHED");
 		}
 	}
 }

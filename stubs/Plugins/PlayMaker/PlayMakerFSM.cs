@@ -4,21 +4,18 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 
 public class PlayMakerFSM : MonoBehaviour {
-	Fsm fsm;
+	public Fsm Fsm { get; }
 
-	public Fsm Fsm {
-		get {
-			if (fsm == null) fsm = new Fsm(this);
-			return fsm;
-		}
+	PlayMakerFSM() {
+		Fsm = new Fsm(this);
 	}
 
 	public string ActiveStateName {
 		get { return Fsm.ActiveState != null ? Fsm.ActiveState.Name : ""; }
 	}
 
-	public FsmState AddState(string name, params FsmStateAction[] actions) {
-		return Fsm.AddState(name, actions);
+	public void AddState(string name, params FsmStateAction[] actions) {
+		Fsm.AddState(name, actions);
 	}
 
 	public void AddTransition(string from, string eventName, string to) {
