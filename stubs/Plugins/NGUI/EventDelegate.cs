@@ -11,15 +11,10 @@ public class EventDelegate {
 	}
 
 	public static bool IsValid(List<EventDelegate> list) {
-		if (list != null)
-			foreach (EventDelegate d in list)
-				if (d != null && d.call != null) return true;
-		return false;
+		return list != null && list.Count > 0;
 	}
 
 	public static void Execute(List<EventDelegate> list) {
-		if (list == null) return;
-		foreach (EventDelegate d in list.ToArray())
-			if (d != null && d.call != null) d.call();
+		foreach (EventDelegate d in list.ToArray()) d.call();
 	}
 }
