@@ -50,8 +50,13 @@ namespace NativeCamera {
 		}
 
 		public void writeTexture(Texture2D target) {
-			Color32[] px = new Color32[w * h];
-			m.yToColor32(px, d, w, h, ConvertDirection.UpDown);
+			write(d, target);
+		}
+
+		// Brightness values (rows from the top) into a texture of their size.
+		internal static void write(byte[] y, Texture2D target) {
+			Color32[] px = new Color32[y.Length];
+			m.yToColor32(px, y, target.width, target.height, ConvertDirection.UpDown);
 			target.SetPixels32(px);
 			target.Apply();
 		}

@@ -117,10 +117,7 @@ namespace NativeCamera {
 				m.downscaleY(o, s, tw, th, inner.w, inner.h);
 				if (thick > 1) m.operateYScalar(o, (byte)Math.Min(thick, 255), 0, math.MathOperation.MultiParam1);
 			}
-			Color32[] px = new Color32[tw * th];
-			m.yToColor32(px, o, tw, th, ConvertDirection.UpDown);
-			target.SetPixels32(px);
-			target.Apply();
+			BitMat.write(o, target);
 		}
 
 		// Motion in an area (camera pixels) of the frame due now: the number of moved pixels at the inner

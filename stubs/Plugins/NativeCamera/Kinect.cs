@@ -58,14 +58,10 @@ namespace NativeCamera {
 			if (t.Length == 0) return 0;
 			player.state = t[0] == "1" ? KinectTrack.KT_TRACKED : KinectTrack.KT_NOT_TRACKED;
 			player.skeletons = new KinectPlayer.Joint[(t.Length - 1) / 4];
-			for (int j = 0; j < player.skeletons.Length; j++) {
-				Vec4 v;
-				v.x = float.Parse(t[1 + j * 4], CultureInfo.InvariantCulture);
-				v.y = float.Parse(t[2 + j * 4], CultureInfo.InvariantCulture);
-				v.z = float.Parse(t[3 + j * 4], CultureInfo.InvariantCulture);
-				v.w = float.Parse(t[4 + j * 4], CultureInfo.InvariantCulture);
-				player.skeletons[j].skeleton = v;
+			float at(int i) {
+				return float.Parse(t[i], CultureInfo.InvariantCulture);
 			}
+			for (int j = 0, i = 1; j < player.skeletons.Length; j++, i += 4) player.skeletons[j].skeleton = new Vec4 { x = at(i), y = at(i + 1), z = at(i + 2), w = at(i + 3) };
 			return 1;
 		}
 
