@@ -50,8 +50,13 @@ namespace NativeCamera {
 		}
 
 		public void writeTexture(Texture2D target) {
-			Color32[] px = new Color32[w * h];
-			m.yToColor32(px, d, w, h, ConvertDirection.UpDown);
+			write(d, target);
+		}
+
+		// Brightness values (rows from the top) into a texture of their size.
+		internal static void write(byte[] y, Texture2D target) {
+			Color32[] px = new Color32[y.Length];
+			m.yToColor32(px, y, target.width, target.height, ConvertDirection.UpDown);
 			target.SetPixels32(px);
 			target.Apply();
 		}
@@ -110,7 +115,7 @@ namespace NativeCamera {
 			if (!valid) return;
 			int tw = target.width, th = target.height;
 			Color32[] px = target.GetPixels32();
-			Color32 c = new Color32((byte)(color.r * 255), (byte)(color.g * 255), (byte)(color.b * 255), (byte)(color.a * 255));
+			Color32 c = color;
 			for (int y = top; y <= bottom; y++) {
 				for (int x = left; x <= right; x++) {
 					if ((y == top || y == bottom || x == left || x == right) && x < tw && y < th) px[(th - 1 - y) * tw + x] = c;
