@@ -39,6 +39,7 @@ class Program {
 			Console.WriteLine("message: " + MessageBox.instance.title + " " + MessageBox.instance.message);
 		foreach (string e in EngineHost.Errors)
 			Console.WriteLine("error: " + e);
+		EngineHost.Quit();
 		return 0;
 	}
 
@@ -54,6 +55,7 @@ class Program {
 		EngineHost.LoadScene("MotionScoring");
 		EngineHost.RunFor(movie.duration, 1f / 30);
 		Console.WriteLine("total similarity {0:0.0}%", t.director.totalSimilar);
+		EngineHost.Quit();
 		return 0;
 	}
 
@@ -64,6 +66,7 @@ class Program {
 		EngineHost.RegisterScene("Movie", () => MotionScenes.Recorder(movie, Movie.JobType.Record, keyFps));
 		EngineHost.LoadScene("Movie");
 		EngineHost.RunFor(movie.duration + 0.2f, 1f / 30);
+		EngineHost.Quit();
 		return File.Exists("record.bytes") ? 0 : 1;
 	}
 }

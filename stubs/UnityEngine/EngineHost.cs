@@ -63,6 +63,11 @@ namespace UnityEngine {
 			Input.pressed.Add(key);
 		}
 
+		public static void SetScreenSize(int width, int height) {
+			Screen.width = width;
+			Screen.height = height;
+		}
+
 		// What a scene name builds. Objects made by the builder get Awake/OnEnable when it returns, so it can fill fields first.
 		public static void RegisterScene(string name, Action build) {
 			Engine.scenes[name] = build;
@@ -75,6 +80,13 @@ namespace UnityEngine {
 
 		public static void ApplicationPause(bool paused) {
 			foreach (var c in Engine.components.ToArray()) if (!c.destroyed && c.go.activeInHierarchy) Engine.Message(c, "OnApplicationPause", paused);
+		}
+
+		// OnApplicationQuit to all, then everything is destroyed (OnDisable, OnDestroy) and PlayerPrefs are saved.
+		public static void Quit() {
+			foreach (var c in Engine.components.ToArray()) if (!c.destroyed && c.go.activeInHierarchy) Engine.Message(c, "OnApplicationQuit");
+			foreach (var go in Engine.objects.ToArray()) if (go.tr.parentT is null) Engine.DestroyNow(go);
+			PlayerPrefs.Save();
 		}
 
 		// For tests: drops every object (no messages), coroutine, Invoke, key, scene and read-out; time and settings back to their defaults.
@@ -95,6 +107,8 @@ namespace UnityEngine {
 			Time.now = Time.real = 0;
 			Time.deltaTime = 0;
 			Time.timeScale = 1f;
+			Screen.width = 1280;
+			Screen.height = 720;
 			PlayerPrefs.Forget();
 			Platform = RuntimePlatform.WindowsPlayer;
 			OpenedUrls.Clear();

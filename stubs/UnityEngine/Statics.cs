@@ -34,10 +34,10 @@ namespace UnityEngine {
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 	}
 
-	// No window: the screen is a fixed 1280 x 720.
+	// No window: the host sets the screen size (EngineHost.SetScreenSize; 1280 x 720 by default).
 	public static class Screen {
-		public static int width { get { return 1280; } }
-		public static int height { get { return 720; } }
+		public static int width { get; internal set; } = 1280;
+		public static int height { get; internal set; } = 720;
 		public static int sleepTimeout { get; set; } = -2;   // Unity's SleepTimeout.SystemSetting
 	}
 
