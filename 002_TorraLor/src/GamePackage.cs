@@ -33,8 +33,10 @@ public class GamePackage
 		name = p.GetValue("name", string.Empty);
 		code = p.GetValue("code", string.Empty);
 		string nameImage = FilePath(root, p.GetValue("nameTexture", string.Empty));
-		if (nameImage.Length > 0)
-			nameTexture = Texture2D.LoadFromFile(nameImage);
+		if (nameImage.Length > 0) {
+			nameTexture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+			nameTexture.LoadImage(File.ReadAllBytes(nameImage));
+		}
 		ReadVideos(root, packageJson["tutorial"] as Hashtable, tutorial);
 		Hashtable t = packageJson["training"] as Hashtable;
 		ReadVideos(root, t, training);

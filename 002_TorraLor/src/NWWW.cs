@@ -114,13 +114,13 @@ public class NWWW
 	}
 
 	bool LoadTexture(string file) {
-		try {
-			texture = Texture2D.LoadFromFile(file);
-			return true;
-		} catch (Exception e) {
-			error = "not an image: " + e.Message;
+		Texture2D t = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+		if (!t.LoadImage(File.ReadAllBytes(file))) {
+			error = "not an image: " + file;
 			return false;
 		}
+		texture = t;
+		return true;
 	}
 
 	// Reports progress when it moved; true once the request has ended.

@@ -96,6 +96,21 @@ namespace UnityEngine {
 			}
 		}
 
+		// Decodes PNG or JPG data (any format ImageSharp reads) into this texture at the image's size; false when it cannot.
+		public bool LoadImage(byte[] data) {
+			try {
+				using (Image<Rgba32> img = Image.Load<Rgba32>(data)) {
+					Texture2D t = FromFrame(img.Frames.RootFrame);
+					w = t.w;
+					h = t.h;
+					pixels = t.pixels;
+				}
+				return true;
+			} catch (ImageFormatException) {
+				return false;
+			}
+		}
+
 		// Not Unity: loads a PNG or PPM file (any format ImageSharp reads) as an RGBA32 texture.
 		public static Texture2D LoadFromFile(string path) {
 			using (Image<Rgba32> img = Image.Load<Rgba32>(path)) {
