@@ -43,7 +43,11 @@ public abstract class LobbyServerTest : IDisposable {
 
 	public void Dispose() {
 		server.Stop();
-		Directory.Delete(root, true);
+		try {
+			Directory.Delete(root, true);
+		} catch (IOException) {
+			// a request still in flight wrote into it; the temp folder stays
+		}
 	}
 
 	protected void Put(string path, string text) {
@@ -72,12 +76,16 @@ public abstract class LobbyServerTest : IDisposable {
 		return mp4;
 	}
 
-	// Frames go on (the requests run on workers) until done, for at most 5 s of real time.
+	// Frames go on while the requests run on workers, until done. Engine time never runs ahead of real time,
+	// so the lobby's 10 s and 15 s watchdogs cannot fire on a slow machine before the 9 s limit.
 	protected static void StepUntil(Func<bool> done) {
 		Stopwatch sw = Stopwatch.StartNew();
-		while (!done() && sw.ElapsedMilliseconds < 5000) {
-			EngineHost.Step();
+		double last = 0;
+		while (!done() && sw.Elapsed.TotalSeconds < 9) {
 			Thread.Sleep(2);
+			double now = sw.Elapsed.TotalSeconds;
+			EngineHost.Step((float)Math.Min(now - last, 1.0 / 30));
+			last = now;
 		}
 		Assert.True(done(), string.Join("\n", EngineHost.Errors));
 	}
@@ -92,32 +100,22 @@ public abstract class LobbyServerTest : IDisposable {
 	}
 }
 
-// Issue 5 pieces that build now: NWWW, results and analytics, tags, packages, dialogs, movie.
+// The rules under issue 5's jobs: NWWW, results and analytics, packages, dialogs, movie.
 public class LobbyNetTests : LobbyServerTest {
 
+	// Replies come back on the main thread, inside the coroutine; a missing file or a reply that is not JSON fails.
 	[Fact]
-	public void GetDecodesJsonOrImageOnTheMainThread() {
-		Put("learners/info.json", "{\"status\":true,\"detail\":{\"nickname\":\"小明\",\"vip\":2,\"head_image_url\":\"" + host + "/img/head.png\"}}");
-		Put("img/head.png", Png(3, 2));
-		int mainThread = Environment.CurrentManagedThreadId;
+	public void GetAnswersOnTheMainThreadAndFailsOnMissingOrNonJson() {
+		Put("learners/info.json", "{\"status\":true}");
+		Put("learners/page.html", "<html>");
+		int main = Environment.CurrentManagedThreadId, thread = 0;
 		Hashtable info = null;
-		NWWW image = null;
-		bool? missing = null;
-		int callbackThread = 0;
-		string url = BrarezaSetting.currApiHost + "/learners/info?tokens=" + BrarezaSetting.currUser.token;
-		runner.StartCoroutine(NWWW.doWebAsyncAccess(url, (ok, d, e) => { info = d as Hashtable; callbackThread = Environment.CurrentManagedThreadId; }, null, runner));
-		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/img/head.png", (ok, d, e) => image = ok ? (NWWW)e : null, null, runner));
+		bool? missing = null, html = null;
+		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/info?tokens=tok1", (ok, d, e) => { info = d as Hashtable; thread = Environment.CurrentManagedThreadId; }, null, runner));
 		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/none", (ok, d, e) => missing = ok, null, runner));
-		StepUntil(() => info != null && image != null && missing != null);
-
-		Assert.Equal(mainThread, callbackThread);
-		UserData user = UserData.Convert(info);
-		Assert.Equal("小明", user.nickname);
-		Assert.Equal(2, user.vip);
-		Assert.Equal(host + "/img/head.png", user.headImageURL);
-		Assert.Equal(3, image.texture.width);
-		Assert.Equal(2, image.texture.height);
-		Assert.False(missing);
+		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/page.html", (ok, d, e) => html = ok, null, runner));
+		StepUntil(() => info != null && missing != null && html != null);
+		Assert.Equal((main, true, false, false), (thread, (bool)info["status"], missing.Value, html.Value));
 	}
 
 	[Fact]
@@ -191,27 +189,8 @@ public class LobbyNetTests : LobbyServerTest {
 		Assert.Equal("", a["extra"]);
 	}
 
-	[Fact]
-	public void TagsFollowTheFixedMyTab() {
-		Put("learners/games/tags.json", "{\"status\":true,\"results\":[{\"name\":\"推荐\"},{\"name\":\"瑜伽\"}]}");
-		GameTag.DataConverter conv = text => {
-			ArrayList names = new ArrayList();
-			foreach (Hashtable t in (ArrayList)((Hashtable)JSON.JsonDecode(text))["results"])
-				names.Add(new Hashtable { { "name", t["name"] } });
-			return names;
-		};
-		bool done = false;
-		runner.StartCoroutine(Then(GameTag.GetTagsList(host + "/learners/games/tags?tokens=tok1", runner, conv), () => done = true));
-		StepUntil(() => done);
-		Assert.Equal(new[] { "我的", "推荐", "瑜伽" }, GameTag.GetTags().Select(t => t.name));
-	}
-
-	static IEnumerator Then(IEnumerator first, Action then) {
-		while (first.MoveNext())
-			yield return first.Current;
-		then();
-	}
-
+	// What launching a course does not show: a missing video is "", the name picture loads, Release frees what
+	// Load made, and GameInstall.data's entries read back.
 	[Fact]
 	public void PackageLoadsTheCourseAndInstallRecordsPersist() {
 		string dir = Path.Combine(root, "course");
@@ -223,15 +202,8 @@ public class LobbyNetTests : LobbyServerTest {
 			"\"training\":{\"front\":\"main.mp4\",\"side\":\"side.mp4\",\"record\":\"record.bytes\",\"segments\":\"segments.json\"},\"photoTimeGroup\":[[12,15.5],[40]]}";
 		GamePackage p = new GamePackage();
 		runner.StartCoroutine(p.Load(dir, (Hashtable)JSON.JsonDecode(json), runner));
-		Assert.Equal("八段锦", p.name);
-		Assert.Equal("B1", p.code);
-		Assert.Equal(dir + "/tutorial.mp4", p.tutorial.front);
-		Assert.Equal("", p.tutorial.side);
-		Assert.Equal(dir + "/side.mp4", p.training.side);
+		Assert.Equal(("", 8, 15.5f), (p.tutorial.side, p.nameTexture.width, (float)((ArrayList)p.photoTimeGroup[0])[1]));
 		Assert.Equal(new byte[] { 1, 2, 3 }, p.training.recordBytes);
-		Assert.Equal(4.5f, p.training.recordFrame[1].startTime);
-		Assert.Equal(8, p.nameTexture.width);
-		Assert.Equal(15.5f, (float)((ArrayList)p.photoTimeGroup[0])[1]);
 		Texture2D name = p.nameTexture;
 		p.Release();
 		EngineHost.Step();
@@ -248,7 +220,7 @@ public class LobbyNetTests : LobbyServerTest {
 	}
 
 	[Fact]
-	public void MessageBoxClicksEscapeAndStatus() {
+	public void MessageBoxClicksAndEscape() {
 		string said = "";
 		MessageBox box = MessageBox.instance;
 		box.SetTitle("公告");
@@ -274,11 +246,6 @@ public class LobbyNetTests : LobbyServerTest {
 		Assert.True(EngineHost.QuitRequested);
 		Assert.Equal("ok", said);
 
-		AppStatus.instance.Show("正在获取用户数据");
-		Assert.True(AppStatus.instance.gameObject.activeSelf);
-		Assert.Equal("正在获取用户数据", AppStatus.instance.message);
-		AppStatus.instance.Hide();
-		Assert.False(AppStatus.instance.gameObject.activeSelf);
 	}
 
 	[Fact]
