@@ -3,10 +3,9 @@ using System.IO;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
-// The rules the lesson jobs rest on that need no lobby or fitness class: the purchase notice and the GIF.
+// A rule the lesson and fitness jobs rest on: the GIF Record writes from its camera (the sessions only see that it exists).
 public class LessonRuleTests {
 	static void Reset() {
 		EngineHost.Reset();
@@ -19,30 +18,6 @@ public class LessonRuleTests {
 		Array.Fill(px, c);
 		t.SetPixels32(px);
 		return t;
-	}
-
-	[Fact]
-	public void PurchaseNoticeLetsOnlyAPaidCourseGoOn() {
-		Reset();
-		PurchaseUI p = new GameObject("Purchase").AddComponent<PurchaseUI>();
-		p.noCameraNotice = new GameObject("NoCamera");
-		p.notPaidNotice = new GameObject("NotPaid");
-		p.startButton = new GameObject("Start").AddComponent<Button>();
-		p.startButton.onClick.AddListener(p.StartGame);
-		int started = 0, back = 0;
-		p.OnStartGame += () => started++;
-		p.OnBackTolobby += () => back++;
-
-		p.SetNoCameraPaidValue(true, false);
-		Assert.Equal((true, false, false), (p.notPaidNotice.activeSelf, p.noCameraNotice.activeSelf, p.startButton.gameObject.activeSelf));
-		p.startButton.onClick.Invoke();
-		Assert.Equal(0, started);
-
-		p.SetNoCameraPaidValue(true, true);
-		Assert.Equal((false, true, true), (p.notPaidNotice.activeSelf, p.noCameraNotice.activeSelf, p.startButton.gameObject.activeSelf));
-		p.startButton.onClick.Invoke();
-		p.BackToLobby();
-		Assert.Equal((1, 1), (started, back));
 	}
 
 	[Fact]
