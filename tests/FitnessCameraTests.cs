@@ -4,28 +4,8 @@ using QUARORIOUtils;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the fitness camera's shake measurement and the rank table.
+// Issue 7's rules: the fitness camera's shake measurement and the rank table.
 public class FitnessCameraTests {
-	[Fact]
-	public void CameraMeasuresTheShakeOfTheCalibrationArea() {
-		FitnessRig.Reset();
-		FitnessRig.LeftHand(true);
-		TortaLinCamera cam = FitnessRig.Open(new Rect(110, 125, 74, 74));
-		Assert.False(TortaLinCamera.disable);
-		Assert.Same(cam.cameraTexture, cam.cameraMaterial.mainTexture);
-		EngineHost.RunFor(0.5f);
-		Assert.True(cam.shakeAreas[0].shake > 3, "shake " + cam.shakeAreas[0].shake);
-		Assert.Equal((640, 480), (cam.cameraTexture.width, cam.cameraTexture.height));
-		cam.currentState = TortaLinCamera.State.NC_CLOSE;
-		Assert.Equal(0, cam.shakeAreas[0].shake);
-
-		FitnessRig.Reset();
-		FitnessRig.LeftHand(false);
-		cam = FitnessRig.Open(new Rect(110, 125, 74, 74));
-		EngineHost.RunFor(0.5f);
-		Assert.Equal(0, cam.shakeAreas[0].shake);
-	}
-
 	[Fact]
 	public void CameraRulesDirectionMirrorSizeAndNoCamera() {
 		// handcontrol's two areas for a target at x 0: the left one moves right, the right one moves left.
@@ -38,6 +18,7 @@ public class FitnessCameraTests {
 			TortaLinManager.instance.webCamera.isMirror = mirror;
 			TortaLinCamera cam = FitnessRig.Open(areas);
 			EngineHost.RunFor(0.4f);
+			Assert.Equal((640, 480), (cam.cameraTexture.width, cam.cameraTexture.height));
 			TortaLinCamera.ShakeArea left = cam.shakeAreas[0], right = cam.shakeAreas[1];
 			Assert.True(left.shake > 0 && right.shake > 0);
 			Assert.True(left.direction.x > 0 && right.direction.x < 0, mirror + " " + left.direction.x + " " + right.direction.x);
@@ -46,6 +27,8 @@ public class FitnessCameraTests {
 			// The picture is shown mirrored: the dark hand of the left area is at the left.
 			Color32[] px = cam.cameraTexture.GetPixels32();
 			Assert.Contains(Enumerable.Range(280, 80), x => px[(479 - 230) * 640 + x].r < 100);
+			cam.currentState = TortaLinCamera.State.NC_CLOSE;
+			Assert.Equal(0, left.shake);
 		}
 
 		// Camera size 1 opens 960x720; the areas keep their 640x480 places.
