@@ -43,38 +43,46 @@ public class FitnessJobTests {
 		return FitnessRig.Square(29, 2, 36)(k, x, y) || FitnessRig.Square(104, 2, 36)(k, x, y);
 	}
 
-	// The course and what Loading sets around the scene (for "Exercise" or a fitness game's level); the camera sees `frames`.
+	// The course, launched as the lobby launches it. The Exercise (type 3) goes through Loading, which loads the
+	// course's ExerciseGame bundle scene and sets it up. A fitness game's level is set up here as Loading sets it
+	// up, since Loading then hands it to the level's own scripts (in the course's bundle, not in this code).
 	void Course(string level, bool paid, Func<int, int, int, bool> frames) {
 		FitnessRig.Reset();
-		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid } };
-		GameManager.gamelist["fitness"] = new List<DownloadableGame> { new DownloadableGame(h) };
-		Loading.loadGameCode = "L4";
-		Loading.myGameCode = "C4";
-		Loading.nextLevel = level;
-		Loading.mGametime = 1;
+		s = null;
+		bool ex = level == "Exercise";
+		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } };
+		DownloadableGame g = new DownloadableGame(h);
+		GameManager.gamelist["fitness"] = new List<DownloadableGame> { g };
 		GameConfig.usegif = GameConfig.enableUseGif = GameConfig.enableUpload = GameConfig.enableSE = GameConfig.enableBGM = true;
 		GameConfig.enableKeboard = false;
-		bool ex = level == "Exercise";
-		FitnessGaming.disableESC = ex;
-		AdjustLeft.useMainUIElementsInGame = !ex;
 		AdjustLeft.useCameraTexture = false;
 		clip = MovieTexture.FromFolder(FitnessRig.Sees(frames), 15).audioClip;
-		EngineHost.RegisterScene("NewGameUI", () => {
-			s = new FitnessScene().Level(ex, clip).NewGameUI();
+		Action<bool> build = level1 => {
+			s = new FitnessScene().Level(level1, clip).NewGameUI();
 			s.events.onGame.AddListener(() => heard.Add("game"));
 			s.events.onResult.AddListener(() => heard.Add("result"));
 			s.events.onReturnToGame.AddListener(() => heard.Add("resume"));
-		});
-		EngineHost.LoadScene("NewGameUI");
-		gaming.showMainUI = !ex;
+		};
 		if (ex) {
-			AdjustRight.adjustEndEventTarget = exercise.gameObject;
-			AdjustRight.message = "finishAdjust";
-			game.SetGameTime(60, TimingType.countdown);
-		} else {
-			AdjustRight.adjustEndEventTarget = null;
-			Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
+			string dir = Directory.CreateDirectory(Application.persistentDataPath + "/GameInstall/m4").FullName;
+			File.WriteAllBytes(dir + "/ExerciseGame.unity3d", new byte[1]);
+			EngineHost.RegisterScene("Loading", LobbyScene.Loading);
+			EngineHost.RegisterScene("ExerciseGame", () => build(true));
+			LessonRig.Item(g).Dotrain(null);
+			for (int i = 0; i < 30 && (s == null || GameObject.Find("Loading") != null); i++)
+				EngineHost.Step(0.05f);
+			return;
 		}
+		Loading.loadGameCode = "L4";
+		Loading.myGameCode = "C4";
+		Loading.nextLevel = level;
+		FitnessGaming.disableESC = false;
+		AdjustLeft.useMainUIElementsInGame = true;
+		AdjustRight.adjustEndEventTarget = null;
+		EngineHost.RegisterScene("NewGameUI", () => build(false));
+		EngineHost.LoadScene("NewGameUI");
+		gaming.showMainUI = true;
+		Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
 	}
 
 	// Steps until the flow is in that state (at most 10 s).
@@ -87,6 +95,8 @@ public class FitnessJobTests {
 	[Fact]
 	public void CalibrationFillsEachRingWhileItsHandWaves() {
 		Course("Exercise", false, Hands);
+		// Loading gave the session the course's minutes ("time=1") and made the Exercise hear the calibration's end.
+		Assert.Equal((60f, exercise.gameObject), (gaming.gameTime, AdjustRight.adjustEndEventTarget));
 		EngineHost.RunFor(1.5f);
 		Assert.Equal("AdjustLeft", fsm.ActiveStateName);
 		Assert.True(purchase.notPaidNotice.activeSelf && !purchase.startButton.gameObject.activeSelf);
