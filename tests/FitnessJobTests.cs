@@ -112,7 +112,17 @@ public class FitnessJobTests {
 		Assert.Same(Cam.cameraTexture, exercise.cameraView.texture);
 		Assert.Same(Cam.cameraMaterial, GameObject.Find("WebCamera").GetComponent<Renderer>().sharedMaterial);
 		EngineHost.RunFor(1.2f);
-		Assert.InRange(left.circleCircle.fillAmount, 0.3f, 0.95f);
+		float filled = left.circleCircle.fillAmount;
+		Assert.InRange(filled, 0.3f, 0.95f);
+		// The hand stops: after failTime the ring drains; waving again fills it up and moves on.
+		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
+		FitnessRig.LeftHand(false);
+		Cam.currentState = TortaLinCamera.State.NC_OPEN;
+		EngineHost.RunFor(1f);
+		Assert.InRange(left.circleCircle.fillAmount, 0.01f, filled - 0.2f);
+		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
+		FitnessRig.LeftHand(true);
+		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		RunTo("AdjustRight");
 		Assert.Equal(new Rect(410, 125, 74, 74), Cam.shakeAreas[0].position);
 		EngineHost.RunFor(2.5f);
