@@ -7,6 +7,9 @@ static class FitnessRig {
 		EngineHost.Reset();
 		string dir = MotionRig.Temp();
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
+		// The signed-in learner, with the head picture the lobby loaded.
+		BrarezaSetting.instance._currUser = new User("tok", "learner");
+		BrarezaSetting.currUser.data.headImage = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 		GameConfig.camerasize = 0;
 		GameConfig.defaultCamera = string.Empty;
 		return dir;

@@ -62,6 +62,7 @@ public class FitnessScene {
 		fsm = logic.AddComponent<PlayMakerFSM>();
 		game = logic.AddComponent<FitnessGameLogical>();
 		game.GifWaterText = Add<Text>("gifWater", canvas);
+		game.profildImage = Add<RawImage>("profile", canvas);
 		Camera gifCam = Add<Camera>("GifCamera");
 		gifCam.gameObject.AddComponent<Record>().enabled = false;
 		game.gifCamera = gifCam;
