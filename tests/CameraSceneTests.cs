@@ -6,7 +6,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class CameraSceneTests {
+public class CameraSceneTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	static string Logged(string scene, Action build, float seconds) {
 		TextWriter was = Console.Out;
 		StringWriter w = new StringWriter();
@@ -44,6 +49,10 @@ public class CameraSceneTests {
 		MotionRig.RunMovie(dir, Movie.JobType.UseRecord);
 		Match m = Regex.Match(GameObject.Find("Score").GetComponent<Text>().text, @"相似性:(\d+\.\d\d)%");
 		Assert.True(m.Success && float.Parse(m.Groups[1].Value) > 80, m.Value);
+		// Until the first key interval ends, useRecordJob copies the key's BitMat while it is still null (Movie.cs,
+		// first commit; the score does not depend on it): the engine logs those frames' exceptions.
+		Assert.All(EngineHost.Errors, e => Assert.Contains("at Movie.useRecordJob()", e));
+		EngineHost.Errors.Clear();
 	}
 
 	[Fact]

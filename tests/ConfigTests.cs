@@ -8,7 +8,12 @@ using UnityEngine.UI;
 using Xunit;
 
 // Issue 3's jobs: settings, screenshots, the mask blender and the small scripts.
-public class ConfigTests {
+public class ConfigTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	static string Fresh() {
 		EngineHost.Reset();
 		string dir = Path.Combine(Path.GetTempPath(), "cfg-" + Guid.NewGuid().ToString("N"));

@@ -5,7 +5,12 @@ using UnityEngine;
 using Xunit;
 
 // Issue 7's rules: the fitness camera's shake measurement and the rank table.
-public class FitnessCameraTests {
+public class FitnessCameraTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	[Fact]
 	public void CameraRulesDirectionMirrorSizeAndNoCamera() {
 		// handcontrol's two areas for a target at x 0: the left one moves right, the right one moves left.

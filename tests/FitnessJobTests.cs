@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
-public class FitnessJobTests {
+public class FitnessJobTests : IDisposable {
 	FitnessScene s;
 	PlayMakerFSM fsm => s.fsm;
 	FitnessGameLogical game => s.game;
@@ -24,6 +24,11 @@ public class FitnessJobTests {
 	QUARORIO_GAME1.soundControl sound => s.sound;
 	AudioClip clip;
 	List<string> heard = new List<string>();
+
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
 
 	static GameObject Go(string name, Transform parent = null, bool active = true) {
 		GameObject g = new GameObject(name);

@@ -6,7 +6,12 @@ using UnityEngine;
 using Xunit;
 
 // A rule the lesson and fitness jobs rest on: the GIF Record writes from its camera (the sessions only see that it exists).
-public class LessonRuleTests {
+public class LessonRuleTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	static void Reset() {
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tl-" + Guid.NewGuid().ToString("N"))).FullName);

@@ -6,7 +6,12 @@ using UnityEngine;
 using Xunit;
 
 // Issue 6: video lessons, driven as the scenes drive them (LessonRig builds the scenes).
-public class LessonTests {
+public class LessonTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	static string Clock(float seconds) {
 		return string.Format("{0:D2}:{1:D2}", (int)seconds / 60, (int)seconds % 60);
 	}
@@ -34,6 +39,8 @@ public class LessonTests {
 		Assert.Equal(("101", 1), (Loading.nextLevel, Loading.mGametime));
 		Assert.True(MessageBox.instance.IsShow());
 		Assert.Equal("游戏包上传错误", MessageBox.instance.message);
+		Assert.Contains("'FitnessGame' couldn't be loaded", Assert.Single(EngineHost.Errors));
+		EngineHost.Errors.Clear();
 	}
 
 	[Fact]

@@ -5,7 +5,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class MotionTests {
+public class MotionTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	[Fact]
 	public void SegmentsLoadFromJsonWithDefaultsAndWriteBack() {
 		MotionSegment[] s = MotionSegment.LoadFromJSON("[{\"startTime\":1.5,\"endTime\":3,\"name\":\"raise\",\"excellent\":0.9,\"good\":0.8,\"normal\":0.6,"
