@@ -74,7 +74,7 @@ public class LobbyFlowTests : LobbyServerTest {
 	[Fact]
 	public void EntryAndRefreshLoadTheLearnerAndTheCatalogue() {
 		EnterLobby();
-		Assert.Equal("", PlayerPrefs.GetString("old", ""));
+		Assert.Equal(("", 0), (PlayerPrefs.GetString("old", ""), PlayerPrefs.GetInt("needclear", 1)));	// cleared once: later starts keep them
 		Assert.Equal("Lobby", fsm.ActiveStateName);
 		Assert.Equal("小明", ui.nickname.text);
 		Assert.Equal(2, ui.icon.mainTexture.width);
