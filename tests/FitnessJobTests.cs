@@ -27,7 +27,7 @@ public class FitnessJobTests : IDisposable {
 
 	// Nothing the scripts ran threw or logged an engine error.
 	public void Dispose() {
-		Assert.Empty(EngineHost.Errors);
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
 	}
 
 	static GameObject Go(string name, Transform parent = null, bool active = true) {
@@ -150,6 +150,11 @@ public class FitnessJobTests : IDisposable {
 		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		EngineHost.RunFor(2f);
 		Assert.InRange(game.gameCalorie, 2, 6);
+		// The Exercise ends the session when its time is up; its count is the result's calories.
+		for (int i = 0; i < 600 && fsm.ActiveStateName != "Result"; i++)
+			EngineHost.Step(0.1f);
+		Assert.Equal(("Result", game.gameCalorie), (fsm.ActiveStateName, resultUI.calorie));
+		Assert.InRange(gaming.currTime, 60f, 60.2f);
 	}
 
 	[Fact]

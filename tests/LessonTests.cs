@@ -9,7 +9,7 @@ using Xunit;
 public class LessonTests : IDisposable {
 	// Nothing the scripts ran threw or logged an engine error.
 	public void Dispose() {
-		Assert.Empty(EngineHost.Errors);
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
 	}
 
 	static string Clock(float seconds) {

@@ -48,7 +48,7 @@ public abstract class LobbyServerTest : IDisposable {
 		} catch (IOException) {
 			// a request still in flight wrote into it; the temp folder stays
 		}
-		Assert.Empty(EngineHost.Errors);
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
 	}
 
 	protected void Put(string path, string text) {
