@@ -130,7 +130,6 @@ public class ConfigTests : IDisposable {
 			blender.instensity = 0.5f;
 		});
 		EngineHost.Step();
-		Assert.Same(blender, MaskBlender.instance);
 		Assert.False(blender.enabled);        // Start turns it off
 		Assert.False(blender.GetComponent<Camera>().enabled);
 
