@@ -145,11 +145,14 @@ public class LessonTests : IDisposable {
 		Assert.Equal("Result", s.fsm.ActiveStateName);
 		Assert.True(ui.gameObject.activeSelf && !s.main.gameObject.activeSelf);
 		int score = int.Parse(ui.score.text);
-		Assert.InRange(score, 0, 10000);
 		Assert.Equal(((int)(score / 10000f * 65)).ToString(), ui.calorie.text);
 		Assert.Equal("00:08", ui.time.text);
-		Assert.NotNull(ui.rankTex.texture);
+		// The score is the segments' mean similarity out of 10000 (normal check); the rank shown is the one stamped.
+		float mean = 0;
+		foreach (MotionSegment g in s.detector.segments) mean += g.totalCnt == 0 ? 0 : g.totalSimilar / g.totalCnt;
+		Assert.Equal(Mathf.FloorToInt(mean / s.detector.segments.Length * 10000), score);
 		Assert.StartsWith("运动吧认证：晨练", s.result.info.text);
+		Assert.EndsWith("成绩：" + ui.rankTex.texture.name, s.result.info.text);
 		Assert.IsType<RenderTexture>(ui.photoButtons[1].photo.texture);
 		Assert.NotNull(ui.gifPlayer.GifTexture);
 
