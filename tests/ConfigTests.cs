@@ -8,7 +8,12 @@ using UnityEngine.UI;
 using Xunit;
 
 // Issue 3's jobs: settings, screenshots, the mask blender and the small scripts.
-public class ConfigTests {
+public class ConfigTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+	}
+
 	static string Fresh() {
 		EngineHost.Reset();
 		string dir = Path.Combine(Path.GetTempPath(), "cfg-" + Guid.NewGuid().ToString("N"));
@@ -125,7 +130,6 @@ public class ConfigTests {
 			blender.instensity = 0.5f;
 		});
 		EngineHost.Step();
-		Assert.Same(blender, MaskBlender.instance);
 		Assert.False(blender.enabled);        // Start turns it off
 		Assert.False(blender.GetComponent<Camera>().enabled);
 

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
-public class FitnessJobTests {
+public class FitnessJobTests : IDisposable {
 	FitnessScene s;
 	PlayMakerFSM fsm => s.fsm;
 	FitnessGameLogical game => s.game;
@@ -24,6 +24,11 @@ public class FitnessJobTests {
 	QUARORIO_GAME1.soundControl sound => s.sound;
 	AudioClip clip;
 	List<string> heard = new List<string>();
+
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+	}
 
 	static GameObject Go(string name, Transform parent = null, bool active = true) {
 		GameObject g = new GameObject(name);
@@ -43,38 +48,46 @@ public class FitnessJobTests {
 		return FitnessRig.Square(29, 2, 36)(k, x, y) || FitnessRig.Square(104, 2, 36)(k, x, y);
 	}
 
-	// The course and what Loading sets around the scene (for "Exercise" or a fitness game's level); the camera sees `frames`.
+	// The course, launched as the lobby launches it. The Exercise (type 3) goes through Loading, which loads the
+	// course's ExerciseGame bundle scene and sets it up. A fitness game's level is set up here as Loading sets it
+	// up, since Loading then hands it to the level's own scripts (in the course's bundle, not in this code).
 	void Course(string level, bool paid, Func<int, int, int, bool> frames) {
 		FitnessRig.Reset();
-		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid } };
-		GameManager.gamelist["fitness"] = new List<DownloadableGame> { new DownloadableGame(h) };
-		Loading.loadGameCode = "L4";
-		Loading.myGameCode = "C4";
-		Loading.nextLevel = level;
-		Loading.mGametime = 1;
+		s = null;
+		bool ex = level == "Exercise";
+		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } };
+		DownloadableGame g = new DownloadableGame(h);
+		GameManager.gamelist["fitness"] = new List<DownloadableGame> { g };
 		GameConfig.usegif = GameConfig.enableUseGif = GameConfig.enableUpload = GameConfig.enableSE = GameConfig.enableBGM = true;
 		GameConfig.enableKeboard = false;
-		bool ex = level == "Exercise";
-		FitnessGaming.disableESC = ex;
-		AdjustLeft.useMainUIElementsInGame = !ex;
 		AdjustLeft.useCameraTexture = false;
 		clip = MovieTexture.FromFolder(FitnessRig.Sees(frames), 15).audioClip;
-		EngineHost.RegisterScene("NewGameUI", () => {
-			s = new FitnessScene().Level(ex, clip).NewGameUI();
+		Action<bool> build = level1 => {
+			s = new FitnessScene().Level(level1, clip).NewGameUI();
 			s.events.onGame.AddListener(() => heard.Add("game"));
 			s.events.onResult.AddListener(() => heard.Add("result"));
 			s.events.onReturnToGame.AddListener(() => heard.Add("resume"));
-		});
-		EngineHost.LoadScene("NewGameUI");
-		gaming.showMainUI = !ex;
+		};
 		if (ex) {
-			AdjustRight.adjustEndEventTarget = exercise.gameObject;
-			AdjustRight.message = "finishAdjust";
-			game.SetGameTime(60, TimingType.countdown);
-		} else {
-			AdjustRight.adjustEndEventTarget = null;
-			Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
+			string dir = Directory.CreateDirectory(Application.persistentDataPath + "/GameInstall/m4").FullName;
+			File.WriteAllBytes(dir + "/ExerciseGame.unity3d", new byte[1]);
+			EngineHost.RegisterScene("Loading", LobbyScene.Loading);
+			EngineHost.RegisterScene("ExerciseGame", () => build(true));
+			LessonRig.Item(g).Dotrain(null);
+			for (int i = 0; i < 30 && (s == null || GameObject.Find("Loading") != null); i++)
+				EngineHost.Step(0.05f);
+			return;
 		}
+		Loading.loadGameCode = "L4";
+		Loading.myGameCode = "C4";
+		Loading.nextLevel = level;
+		FitnessGaming.disableESC = false;
+		AdjustLeft.useMainUIElementsInGame = true;
+		AdjustRight.adjustEndEventTarget = null;
+		EngineHost.RegisterScene("NewGameUI", () => build(false));
+		EngineHost.LoadScene("NewGameUI");
+		gaming.showMainUI = true;
+		Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
 	}
 
 	// Steps until the flow is in that state (at most 10 s).
@@ -87,6 +100,8 @@ public class FitnessJobTests {
 	[Fact]
 	public void CalibrationFillsEachRingWhileItsHandWaves() {
 		Course("Exercise", false, Hands);
+		// Loading gave the session the course's minutes ("time=1") and made the Exercise hear the calibration's end.
+		Assert.Equal((60f, exercise.gameObject), (gaming.gameTime, AdjustRight.adjustEndEventTarget));
 		EngineHost.RunFor(1.5f);
 		Assert.Equal("AdjustLeft", fsm.ActiveStateName);
 		Assert.True(purchase.notPaidNotice.activeSelf && !purchase.startButton.gameObject.activeSelf);
@@ -102,7 +117,17 @@ public class FitnessJobTests {
 		Assert.Same(Cam.cameraTexture, exercise.cameraView.texture);
 		Assert.Same(Cam.cameraMaterial, GameObject.Find("WebCamera").GetComponent<Renderer>().sharedMaterial);
 		EngineHost.RunFor(1.2f);
-		Assert.InRange(left.circleCircle.fillAmount, 0.3f, 0.95f);
+		float filled = left.circleCircle.fillAmount;
+		Assert.InRange(filled, 0.3f, 0.95f);
+		// The hand stops: after failTime the ring drains; waving again fills it up and moves on.
+		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
+		FitnessRig.LeftHand(false);
+		Cam.currentState = TortaLinCamera.State.NC_OPEN;
+		EngineHost.RunFor(1f);
+		Assert.InRange(left.circleCircle.fillAmount, 0.01f, filled - 0.2f);
+		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
+		FitnessRig.LeftHand(true);
+		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		RunTo("AdjustRight");
 		Assert.Equal(new Rect(410, 125, 74, 74), Cam.shakeAreas[0].position);
 		EngineHost.RunFor(2.5f);
@@ -125,6 +150,11 @@ public class FitnessJobTests {
 		Cam.currentState = TortaLinCamera.State.NC_OPEN;
 		EngineHost.RunFor(2f);
 		Assert.InRange(game.gameCalorie, 2, 6);
+		// The Exercise ends the session when its time is up; its count is the result's calories.
+		for (int i = 0; i < 600 && fsm.ActiveStateName != "Result"; i++)
+			EngineHost.Step(0.1f);
+		Assert.Equal(("Result", game.gameCalorie), (fsm.ActiveStateName, resultUI.calorie));
+		Assert.InRange(gaming.currTime, 60f, 60.2f);
 	}
 
 	[Fact]

@@ -6,7 +6,12 @@ using UnityEngine;
 using Xunit;
 
 // Issue 6: video lessons, driven as the scenes drive them (LessonRig builds the scenes).
-public class LessonTests {
+public class LessonTests : IDisposable {
+	// Nothing the scripts ran threw or logged an engine error.
+	public void Dispose() {
+		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+	}
+
 	static string Clock(float seconds) {
 		return string.Format("{0:D2}:{1:D2}", (int)seconds / 60, (int)seconds % 60);
 	}
@@ -34,6 +39,8 @@ public class LessonTests {
 		Assert.Equal(("101", 1), (Loading.nextLevel, Loading.mGametime));
 		Assert.True(MessageBox.instance.IsShow());
 		Assert.Equal("游戏包上传错误", MessageBox.instance.message);
+		Assert.Contains("'FitnessGame' couldn't be loaded", Assert.Single(EngineHost.Errors));
+		EngineHost.Errors.Clear();
 	}
 
 	[Fact]
@@ -138,11 +145,14 @@ public class LessonTests {
 		Assert.Equal("Result", s.fsm.ActiveStateName);
 		Assert.True(ui.gameObject.activeSelf && !s.main.gameObject.activeSelf);
 		int score = int.Parse(ui.score.text);
-		Assert.InRange(score, 0, 10000);
 		Assert.Equal(((int)(score / 10000f * 65)).ToString(), ui.calorie.text);
 		Assert.Equal("00:08", ui.time.text);
-		Assert.NotNull(ui.rankTex.texture);
+		// The score is the segments' mean similarity out of 10000 (normal check); the rank shown is the one stamped.
+		float mean = 0;
+		foreach (MotionSegment g in s.detector.segments) mean += g.totalCnt == 0 ? 0 : g.totalSimilar / g.totalCnt;
+		Assert.Equal(Mathf.FloorToInt(mean / s.detector.segments.Length * 10000), score);
 		Assert.StartsWith("运动吧认证：晨练", s.result.info.text);
+		Assert.EndsWith("成绩：" + ui.rankTex.texture.name, s.result.info.text);
 		Assert.IsType<RenderTexture>(ui.photoButtons[1].photo.texture);
 		Assert.NotNull(ui.gifPlayer.GifTexture);
 
