@@ -8,6 +8,7 @@ using TorraLor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static FitnessScene;
 
 // Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
 public class FitnessJobTests : IDisposable {
@@ -28,17 +29,6 @@ public class FitnessJobTests : IDisposable {
 	// Nothing the scripts ran threw or logged an engine error.
 	public void Dispose() {
 		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
-	}
-
-	static GameObject Go(string name, Transform parent = null, bool active = true) {
-		GameObject g = new GameObject(name);
-		g.transform.parent = parent;
-		g.SetActive(active);
-		return g;
-	}
-
-	static T Add<T>(string name, Transform parent = null) where T : Component {
-		return Go(name, parent).AddComponent<T>();
 	}
 
 	static TortaLinCamera Cam { get { return TortaLinManager.instance.webCamera; } }

@@ -28,14 +28,14 @@ public class FitnessScene {
 	public FitnessResultUI resultUI;
 	public PurchaseUI purchase;
 
-	static GameObject Go(string name, Transform parent = null, bool active = true) {
+	public static GameObject Go(string name, Transform parent = null, bool active = true) {
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
 		g.SetActive(active);
 		return g;
 	}
 
-	static T Add<T>(string name, Transform parent = null) where T : Component {
+	public static T Add<T>(string name, Transform parent = null) where T : Component {
 		return Go(name, parent).AddComponent<T>();
 	}
 
