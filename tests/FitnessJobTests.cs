@@ -8,7 +8,7 @@ using TorraLor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static FitnessScene;
+using static Build;
 
 // Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
 public class FitnessJobTests : IDisposable {

@@ -7,6 +7,7 @@ using privodex.fenvitix.fs;
 using QUARORIO_EXERCISE;
 using UnityEngine;
 using UnityEngine.UI;
+using static Build;
 
 public class FitnessScene {
 	// A PlayMaker action that runs a call when its state is entered (the pause dialog's FSM calls ShowPause).
@@ -27,17 +28,6 @@ public class FitnessScene {
 	public FitnessResult result;
 	public FitnessResultUI resultUI;
 	public PurchaseUI purchase;
-
-	public static GameObject Go(string name, Transform parent = null, bool active = true) {
-		GameObject g = new GameObject(name);
-		g.transform.parent = parent;
-		g.SetActive(active);
-		return g;
-	}
-
-	public static T Add<T>(string name, Transform parent = null) where T : Component {
-		return Go(name, parent).AddComponent<T>();
-	}
 
 	// A level (ex: the Exercise's): its link objects, its camera plane (under "hitcon"), its sound.
 	public FitnessScene Level(bool ex, AudioClip clip) {
