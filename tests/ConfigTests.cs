@@ -16,8 +16,7 @@ public class ConfigTests : IDisposable {
 
 	static string Fresh() {
 		EngineHost.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "cfg-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		string dir = MotionRig.Temp();
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
 		return dir;
 	}

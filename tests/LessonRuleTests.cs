@@ -14,7 +14,7 @@ public class LessonRuleTests : IDisposable {
 
 	static void Reset() {
 		EngineHost.Reset();
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tl-" + Guid.NewGuid().ToString("N"))).FullName);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", MotionRig.Temp());
 	}
 
 	static Texture2D Solid(int w, int h, Color32 c) {

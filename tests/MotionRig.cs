@@ -10,8 +10,20 @@ static class MotionRig {
 	static string movieDir;
 	static byte[] record;
 
+	// Every test folder of a run lies in one folder, removed when the run ends.
+	static readonly string runDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tl-" + Guid.NewGuid().ToString("N"))).FullName;
+
+	static MotionRig() {
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => {
+			try {
+				Directory.Delete(runDir, true);
+			} catch (IOException) {
+			}
+		};
+	}
+
 	public static string Temp() {
-		return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tl-" + Guid.NewGuid().ToString("N"))).FullName;
+		return Directory.CreateDirectory(Path.Combine(runDir, Guid.NewGuid().ToString("N"))).FullName;
 	}
 
 	public static void Reset() {
