@@ -47,10 +47,7 @@ public class NWWW
 		bool ok = w.error == null;
 		if (ok) {
 			if (w.contentType.StartsWith("image/")) {
-				string tmp = Path.GetTempFileName();
-				File.WriteAllBytes(tmp, ms.ToArray());
-				ok = w.LoadTexture(tmp);
-				File.Delete(tmp);
+				ok = w.LoadTexture(ms.ToArray());
 			} else {
 				w.text = Encoding.UTF8.GetString(ms.ToArray());
 				data = JSON.JsonDecode(w.text);
@@ -104,7 +101,7 @@ public class NWWW
 				}
 			}
 			if (w.error == null)
-				w.LoadTexture(file);
+				w.LoadTexture(File.ReadAllBytes(file));
 		}
 		if (cb != null) cb(w.error == null, null, w);
 	}
@@ -113,10 +110,10 @@ public class NWWW
 		return Application.persistentDataPath + "/WebCache";
 	}
 
-	bool LoadTexture(string file) {
+	bool LoadTexture(byte[] image) {
 		Texture2D t = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-		if (!t.LoadImage(File.ReadAllBytes(file))) {
-			error = "not an image: " + file;
+		if (!t.LoadImage(image)) {
+			error = "reply is not an image";
 			return false;
 		}
 		texture = t;
