@@ -63,6 +63,17 @@ namespace UnityEngine {
 			Input.pressed.Add(key);
 		}
 
+		// A mouse click on an active object (a name or a path's end, as GameObject.Find): its scripts get OnClick
+		// (NGUI's click), and a UI Button that can be clicked runs its onClick. False when no such object is active.
+		public static bool Click(string name) {
+			var go = GameObject.Find(name);
+			if (go is null) return false;
+			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			var b = go.GetComponent<UI.Button>();
+			if (b != null && b.interactable) b.onClick.Invoke();
+			return true;
+		}
+
 		public static void SetScreenSize(int width, int height) {
 			Screen.width = width;
 			Screen.height = height;

@@ -20,10 +20,16 @@ namespace UnityEngine {
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return !destroyed && active && (tr.parentT is null || tr.parentT.gameObject.activeInHierarchy); } }
 
-		// Active objects only.
+		// Active objects only; a name with '/' is the end of a path of parents ("page/list").
 		public static GameObject Find(string name) {
-			foreach (var go in Engine.objects) if (go.name == name && go.activeInHierarchy) return go;
+			foreach (var go in Engine.objects) if (go.activeInHierarchy && go.EndsPath(name)) return go;
 			return null;
+		}
+
+		bool EndsPath(string path) {
+			int i = path.LastIndexOf('/');
+			if (i < 0) return name == path;
+			return path.Substring(i + 1) == name && tr.parentT is not null && tr.parentT.gameObject.EndsPath(path.Substring(0, i));
 		}
 
 		public void SetActive(bool value) {

@@ -20,7 +20,7 @@ namespace UnityEngine {
 		Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
 		C = 99, E = 101, R = 114, T = 116,
-		RightArrow = 275, LeftArrow = 276,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
 		Joystick1Button6 = 356, Joystick1Button7 = 357
 	}
 
