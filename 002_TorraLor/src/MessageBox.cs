@@ -2,7 +2,8 @@ using UnityEngine;
 
 // The modal message box: one object made on first use and kept across scenes. It shows a message with
 // an OK button, or OK and Cancel; OnOk/OnCancel are its buttons' clicks and close it before running the
-// handler. While shown it is the current UICamera dialog. Escape clicks Cancel unless escCancel was
+// handler. While shown it is the current UICamera dialog, with the selection on its OK button (its
+// buttons are labels that keys and clicks reach as NGUI's). Escape clicks Cancel unless escCancel was
 // set false for this box.
 public class MessageBox : MonoBehaviour
 {
@@ -21,6 +22,8 @@ public class MessageBox : MonoBehaviour
 	public ClickHandler onOk;
 	public ClickHandler onCancel;
 	public bool escCancel = true;
+	UILabel okButton;
+	UILabel cancelButton;
 
 	public static MessageBox instance {
 		get {
@@ -28,6 +31,10 @@ public class MessageBox : MonoBehaviour
 				GameObject go = new GameObject("MessageBox");
 				Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<MessageBox>();
+				_instance.okButton = _instance.Button("ok", _instance.OnOk);
+				_instance.cancelButton = _instance.Button("cancel", _instance.OnCancel);
+				_instance.okButton.GetComponent<UIKeyNavigation>().onRight = _instance.cancelButton.gameObject;
+				_instance.cancelButton.GetComponent<UIKeyNavigation>().onLeft = _instance.okButton.gameObject;
 				go.SetActive(false);
 			}
 			return _instance;
@@ -77,10 +84,23 @@ public class MessageBox : MonoBehaviour
 		this.cancelText = cancelText;
 		this.onOk = onOk;
 		this.onCancel = onCancel;
+		okButton.text = okText;
+		cancelButton.text = cancelText ?? string.Empty;
+		cancelButton.gameObject.SetActive(cancelText != null);
 		if (!IsShow()) {
 			UICamera.PushSelection(gameObject);
 			gameObject.SetActive(true);
+			UICamera.selectedObject = okButton.gameObject;
 		}
+	}
+
+	UILabel Button(string name, ClickHandler click)
+	{
+		GameObject b = new GameObject(name);
+		b.transform.parent = transform;
+		b.AddComponent<UIKeyNavigation>();
+		UIEventListener.Get(b).onClick = go => click();
+		return b.AddComponent<UILabel>();
 	}
 
 	void Close() {

@@ -20,9 +20,9 @@ public class LessonScene {
 	public jindutiao bar;
 
 	// A dialog whose GetChild(0).GetChild(0) is the button selected first.
-	static GameObject Dialog(string name, Transform parent) {
+	static GameObject Dialog(string name, Transform parent, string first = "first") {
 		GameObject d = Go(name, parent);
-		Add<Button>("first", Go("row", d.transform).transform);
+		Add<Button>(first, Go("row", d.transform).transform);
 		return d;
 	}
 
@@ -150,8 +150,11 @@ public class LessonScene {
 			t.mainUI = m;
 			t.tutorialUI = Go("taiChiPanel", canvas);
 			t.tutorialUI.SetActive(false);
-			t.pauseUI = Dialog("taiChiPause", canvas);
+			t.pauseUI = Dialog("taiChiPause", canvas, "continue");
+			t.pauseUI.GetComponentInChildren<Button>().onClick.AddListener(t.OnPauseHide);
 			t.pauseStartGame = Add<Button>("start", t.pauseUI.transform);
+			t.pauseStartGame.onClick.AddListener(t.OnGoNext);
+			Add<Button>("back", t.pauseUI.transform).onClick.AddListener(t.OnBackLobby);
 			t.gameNameText = Add<Text>("name", t.tutorialUI.transform);
 			t.pauseBg = Go("bg", t.pauseUI.transform).AddComponent<RectTransform>();
 			t.pauseUI.SetActive(false);
@@ -163,6 +166,7 @@ public class LessonScene {
 			b.remaintime = Add<Text>("remain", b.transform);
 			b.jiaoxuebutton = Add<Button>("playPause", b.transform);
 			b.jiaoxuebutton.image = b.jiaoxuebutton.gameObject.AddComponent<Image>();
+			b.jiaoxuebutton.onClick.AddListener(b.pausejiaoxue);
 			b.PlayAndPauseSprites = new[] { new Sprite(), new Sprite() };
 			tutorialStep = t;
 		}
@@ -177,6 +181,7 @@ public class LessonScene {
 		gaming.gameStart = start;
 		gaming.detector = s.detector;
 		gaming.record = rec;
+		foreach (GameUILayout l in m.trainLayouts) l.goTutorial.onClick.AddListener(gaming.GoHelp);
 		Pause pause = s.pause = Add<Pause>("Pause", flow);
 		pause.gameStart = start;
 		pause.pause = Dialog("pausePanel", canvas);
@@ -195,6 +200,8 @@ public class LessonScene {
 		result.infoCam = Add<Camera>("infoCam", rc);
 		result.infoResult = Add<RawImage>("infoResult", rc);
 		result.resultTex = Textures("r0", "r1", "r2", "r3");
+		r.commit.onClick.AddListener(r.CommitButton);
+		r.commit.onClick.AddListener(result.DoFinish);
 
 		PlayMakerFSM f = s.fsm;
 		f.AddState("Position", new LogicalFlowCaller(pos));

@@ -11,6 +11,19 @@ public class LobbyScene {
 		}
 	}
 
+	// The tile prefab's wiring: a click opens the course (on the delete page's tiles: deletes it); the course page's
+	// tutorial button plays the tutorial and its exit button closes the page.
+	public class TileWire : MonoBehaviour {
+		public bool delete;
+
+		void Awake() {
+			UIGameListItem t = GetComponent<UIGameListItem>();
+			GetComponent<UIButton>().onClick = new List<EventDelegate> { new EventDelegate(delete ? t.DeleteGame : t.Click) };
+			t.tutorialbtn.onClick = new List<EventDelegate> { new EventDelegate(t.DoPlay) };
+			t.infopic.transform.Find("exit").GetComponent<UIButton>().onClick = new List<EventDelegate> { new EventDelegate(t.close) };
+		}
+	}
+
 	public Lobby lobby;
 	public LobbyUI ui;
 	public PlayMakerFSM fsm;
@@ -43,15 +56,22 @@ public class LobbyScene {
 		t.infopage = Make<Transform>("info", tr).gameObject;
 		Make<UITexture>("BluriningTexture", Make<Transform>("GameObject", t.infopage.transform));
 		t.infopic = Make<UITexture>("pic", t.infopage.transform);
-		Make<Transform>("exit", t.infopic.transform);
+		Make<UIButton>("exit", t.infopic.transform);
 		t.dlbtn = Make<BoxCollider>("download", t.infopage.transform).gameObject;
 		t.dlbtn.AddComponent<UIKeyNavigation>();
 		Make<UILabel>("label", t.dlbtn.transform);
 		t.trainbtn = Make<UIButton>("train", t.infopage.transform);
 		t.tutorialbtn = Make<UIButton>("tutorial", t.infopage.transform);
+		foreach (UIButton b in new[] { t.trainbtn, t.tutorialbtn }) {
+			b.gameObject.AddComponent<BoxCollider>();
+			b.gameObject.AddComponent<UIKeyNavigation>();
+		}
+		t.tutorialbtn.GetComponent<UIKeyNavigation>().onRight = t.trainbtn.gameObject;
+		t.trainbtn.GetComponent<UIKeyNavigation>().onLeft = t.tutorialbtn.gameObject;
 		t.infopage.SetActive(false);
 		t.jindutiao.SetActive(false);
 		t.playbtn.SetActive(false);
+		t.gameObject.AddComponent<TileWire>();
 		return t;
 	}
 
@@ -69,6 +89,7 @@ public class LobbyScene {
 	// "Main": the flow (LobbyEntry, then Lobby) and the lobby's UI.
 	public static LobbyScene Main() {
 		LobbyScene s = new LobbyScene();
+		Make<UICamera>("UICamera", null);
 		GameObject flow = new GameObject("flow");
 		LobbyEntry entry = flow.AddComponent<LobbyEntry>();
 		Lobby lobby = s.lobby = flow.AddComponent<Lobby>();
@@ -89,16 +110,37 @@ public class LobbyScene {
 		ui.userDialog.nickname = Make<UILabel>("nick", ui.userDialog.transform);
 		ui.userDialog.statistics = Make<UILabel>("stats", ui.userDialog.transform);
 		ui.userDialog.gameObject.SetActive(false);
+		foreach ((string name, EventDelegate.Callback click) in new (string, EventDelegate.Callback)[] { ("settings", lobby.Config), ("bbs", lobby.GoBBS), ("shop", lobby.GoShop) })
+			Make<UIButton>(name, u).onClick.Add(new EventDelegate(click));
+		timer clock = Make<timer>("timer", u);
+		clock.timerui = Make<UILabel>("time", clock.transform);
+		// The "我的" page: nine rows (the first two open the my-lessons and delete pages), then the recent courses.
 		ui.myInfoUI = Make<UIWidget>("mine", u);
-		for (int i = 0; i < 9; i++)
-			Make<UIKeyNavigation>("row" + i, ui.myInfoUI.transform);
+		string[] rows = { "mylessons", "deletelessons", "row2", "row3", "row4", "row5", "row6", "row7", "row8" };
+		foreach (string row in rows)
+			Make<UIKeyNavigation>(row, ui.myInfoUI.transform).gameObject.AddComponent<UIButton>();
+		lobby.lastgames = new[] { Tile(ui.myInfoUI.transform).gameObject, Tile(ui.myInfoUI.transform).gameObject };
+		mylesson lessons = Make<mylesson>("lessons", u);
+		UIGameList[] pages = new UIGameList[2];
+		for (int i = 0; i < 2; i++) {
+			Transform page = Make<Transform>(i == 0 ? "mylesson" : "deletelesson", u);
+			Make<UILabel>("label", Make<Transform>("title", page));
+			Make<UILabel>("DiskLabel", Make<Transform>("text", Make<Transform>("TopPanel", page)));
+			Make<UISprite>("DiskBar", page.Find("TopPanel/text"));
+			UIGameList list = pages[i] = List("list", page);
+			list.itemPrototype.GetComponent<TileWire>().delete = i == 1;
+			ui.myInfoUI.transform.GetChild(i).GetComponent<UIButton>().onClick.Add(new EventDelegate(() => lessons.activepage(list)));
+			page.gameObject.SetActive(false);
+		}
+		lessons.deletKeyNavigation = Make<UIKeyNavigation>("deleteKeys", pages[0].transform.parent);
 		ui.tagList = Make<UITab>("tags", u);
 		ui.tagList.root = Make<UITable>("table", ui.tagList.transform);
 		ui.tagList.scrollView = ui.tagList.gameObject.AddComponent<UIScrollView>();
 		UITabItem tab = Make<UITabItem>("tab", u);
 		Make<UITexture>("bg", tab.transform).height = 60;
 		tab.label = Make<UILabel>("label", tab.transform);
-		tab.gameObject.AddComponent<UIToggle>();
+		tab.label.gameObject.AddComponent<UIKeyNavigation>();
+		tab.gameObject.AddComponent<UIToggle>().group = 1;
 		tab.gameObject.AddComponent<UIKeyNavigation>();
 		tab.gameObject.AddComponent<BoxCollider>();
 		tab.gameObject.AddComponent<TabWire>();
@@ -106,7 +148,6 @@ public class LobbyScene {
 		ui.tagList.itemPrototype = tab;
 		ui.tagList.onTabChange.Add(new EventDelegate(lobby.ActiveTagTab));
 		ui.gameListNormal = List("list", u);
-		lobby.lastgames = new[] { Tile(u).gameObject, Tile(u).gameObject };
 		PlayMakerFSM fsm = s.fsm = flow.AddComponent<PlayMakerFSM>();
 		fsm.AddState("Entry", new LogicalFlowCaller(entry));
 		fsm.AddState("Lobby", new LogicalFlowCaller(lobby));

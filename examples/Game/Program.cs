@@ -51,7 +51,8 @@ class Program {
 		}
 	}
 
-	// The active scene, each flow's state, the lobby's summary while it is up, every label shown and any message box.
+	// The active scene, each flow's state, the lobby's summary while it is up, every label shown, any message box, the
+	// pages opened in the browser and the engine's errors since the last time.
 	static void Show(LobbyScene s) {
 		Console.WriteLine("scene: " + EngineHost.ActiveSceneName);
 		foreach (PlayMakerFSM f in UnityEngine.Object.FindObjectsOfType<PlayMakerFSM>())
@@ -72,6 +73,9 @@ class Program {
 			if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("text " + t.name + ": " + t.text);
 		if (MessageBox.instance.IsShow())
 			Console.WriteLine("message: " + MessageBox.instance.title + " " + MessageBox.instance.message);
+		foreach (string url in EngineHost.OpenedUrls)
+			Console.WriteLine("opened: " + url);
+		EngineHost.OpenedUrls.Clear();
 		foreach (string e in EngineHost.Errors)
 			Console.WriteLine("error: " + e);
 		EngineHost.Errors.Clear();

@@ -1,5 +1,7 @@
 // Stand-in for NGUI's UICamera: the selected object and the stack of dialogs that took the selection.
 // Selecting an object hovers it ("OnHover", as keyboard navigation does) and clicks it when its UIKeyNavigation says clickOnSelect.
+// While a scene's UICamera runs, the arrow keys move the selection along the selected object's UIKeyNavigation links and
+// Return clicks it ("OnClick"), when the selection lies in the current dialog (or no dialog is open).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,6 +19,23 @@ public class UICamera : MonoBehaviour {
 			UIKeyNavigation nav = value.GetComponent<UIKeyNavigation>();
 			if (nav != null && nav.clickOnSelect) value.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
+	}
+
+	void Update() {
+		if (selected == null || !selected.activeInHierarchy) return;
+		GameObject top = dialogs.Count > 0 ? dialogs[dialogs.Count - 1].Key : null;
+		Transform t = selected.transform;
+		while (top != null && t != null && t.gameObject != top) t = t.parent;
+		if (t == null) return;
+		if (Input.GetKeyDown(KeyCode.Return)) {
+			selected.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return;
+		}
+		UIKeyNavigation nav = selected.GetComponent<UIKeyNavigation>();
+		if (nav == null) return;
+		GameObject next = Input.GetKeyDown(KeyCode.UpArrow) ? nav.onUp : Input.GetKeyDown(KeyCode.DownArrow) ? nav.onDown
+			: Input.GetKeyDown(KeyCode.LeftArrow) ? nav.onLeft : Input.GetKeyDown(KeyCode.RightArrow) ? nav.onRight : null;
+		if (next != null && next.activeInHierarchy) selectedObject = next;
 	}
 
 	public static void PushSelection(GameObject go) {
