@@ -11,7 +11,7 @@ using Xunit;
 using static LobbyScene;
 
 // Issue 5's jobs: entry and lobby refresh, tag tabs, course install, delete and my lessons, the old tile
-// and the clock, through the lobby scene as the Inspector wires it.
+// and the clock, through the lobby scene as the Inspector wires it, driven by the user's keys and clicks.
 public class LobbyFlowTests : LobbyServerTest {
 	LobbyScene s;
 	Lobby lobby => s.lobby;
@@ -63,12 +63,23 @@ public class LobbyFlowTests : LobbyServerTest {
 		return ms.ToArray();
 	}
 
-	// Entry, then the first (full) refresh, which ends with the system post.
+	static void Press(KeyCode key) {
+		EngineHost.PressKey(key);
+		EngineHost.Step();
+	}
+
+	static void Click(string name) {
+		Assert.True(EngineHost.Click(name), name);
+		EngineHost.Step();
+	}
+
+	// Entry, then the first (full) refresh, which ends with the system post; Return closes it.
 	void EnterLobby() {
 		PlayerPrefs.SetString("old", "x");
 		s = LobbyScene.Main();
 		StepUntil(() => box.IsShow() && !AppStatus.instance.gameObject.activeSelf);
-		box.OnOk();
+		Press(KeyCode.Return);
+		Assert.False(box.IsShow());
 	}
 
 	[Fact]
@@ -122,33 +133,40 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal(ui.gameListNormal.items[0].gameObject, ui.gameListHelper.onRight);
 
 		PlayerPrefs.SetString("lastgames", "C2;L1");
-		ui.tagList.items[0].active = true;
+		Press(KeyCode.UpArrow);
+		Press(KeyCode.Return);
+		Assert.Equal("我的", ui.tagList.activeItem.text);
 		Assert.True(ui.myInfoUI.gameObject.activeSelf);
 		Assert.False(ui.gameListNormal.gameObject.activeSelf);
 		Assert.Equal("五禽戏", lobby.lastgames[0].GetComponent<UIGameListItem>().textLabel.text);
 		Assert.Equal("八段锦", lobby.lastgames[1].GetComponent<UIGameListItem>().textLabel.text);
 
-		lobby.Config();
+		Click("settings");
 		Assert.Contains(Posted(3), p => p.Contains("\"点击设置\""));
-		lobby.GoBBS();
-		lobby.GoShop();
+		Click("bbs");
+		Click("shop");
 		Assert.Equal(host + "/learners/tokens/authenticate?tokens=tok1&redirect=/shop", EngineHost.OpenedUrls[1]);
-		lobby.GoExit();
+		Press(KeyCode.Escape);
+		EngineHost.RunFor(0.2f);
 		Assert.Equal("您确定要退出吗？", box.message);
-		Assert.False(box.escCancel);
+		Press(KeyCode.Escape);
+		Assert.True(box.IsShow());
 	}
 
+	// From the tab: right to the first tile, down to the index-th, Return opens its page.
 	UIGameListItem OpenCourse(int index) {
 		UIGameListItem tile = ui.gameListNormal.items[index];
-		tile.Click();
+		Press(KeyCode.RightArrow);
+		for (int i = 0; i < index; i++) Press(KeyCode.DownArrow);
+		Press(KeyCode.Return);
 		StepUntil(() => tile.infopage.activeSelf && !AppStatus.instance.gameObject.activeSelf);
 		return tile;
 	}
 
 	void Install(UIGameListItem tile) {
-		tile.dlbtn.SendMessage("OnClick");
+		Click("download");
 		Assert.Equal("是否要下载并安装此更新", box.message);
-		box.OnOk();
+		Press(KeyCode.Return);
 		StepUntil(() => tile.progressLabel.text == "安装成功 ");
 	}
 
@@ -179,11 +197,13 @@ public class LobbyFlowTests : LobbyServerTest {
 		Install(c2);
 		Assert.True(File.Exists(GameManager.installGames[md5].path + "/Version.txt"));
 
-		// The same package listed by L1: installed without a download (TipInstall).
-		UIGameListItem c1 = ui.gameListNormal.items[0];
-		c1.SetGame(GameManager.GetGameInfo("L1"));
+		// The same package listed by L1: installed without a download (TipInstall), once Escape closed C2's page.
+		Press(KeyCode.Escape);
+		Press(KeyCode.UpArrow);
+		Press(KeyCode.LeftArrow);
+		UIGameListItem c1 = OpenCourse(0);
 		Assert.Equal(UIGameListItem.ItemStatus.NeedContinue, c1.gameStatus);
-		c1.TipInstall(null);
+		Click("download");
 		Assert.Equal(new object[] { "C2", "L1" }, GameManager.installGames[md5].gameID.ToArray());
 
 		// A newer catalogue version asks for an update.
@@ -193,10 +213,12 @@ public class LobbyFlowTests : LobbyServerTest {
 
 		// The zip cannot be had: the failure notice, then NeedUpdate.
 		GameManager.installGames.Clear();
+		Press(KeyCode.Escape);
+		Press(KeyCode.LeftArrow);
 		c1 = OpenCourse(0);
 		Install(c1);
 		Assert.Equal("下载失败, 请稍候再试", box.message);
-		box.OnOk();
+		Press(KeyCode.Return);
 		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
 	}
 
@@ -208,30 +230,26 @@ public class LobbyFlowTests : LobbyServerTest {
 		ig.gameID.Add("C2");
 		GameManager.installGames[md5] = ig;
 		EnterLobby();
-		mylesson lessons = Make<mylesson>("lessons", null);
-		lessons.deletKeyNavigation = Make<UIKeyNavigation>("deleteButton", null);
-		UIGameList[] pages = new UIGameList[2];
-		foreach (string name in new[] { "mylesson", "deletelesson" }) {
-			Transform page = Make<Transform>(name, null);
-			Make<UILabel>("label", Make<Transform>("title", page));
-			Make<UILabel>("DiskLabel", Make<Transform>("text", Make<Transform>("TopPanel", page)));
-			Make<UISprite>("DiskBar", page.Find("TopPanel/text"));
-			pages[name == "mylesson" ? 0 : 1] = List("list", page);
-		}
-		lessons.activepage(pages[0]);
+		Press(KeyCode.UpArrow);
+		Press(KeyCode.Return);
+		Click("mylessons");
+		UIGameList[] pages = { GameObject.Find("mylesson/list").GetComponent<UIGameList>(), null };
 		Assert.Equal("我的课程（2）", pages[0].transform.parent.GetChild(0).GetChild(0).GetComponent<UILabel>().text);
 		Assert.StartsWith("剩余空间：", pages[0].transform.parent.Find("TopPanel/text/DiskLabel").GetComponent<UILabel>().text);
-		Assert.Equal(pages[0].items[0].gameObject, lessons.deletKeyNavigation.onDown);
+		Assert.Equal(pages[0].items[0].gameObject, pages[0].transform.parent.Find("deleteKeys").GetComponent<UIKeyNavigation>().onDown);
+		Press(KeyCode.Escape);
+		Assert.False(pages[0].gameObject.activeInHierarchy);
 
-		lessons.activepage(pages[1]);
-		pages[1].items[0].DeleteGame();
-		box.OnOk();
+		Click("deletelessons");
+		pages[1] = GameObject.Find("deletelesson/list").GetComponent<UIGameList>();
+		Click("deletelesson/list/clip/root/tile(Clone)");
+		Press(KeyCode.Return);
 		StepUntil(() => pages[1].items.Count == 1);
 		Assert.Equal(new object[] { "C2" }, ig.gameID.ToArray());
 		Assert.True(Directory.Exists(ig.path));
 
-		pages[1].items[0].DeleteGame();
-		box.OnOk();
+		Click("deletelesson/list/clip/root/tile(Clone)");
+		Press(KeyCode.Return);
 		StepUntil(() => pages[1].items.Count == 0);
 		Assert.False(Directory.Exists(ig.path));
 		Assert.Equal("删除课程(0)", pages[1].transform.parent.GetChild(0).GetChild(0).GetComponent<UILabel>().text);
