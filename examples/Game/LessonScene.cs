@@ -186,6 +186,7 @@ public class LessonScene {
 		pause.leftText = Add<Text>("leftText", pause.pause.transform);
 		pause.rightText = Add<Text>("rightText", pause.pause.transform);
 		pause.label = Add<Text>("label", pause.pause.transform);
+		Add<Button>("settings", pause.pause.transform).onClick.AddListener(pause.Config);
 		Result result = s.result = Add<Result>("Result", flow);
 		result.gameUI = ui;
 		result.gameStart = start;
