@@ -143,6 +143,7 @@ public class LobbyFlowTests : LobbyServerTest {
 
 		Click("settings");
 		Assert.Contains(Posted(3), p => p.Contains("\"点击设置\""));
+		Press(KeyCode.Escape);
 		Click("bbs");
 		Click("shop");
 		Assert.Equal(host + "/learners/tokens/authenticate?tokens=tok1&redirect=/shop", EngineHost.OpenedUrls[1]);
