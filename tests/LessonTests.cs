@@ -114,8 +114,10 @@ public class LessonTests : IDisposable {
 		Assert.False(s.pause.pause.activeSelf);
 		Assert.True(front.Control.GetCurrentTimeMs() > at + 300);
 
-		s.gaming.Pause();
-		s.pause.Exit();
+		// Paused again, the dialog's exit runs once (Pause adds its buttons' listeners on each entry).
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Step();
+		s.pause.rightBtn.onClick.Invoke();
 		EngineHost.Step();
 		GameResult r = Assert.Single(ResultCommiter.instance.queue);
 		Assert.Equal(("C100", 0, 0, false, "learner"), (r.gameName, r.gameScore, r.calorie, r.isWatchVideo, r.user));

@@ -60,8 +60,8 @@ public class Pause : LogicalFlowAction
 			pause.transform.GetChild(0).GetChild(0).GetComponent<Button>().Select();
 		}
 		
-		// AddListener runs on every entry and nothing here removes listeners, so repeated pauses
-		// add repeated handlers.
+		leftBtn.onClick.RemoveAllListeners();
+		rightBtn.onClick.RemoveAllListeners();
 		if (GameMode.gameMode == GameMode.GameModeType.Train)
 		{
 			leftBtn.onClick.AddListener(Resume);

@@ -15,6 +15,11 @@ namespace UnityEngine.Events {
 		public void Invoke() {
 			foreach (UnityAction call in calls.ToArray()) call();
 		}
+
+		// Drops the listeners added in code (Unity keeps those its Inspector made; the stand-in does not tell them apart).
+		public void RemoveAllListeners() {
+			calls.Clear();
+		}
 	}
 }
 
