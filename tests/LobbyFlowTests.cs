@@ -73,6 +73,7 @@ public class LobbyFlowTests : LobbyServerTest {
 
 	[Fact]
 	public void EntryAndRefreshLoadTheLearnerAndTheCatalogue() {
+		Json("learners/records.json", "{'status':true,'detail':{'records':[{'game':{'code':'C1'},'created_at':'2024-05-01 08:00:00','score':7000}]}}");
 		EnterLobby();
 		Assert.Equal(("", 0), (PlayerPrefs.GetString("old", ""), PlayerPrefs.GetInt("needclear", 1)));	// cleared once: later starts keep them
 		Assert.Equal("Lobby", fsm.ActiveStateName);
@@ -84,6 +85,7 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal(new[] { "C1" }, BrarezaSetting.currUser.userGames);
 		Assert.Equal(2, GameManager.gamelist["推荐"].Count);
 		Assert.False(BrarezaSetting.currUser.newuser);
+		Assert.Single(BrarezaSetting.currUser.gameRecords); // held for the lesson result's history
 
 		// A returning learner: the profile is kept, only the statistics are fetched again; no second post.
 		Json("learners/statistics.json", "{'status':true,'detail':{'statistics':{'days':4}}}");

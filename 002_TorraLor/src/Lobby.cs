@@ -128,6 +128,7 @@ public class Lobby : LogicalFlowAction
             BrarezaSetting.currUser.newuser = false;
             yield return StartCoroutine(getMeassage());
         }
+        yield return StartCoroutine(getGameResult());
         
         // Must be set before the 15-second watchdog fires, or the watchdog will abort and show the
         // network dialog.
