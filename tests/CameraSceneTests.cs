@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,11 +25,6 @@ public class CameraSceneTests : IDisposable {
 		return w.ToString();
 	}
 
-	// Movie gives its views their textures under a property id the stand-in does not show, so they are read from it.
-	static Color32[] Shown(Movie m, string texture) {
-		return ((Texture2D)typeof(Movie).GetField(texture, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m)).GetPixels32();
-	}
-
 	[Fact]
 	public void MovieSceneRecordsChecksAndUsesARoutine() {
 		MotionRig.Reset();
@@ -42,7 +36,7 @@ public class CameraSceneTests : IDisposable {
 
 		MotionRig.Reset();
 		Movie check = MotionRig.RunMovie(dir, Movie.JobType.CheckRecord);
-		Assert.Equal(Shown(check, "keyTexture"), Shown(check, "key2Texture"));
+		Assert.Equal(MotionScenes.Shown(check, "keyTexture"), MotionScenes.Shown(check, "key2Texture"));
 
 		MotionRig.Reset();
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", MotionRig.Moving());
@@ -60,7 +54,7 @@ public class CameraSceneTests : IDisposable {
 		MotionRig.Reset();
 		// A square moving right inside the 200x200 corner (50x50 of these frames, which the camera scales 4x).
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", MotionRig.Frames(8, (k, x, y) => x >= 5 + 4 * k && x < 17 + 4 * k && y >= 15 && y < 30));
-		string log = Logged("Test1", () => { GameObject g = new GameObject("Screen"); g.AddComponent<GUITexture>(); g.AddComponent<Test1>(); }, 0.45f);
+		string log = Logged("Test1", () => MotionScenes.TestScene<Test1>(), 0.45f);
 		Assert.Contains("rtn=0, errStr=", log);
 		Assert.Contains("Camera Size = 640 x 480", log);
 		// The centre follows the square to the right, and so does the direction once the trail fades behind it.
@@ -77,7 +71,7 @@ public class CameraSceneTests : IDisposable {
 		string f = Path.Combine(MotionRig.Temp(), "kinect.txt");
 		File.WriteAllLines(f, new[] { "", "0 9 9 9 1", "1 0.25 0.5 2 1" });
 		Environment.SetEnvironmentVariable("KINECT_FRAMES", f);
-		string log = Logged("Test2", () => { GameObject g = new GameObject("Screen"); g.AddComponent<GUITexture>(); g.AddComponent<Test2>(); }, 0.2f);
+		string log = Logged("Test2", () => MotionScenes.TestScene<Test2>(), 0.2f);
 		Environment.SetEnvironmentVariable("KINECT_FRAMES", null);
 		Assert.Contains("Kinect count = 1", log);
 		Assert.Contains("head = 0.25x0.5x2x1, ", log);

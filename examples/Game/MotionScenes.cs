@@ -1,4 +1,5 @@
-// The motion-scoring scene and the Movie recording scene, laid out as the Inspector wires them.
+// The motion-scoring scene, the Movie recording scene and the camera and Kinect test scenes, laid out as the Inspector wires them.
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +34,18 @@ public static class MotionScenes {
 		m.jobType = job;
 		m.keyFps = keyFps;
 		return m;
+	}
+
+	// Movie gives its views their textures under a property id the stand-in does not show, so they are read from it.
+	public static Color32[] Shown(Movie m, string texture) {
+		return ((Texture2D)typeof(Movie).GetField(texture, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m)).GetPixels32();
+	}
+
+	// The camera (Test1) or Kinect (Test2) test scene: the script beside the GUITexture it shows its texture in.
+	public static T TestScene<T>() where T : MonoBehaviour {
+		GameObject g = new GameObject("Screen");
+		g.AddComponent<GUITexture>();
+		return g.AddComponent<T>();
 	}
 
 	static Renderer View(string name) {

@@ -1,4 +1,4 @@
-// Example: the host's part of the game on the engine stand-in: the lobby start, motion scoring and recording.
+// Example: the host's part of the game on the engine stand-in: the lobby start, motion scoring and recording, the camera and Kinect tests.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,8 +11,9 @@ class Program {
 			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "TorraLor")).FullName);
 		if (args.Length >= 1 && args[0] == "lobby") return Lobby(args.Length > 1 ? float.Parse(args[1]) : 5);
 		if (args.Length == 5 && args[0] == "score") return Score(args[1], args[2], args[3], args[4]);
-		if (args.Length >= 3 && args[0] == "record") return Record(args[1], args[2], args.Length > 3 ? int.Parse(args[3]) : 2);
-		Console.Error.WriteLine("usage: Game lobby [SECONDS] < INPUT\n       Game score MOVIE_FOLDER CAMERA_FOLDER RECORD SEGMENTS.json\n       Game record MOVIE_FOLDER OUT_FOLDER [KEY_FPS]");
+		if (args.Length >= 3 && args[0] == "record") return Record(args[1], args[2], args.Length > 3 ? int.Parse(args[3]) : 2, args.Length > 4 ? args[4] : "record");
+		if (args.Length >= 1 && (args[0] == "camera" || args[0] == "kinect")) return TestScene(args[0], args.Length > 1 ? float.Parse(args[1]) : 3);
+		Console.Error.WriteLine("usage: Game lobby [SECONDS] < INPUT\n       Game score MOVIE_FOLDER CAMERA_FOLDER RECORD SEGMENTS.json\n       Game record MOVIE_FOLDER OUT_FOLDER [KEY_FPS [record|check|use]]\n       Game camera|kinect [SECONDS]");
 		return 1;
 	}
 
@@ -93,14 +94,37 @@ class Program {
 		return 0;
 	}
 
-	// Runs the Movie scene's Record job over the movie; it writes OUT_FOLDER/record.bytes.
-	static int Record(string movieDir, string outDir, int keyFps) {
+	// Runs a job of the Movie scene over the movie in OUT_FOLDER: record writes OUT_FOLDER/record.bytes; check records
+	// again and shows each new key beside the stored one; use scores the camera against the stored keys, key by key.
+	static int Record(string movieDir, string outDir, int keyFps, string job) {
+		Movie.JobType type = job == "check" ? Movie.JobType.CheckRecord : job == "use" ? Movie.JobType.UseRecord : Movie.JobType.Record;
 		MovieTexture movie = MovieTexture.FromFolder(movieDir, MotionScenes.MovieFps);
 		Environment.CurrentDirectory = Directory.CreateDirectory(outDir).FullName;
-		EngineHost.RegisterScene("Movie", () => MotionScenes.Recorder(movie, Movie.JobType.Record, keyFps));
+		Movie m = null;
+		EngineHost.RegisterScene("Movie", () => m = MotionScenes.Recorder(movie, type, keyFps));
 		EngineHost.LoadScene("Movie");
-		EngineHost.RunFor(movie.duration + 0.2f, 1f / 30);
+		UnityEngine.UI.Text score = GameObject.Find("Score").GetComponent<UnityEngine.UI.Text>();
+		for (int i = 0; i < (movie.duration + 0.2f) * 30; i++) {
+			int key = m.keyIndex;
+			EngineHost.Step(1f / 30);
+			if (type == Movie.JobType.CheckRecord && m.keyIndex > key) {
+				Color32[] made = MotionScenes.Shown(m, "keyTexture"), stored = MotionScenes.Shown(m, "key2Texture");
+				Console.WriteLine("key {0}: {1} of {2} cells differ from the record", key, made.Where((c, j) => !c.Equals(stored[j])).Count(), made.Length);
+			}
+			// The score line shown when a key's time ends is the best match with the key before it.
+			if (type == Movie.JobType.UseRecord && m.keyIndex > key && key > 0)
+				Console.WriteLine("key {0}: {1}", key - 1, score.text.Replace(" \n", "; ").Replace("\t", "").Trim());
+		}
 		EngineHost.Quit();
-		return File.Exists("record.bytes") ? 0 : 1;
+		return type != Movie.JobType.Record || File.Exists("record.bytes") ? 0 : 1;
+	}
+
+	// The camera (Test1) or Kinect (Test2) test scene for some seconds; the scripts log what they read.
+	static int TestScene(string name, float seconds) {
+		EngineHost.RegisterScene(name, () => { if (name == "camera") MotionScenes.TestScene<Test1>(); else MotionScenes.TestScene<Test2>(); });
+		EngineHost.LoadScene(name);
+		EngineHost.RunFor(seconds, 1f / 30);
+		EngineHost.Quit();
+		return 0;
 	}
 }
