@@ -12,6 +12,11 @@ public class LessonTests : IDisposable {
 		Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
 	}
 
+	static void Click(string name) {
+		Assert.True(EngineHost.Click(name), name);
+		EngineHost.Step();
+	}
+
 	static string Clock(float seconds) {
 		return string.Format("{0:D2}:{1:D2}", (int)seconds / 60, (int)seconds % 60);
 	}
@@ -78,7 +83,7 @@ public class LessonTests : IDisposable {
 		LessonScene s = LessonRig.Play(true, GameMode.GameModeType.Train);
 		EngineHost.RunFor(2.6f);
 		MainGameUI m = s.main;
-		s.gaming.GoHelp();
+		Click("goTutorial");
 		EngineHost.RunFor(0.3f);
 		Assert.Equal(GameMode.GameModeType.Help, GameMode.gameMode);
 		Assert.True(m.help.activeSelf && m.frontVideo.Control.IsPaused() && m.helpVideo.Control.IsPlaying());
@@ -108,7 +113,7 @@ public class LessonTests : IDisposable {
 		EngineHost.RunFor(0.5f);
 		Assert.Equal(at, front.Control.GetCurrentTimeMs());
 
-		s.pause.leftBtn.onClick.Invoke();
+		Click("left");
 		EngineHost.RunFor(0.5f);
 		Assert.Equal("Gaming", s.fsm.ActiveStateName);
 		Assert.False(s.pause.pause.activeSelf);
@@ -117,7 +122,7 @@ public class LessonTests : IDisposable {
 		// Paused again, the dialog's exit runs once (Pause adds its buttons' listeners on each entry).
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Step();
-		s.pause.rightBtn.onClick.Invoke();
+		Click("right");
 		EngineHost.Step();
 		GameResult r = Assert.Single(ResultCommiter.instance.queue);
 		Assert.Equal(("C100", 0, 0, false, "learner"), (r.gameName, r.gameScore, r.calorie, r.isWatchVideo, r.user));
@@ -131,7 +136,7 @@ public class LessonTests : IDisposable {
 		EngineHost.Step();
 		Assert.Equal(("Pause", "观看视频暂停中"), (s.fsm.ActiveStateName, s.pause.label.text));
 		Assert.Equal(("返回大厅", "开始锻炼"), (s.pause.leftText.text, s.pause.rightText.text));
-		s.pause.rightBtn.onClick.Invoke();
+		Click("right");
 		EngineHost.RunFor(1f);
 		Assert.NotSame(s, LessonRig.Scene);
 		Assert.Equal((GameMode.GameModeType.Train, "Gaming"), (GameMode.gameMode, LessonRig.Scene.fsm.ActiveStateName));
@@ -158,8 +163,7 @@ public class LessonTests : IDisposable {
 		Assert.IsType<RenderTexture>(ui.photoButtons[1].photo.texture);
 		Assert.NotNull(ui.gifPlayer.GifTexture);
 
-		s.result.DoFinish();
-		EngineHost.Step();
+		Click("commit");
 		GameResult r = Assert.Single(ResultCommiter.instance.queue);
 		Assert.Equal(("C100", score, 0), (r.gameName, r.gameScore, r.gameTime));
 		Assert.Equal(ResultCommiter.signParam(score.ToString(), "0", ui.calorie.text, r.playDateTime, r.key, "C100", "tok"), r.sign);
@@ -189,8 +193,9 @@ public class LessonTests : IDisposable {
 		EngineHost.PressKey(KeyCode.Space);
 		EngineHost.Step();
 		Assert.True(v.Control.IsPaused());
-		s.taiChi.OnBackLobby();
+		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Step();
+		Click("back");
 		GameResult r = Assert.Single(ResultCommiter.instance.queue);
 		Assert.True(r.isWatchVideo);
 		EngineHost.RunFor(0.2f);
@@ -200,11 +205,11 @@ public class LessonTests : IDisposable {
 		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial, true);
 		Assert.Equal(("Tutorial", "晨练"), (s.fsm.ActiveStateName, s.tutorial.gameNameText.text));
 		s.tutorial.PauseShow();
-		s.tutorial.StartGame.onClick.Invoke();
+		Click("tutorialPause/row/first");
 		EngineHost.RunFor(0.2f);
 		Assert.Equal("Gaming", s.fsm.ActiveStateName);
 		Assert.False(s.main.frontVideo.Control.IsPlaying());
-		s.main.currentTutorialUI.Play();
+		Click("play");
 		EngineHost.RunFor(0.5f);
 		Assert.Equal(GameMode.GameModeType.Train, GameMode.gameMode);
 		Assert.True(s.main.frontVideo.Control.IsPlaying() && s.main.currentTrainLayout.gameObject.activeSelf);
@@ -229,7 +234,7 @@ public class LessonTests : IDisposable {
 		PurchaseUI p = s.main.purchaseUI;
 		Assert.Equal("GameStart", s.fsm.ActiveStateName);
 		Assert.True(p.gameObject.activeSelf && p.notPaidNotice.activeSelf);
-		p.startButton.onClick.Invoke();
+		Assert.False(EngineHost.Click("Purchase/start"));   // no start button to click
 		EngineHost.RunFor(1f);
 		Assert.Equal("GameStart", s.fsm.ActiveStateName);
 		Assert.False(s.detector.IsDetecting());
@@ -245,7 +250,7 @@ public class LessonTests : IDisposable {
 		p = s.main.purchaseUI;
 		Assert.True(p.noCameraNotice.activeSelf && !p.notPaidNotice.activeSelf);
 		Assert.Equal("GameStart", s.fsm.ActiveStateName);
-		p.startButton.onClick.Invoke();
+		Click("Purchase/start");
 		EngineHost.RunFor(0.3f);
 		Assert.Equal("Gaming", s.fsm.ActiveStateName);
 		Assert.True(s.main.frontVideo.Control.IsPlaying());

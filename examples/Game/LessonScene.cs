@@ -86,6 +86,7 @@ public class LessonScene {
 		TutorialUI tu = Add<TutorialUI>("tutorialUI", m.transform);
 		tu.title = Go("title", tu.transform);
 		tu.gamename = Add<Text>("gamename", tu.transform);
+		Add<Button>("play", tu.transform).onClick.AddListener(tu.Play);
 		m.tutorialUIs = new[] { tu };
 		m.tutorialAspects = new[] { 16f / 9 };
 		m.frontVideo = Player("front", m.transform);
