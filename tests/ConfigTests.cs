@@ -93,8 +93,8 @@ public class ConfigTests : IDisposable {
 		Lobby lobby = null;
 		Scene(() => {
 			lobby = new GameObject("flow").AddComponent<Lobby>();
-			lobby.lobbyUI = LobbyScene.Make<LobbyUI>("lobbyUI", null);
-			lobby.lobbyUI.userDialog = LobbyScene.Make<UserDialog>("user", null);
+			lobby.lobbyUI = Build.Add<LobbyUI>("lobbyUI", null);
+			lobby.lobbyUI.userDialog = Build.Add<UserDialog>("user", null);
 			lobby.lobbyUI.userDialog.gameObject.SetActive(false);
 		});
 		EngineHost.Step();

@@ -8,7 +8,7 @@ using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
-using static LobbyScene;
+using static Build;
 
 // Issue 5's jobs: entry and lobby refresh, tag tabs, course install, delete and my lessons, the old tile
 // and the clock, through the lobby scene as the Inspector wires it, driven by the user's keys and clicks.
@@ -262,26 +262,22 @@ public class LobbyFlowTests : LobbyServerTest {
 	[Fact]
 	public void OldTileInstallsAndPlaysAndTheClockShowsTheTime() {
 		EnterLobby();
-		GameItem old = Make<GameItem>("old", null);
-		old.gameIcon = Make<UITexture>("icon", old.transform);
-		old.status = Make<UILabel>("status", old.transform);
+		Assert.Contains(GameObject.Find("timer/time").GetComponent<UILabel>().text, new[] { DateTime.Now.AddMinutes(-1).ToString("HH:mm"), DateTime.Now.ToString("HH:mm") });
+		GameItem old = Add<GameItem>("old", null);
+		old.gameIcon = Add<UITexture>("icon", old.transform);
+		old.status = Add<UILabel>("status", old.transform);
 		old.gameObject.AddComponent<UIButton>();
 		old.lobby = lobby;
 		// The old tile finds its course by code through GetGameInfo (a layout id lookup): C2's are equal.
 		old.SetGame(GameManager.GetGameInfo("C2"));
 		Assert.Equal("未安装", old.status.text);
 		old.Select();
-		box.OnOk();
+		Press(KeyCode.Return);
 		Assert.Equal("等待下载中 ", old.status.text);
 		StepUntil(() => old.status.text == "安装成功 ");
 		Assert.Equal(2, old.gameIcon.mainTexture.width);
 		old.Select();
 		Assert.Equal("C2", GameInformation.currGame.code);
 		Assert.Equal("Game", fsm.ActiveStateName);
-
-		timer clock = Make<timer>("clock", null);
-		clock.timerui = Make<UILabel>("time", clock.transform);
-		EngineHost.Step();
-		Assert.Contains(clock.timerui.text, new[] { DateTime.Now.AddMinutes(-1).ToString("HH:mm"), DateTime.Now.ToString("HH:mm") });
 	}
 }
