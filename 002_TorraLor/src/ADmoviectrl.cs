@@ -14,9 +14,12 @@ public class ADmoviectrl : MonoBehaviour
 	MediaPlayer player;
 	string movieUrl;   // the url playing, null when closed
 
-	public static ADmoviectrl instance {
-		get {
-			if (_instance == null) {
+	public static ADmoviectrl instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
 				GameObject go = new GameObject("ADmoviectrl");
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<ADmoviectrl>();
@@ -28,40 +31,48 @@ public class ADmoviectrl : MonoBehaviour
 	}
 
 	// Stops any movie (entering the lobby).
-	public void init() {
+	public void init()
+	{
 		Close();
 	}
 
-	public void Playmovie(string url) {
+	public void Playmovie(string url)
+	{
 		Close();
 		movieUrl = url;
 		UICamera.PushSelection(gameObject);
 		StartCoroutine(DoPlay(url));
 	}
 
-	IEnumerator DoPlay(string url) {
+	IEnumerator DoPlay(string url)
+	{
 		string file = Application.persistentDataPath + "/ADCache/" + MyUtility.Md5(url) + ".mp4";
-		if (!File.Exists(file)) {
+		if (!File.Exists(file))
+		{
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			yield return StartCoroutine(NWWW.Download(url, file, null, this, null));
 		}
-		if (!player.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, file, true)) {
+		if (!player.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, file, true))
+		{
 			Close();
 			Application.OpenURL(url);
 		}
 	}
 
-	void Update() {
+	void Update()
+	{
 		if (movieUrl != null && Input.GetKeyDown(KeyCode.Escape))
 			Close();
 	}
 
-	void OnVideoEvent(MediaPlayer mp, MediaPlayerEvent.EventType et, ErrorCode code) {
+	void OnVideoEvent(MediaPlayer mp, MediaPlayerEvent.EventType et, ErrorCode code)
+	{
 		if (et == MediaPlayerEvent.EventType.FinishedPlaying)
 			Close();
 	}
 
-	void Close() {
+	void Close()
+	{
 		StopAllCoroutines();
 		player.Stop();
 		player.CloseVideo();

@@ -9,9 +9,12 @@ public class ActionAnalyses : MonoBehaviour
 {
 	static ActionAnalyses _instance;
 
-	public static ActionAnalyses instance {
-		get {
-			if (_instance == null) {
+	public static ActionAnalyses instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
 				GameObject go = new GameObject("ActionAnalyses");
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<ActionAnalyses>();
@@ -20,7 +23,8 @@ public class ActionAnalyses : MonoBehaviour
 		}
 	}
 
-	public void UploadData(string gameCode, int action, string extra = "") {
+	public void UploadData(string gameCode, int action, string extra = "")
+	{
 		Hashtable h = new Hashtable();
 		h["user"] = BrarezaSetting.currUser.username;
 		h["code"] = gameCode;

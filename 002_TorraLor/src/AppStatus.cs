@@ -8,9 +8,12 @@ public class AppStatus : MonoBehaviour
 
 	public string message = string.Empty;
 
-	public static AppStatus instance {
-		get {
-			if (_instance == null) {
+	public static AppStatus instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
 				GameObject go = new GameObject("AppStatus");
 				Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<AppStatus>();
@@ -20,12 +23,14 @@ public class AppStatus : MonoBehaviour
 		}
 	}
 
-	public void Show(string msg) {
+	public void Show(string msg)
+	{
 		message = msg;
 		gameObject.SetActive(true);
 	}
 
-	public void Hide() {
+	public void Hide()
+	{
 		gameObject.SetActive(false);
 	}
 }

@@ -31,7 +31,8 @@ public class DownloadableGame
 	public int sideVideoSize;
 	public int tutorialVideoSize;
 
-	public DownloadableGame(Hashtable h) {
+	public DownloadableGame(Hashtable h)
+	{
 		MyUtility.HashTableWrapper t = new MyUtility.HashTableWrapper(h);
 		code = t.GetValue("code", string.Empty);
 		id = t.GetValue("id", string.Empty);

@@ -8,9 +8,12 @@ public class GameInformation
 	public string path;
 
 	// The catalogue course with this code, or null.
-	public static GameInformation GetGameInfo(string code) {
-		foreach (System.Collections.Generic.List<DownloadableGame> list in GameManager.gamelist.Values) {
-			foreach (DownloadableGame g in list) {
+	public static GameInformation GetGameInfo(string code)
+	{
+		foreach (System.Collections.Generic.List<DownloadableGame> list in GameManager.gamelist.Values)
+		{
+			foreach (DownloadableGame g in list)
+			{
 				if (g.code == code)
 					return new GameInformation { code = g.code, name = g.name, path = GameManager.GetGameRootPath(g.md5) };
 			}
@@ -18,7 +21,8 @@ public class GameInformation
 		return null;
 	}
 
-	public override string ToString() {
+	public override string ToString()
+	{
 		return code + " " + name + " " + path;
 	}
 }

@@ -28,19 +28,22 @@ public class GamePackage
 	// groups of photo times (seconds, boxed float); a session takes one time from each of up to three groups
 	public ArrayList photoTimeGroup = new ArrayList();
 
-	public IEnumerator Load(string root, Hashtable packageJson, MonoBehaviour runner) {
+	public IEnumerator Load(string root, Hashtable packageJson, MonoBehaviour runner)
+	{
 		MyUtility.HashTableWrapper p = new MyUtility.HashTableWrapper(packageJson);
 		name = p.GetValue("name", string.Empty);
 		code = p.GetValue("code", string.Empty);
 		string nameImage = FilePath(root, p.GetValue("nameTexture", string.Empty));
-		if (nameImage.Length > 0) {
+		if (nameImage.Length > 0)
+		{
 			nameTexture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 			nameTexture.LoadImage(File.ReadAllBytes(nameImage));
 		}
 		ReadVideos(root, packageJson["tutorial"] as Hashtable, tutorial);
 		Hashtable t = packageJson["training"] as Hashtable;
 		ReadVideos(root, t, training);
-		if (t != null) {
+		if (t != null)
+		{
 			MyUtility.HashTableWrapper tw = new MyUtility.HashTableWrapper(t);
 			string record = FilePath(root, tw.GetValue("record", string.Empty));
 			if (record.Length > 0)
@@ -51,8 +54,10 @@ public class GamePackage
 		}
 		photoTimeGroup = new ArrayList();
 		ArrayList groups = packageJson["photoTimeGroup"] as ArrayList;
-		if (groups != null) {
-			foreach (ArrayList g in groups) {
+		if (groups != null)
+		{
+			foreach (ArrayList g in groups)
+			{
 				ArrayList times = new ArrayList();
 				foreach (object s in g)
 					times.Add(System.Convert.ToSingle(s, CultureInfo.InvariantCulture));
@@ -62,7 +67,8 @@ public class GamePackage
 		yield break;
 	}
 
-	public void Release() {
+	public void Release()
+	{
 		if (nameTexture != null)
 			Object.Destroy(nameTexture);
 		nameTexture = null;
@@ -71,7 +77,8 @@ public class GamePackage
 		photoTimeGroup = new ArrayList();
 	}
 
-	static void ReadVideos(string root, Hashtable h, Videos v) {
+	static void ReadVideos(string root, Hashtable h, Videos v)
+	{
 		if (h == null)
 			return;
 		MyUtility.HashTableWrapper t = new MyUtility.HashTableWrapper(h);
@@ -79,7 +86,8 @@ public class GamePackage
 		v.side = FilePath(root, t.GetValue("side", string.Empty));
 	}
 
-	static string FilePath(string root, string file) {
+	static string FilePath(string root, string file)
+	{
 		return file.Length > 0 ? root + "/" + file : string.Empty;
 	}
 }

@@ -18,7 +18,8 @@ public class GameResult
 	// base64 GIF/PNG pictures, at most three
 	public List<string> photoString = new List<string>();
 
-	public Hashtable ToHashtable() {
+	public Hashtable ToHashtable()
+	{
 		Hashtable h = new Hashtable();
 		h["user"] = user;
 		h["playDateTime"] = playDateTime;

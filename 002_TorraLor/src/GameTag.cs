@@ -15,14 +15,17 @@ public class GameTag
 
 	static List<GameTag> tags = new List<GameTag>();
 
-	GameTag(string name) {
+	GameTag(string name)
+	{
 		this.name = name;
 	}
 
 	// Fetches url and hands the reply text to conv; the tags it returns replace the old ones. A failed
 	// request keeps the old tags.
-	public static IEnumerator GetTagsList(string url, MonoBehaviour runner, DataConverter conv) {
-		NWWW.NAsyncCallback onTags = delegate (bool success, object data, object extra) {
+	public static IEnumerator GetTagsList(string url, MonoBehaviour runner, DataConverter conv)
+	{
+		NWWW.NAsyncCallback onTags = delegate (bool success, object data, object extra)
+		{
 			if (!success)
 				return;
 			ArrayList list = conv(((NWWW)extra).text);
@@ -33,7 +36,8 @@ public class GameTag
 		yield return runner.StartCoroutine(NWWW.doWebAsyncAccess(url, onTags, null, runner));
 	}
 
-	public static List<GameTag> GetTags() {
+	public static List<GameTag> GetTags()
+	{
 		List<GameTag> list = new List<GameTag>();
 		list.Add(new GameTag(MyTag));
 		list.AddRange(tags);

@@ -10,15 +10,18 @@ public class InstalledGame
 	public ArrayList gameID { get; set; }
 
 	// The install folder.
-	public string path {
+	public string path
+	{
 		get { return BrarezaSetting.gameDataPath + "/GameInstall/" + md5; }
 	}
 
-	public InstalledGame() {
+	public InstalledGame()
+	{
 		gameID = new ArrayList();
 	}
 
-	public InstalledGame(Hashtable h) {
+	public InstalledGame(Hashtable h)
+	{
 		MyUtility.HashTableWrapper t = new MyUtility.HashTableWrapper(h);
 		md5 = t.GetValue("md5", string.Empty);
 		name = t.GetValue("name", string.Empty);
@@ -26,7 +29,8 @@ public class InstalledGame
 		gameID = (ArrayList)h["gameID"];
 	}
 
-	public Hashtable ToHashtable() {
+	public Hashtable ToHashtable()
+	{
 		Hashtable h = new Hashtable();
 		h["md5"] = md5;
 		h["name"] = name;

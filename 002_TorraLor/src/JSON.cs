@@ -4,47 +4,58 @@ using System.Globalization;
 using System.Text;
 
 // JSON text to and from Hashtable (objects), ArrayList (arrays), double, string, bool and null.
-public static class JSON {
+public static class JSON
+{
 	class BadJson : Exception { }
 
 	// Returns null for text that is not one JSON value.
-	public static object JsonDecode(string json) {
+	public static object JsonDecode(string json)
+	{
 		int i = 0;
-		try {
+		try
+		{
 			object v = ParseValue(json, ref i);
 			SkipSpace(json, ref i);
 			return i == json.Length ? v : null;
-		} catch (BadJson) {
+		}
+		catch (BadJson)
+		{
 			return null;
 		}
 	}
 
-	public static string JsonEncode(object value) {
+	public static string JsonEncode(object value)
+	{
 		StringBuilder sb = new StringBuilder();
 		Encode(value, sb);
 		return sb.ToString();
 	}
 
-	static void SkipSpace(string s, ref int i) {
+	static void SkipSpace(string s, ref int i)
+	{
 		while (i < s.Length && (s[i] == ' ' || s[i] == '\t' || s[i] == '\n' || s[i] == '\r')) i++;
 	}
 
-	static void Expect(string s, ref int i, char c) {
+	static void Expect(string s, ref int i, char c)
+	{
 		SkipSpace(s, ref i);
 		if (i >= s.Length || s[i] != c) throw new BadJson();
 		i++;
 	}
 
-	static object ParseValue(string s, ref int i) {
+	static object ParseValue(string s, ref int i)
+	{
 		SkipSpace(s, ref i);
 		if (i >= s.Length) throw new BadJson();
 		char c = s[i];
-		if (c == '{') {
+		if (c == '{')
+		{
 			Hashtable h = new Hashtable();
 			i++;
 			SkipSpace(s, ref i);
 			if (i < s.Length && s[i] == '}') { i++; return h; }
-			while (true) {
+			while (true)
+			{
 				SkipSpace(s, ref i);
 				if (i >= s.Length || s[i] != '"') throw new BadJson();
 				string key = ParseString(s, ref i);
@@ -56,12 +67,14 @@ public static class JSON {
 				return h;
 			}
 		}
-		if (c == '[') {
+		if (c == '[')
+		{
 			ArrayList a = new ArrayList();
 			i++;
 			SkipSpace(s, ref i);
 			if (i < s.Length && s[i] == ']') { i++; return a; }
-			while (true) {
+			while (true)
+			{
 				a.Add(ParseValue(s, ref i));
 				SkipSpace(s, ref i);
 				if (i < s.Length && s[i] == ',') { i++; continue; }
@@ -80,23 +93,27 @@ public static class JSON {
 		return d;
 	}
 
-	static bool Word(string s, ref int i, string w) {
+	static bool Word(string s, ref int i, string w)
+	{
 		if (string.CompareOrdinal(s, i, w, 0, w.Length) != 0) return false;
 		i += w.Length;
 		return true;
 	}
 
 	// s[i] is the opening quote.
-	static string ParseString(string s, ref int i) {
+	static string ParseString(string s, ref int i)
+	{
 		StringBuilder sb = new StringBuilder();
 		i++;
-		while (i < s.Length) {
+		while (i < s.Length)
+		{
 			char c = s[i++];
 			if (c == '"') return sb.ToString();
 			if (c != '\\') { sb.Append(c); continue; }
 			if (i >= s.Length) break;
 			c = s[i++];
-			switch (c) {
+			switch (c)
+			{
 				case '"': case '\\': case '/': sb.Append(c); break;
 				case 'b': sb.Append('\b'); break;
 				case 'f': sb.Append('\f'); break;
@@ -115,14 +132,17 @@ public static class JSON {
 		throw new BadJson();
 	}
 
-	static void Encode(object v, StringBuilder sb) {
+	static void Encode(object v, StringBuilder sb)
+	{
 		if (v == null) sb.Append("null");
 		else if (v is string) EncodeString((string)v, sb);
 		else if (v is bool) sb.Append((bool)v ? "true" : "false");
-		else if (v is IDictionary) {
+		else if (v is IDictionary)
+		{
 			sb.Append('{');
 			bool first = true;
-			foreach (DictionaryEntry e in (IDictionary)v) {
+			foreach (DictionaryEntry e in (IDictionary)v)
+			{
 				if (!first) sb.Append(',');
 				first = false;
 				EncodeString(e.Key.ToString(), sb);
@@ -130,22 +150,29 @@ public static class JSON {
 				Encode(e.Value, sb);
 			}
 			sb.Append('}');
-		} else if (v is IList) {
+		}
+		else if (v is IList)
+		{
 			sb.Append('[');
 			bool first = true;
-			foreach (object o in (IList)v) {
+			foreach (object o in (IList)v)
+			{
 				if (!first) sb.Append(',');
 				first = false;
 				Encode(o, sb);
 			}
 			sb.Append(']');
-		} else sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture));
+		}
+		else sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture));
 	}
 
-	static void EncodeString(string s, StringBuilder sb) {
+	static void EncodeString(string s, StringBuilder sb)
+	{
 		sb.Append('"');
-		foreach (char c in s) {
-			switch (c) {
+		foreach (char c in s)
+		{
+			switch (c)
+			{
 				case '"': sb.Append("\\\""); break;
 				case '\\': sb.Append("\\\\"); break;
 				case '\b': sb.Append("\\b"); break;

@@ -27,17 +27,20 @@ public class NWWW
 	volatile bool done;
 	long reported = -1;
 
-	NWWW(string url) {
+	NWWW(string url)
+	{
 		this.url = url;
 	}
 
-	public static void Init() {
+	public static void Init()
+	{
 		Directory.CreateDirectory(CacheFolder());
 	}
 
 	// GET url (or POST `form`, a JSON text, when it is not null). A JSON reply is decoded into data, an
 	// image reply into texture; success is false when the request failed or the reply could not be read.
-	public static IEnumerator doWebAsyncAccess(string url, NAsyncCallback cb, object form, MonoBehaviour runner) {
+	public static IEnumerator doWebAsyncAccess(string url, NAsyncCallback cb, object form, MonoBehaviour runner)
+	{
 		NWWW w = new NWWW(url);
 		MemoryStream ms = new MemoryStream();
 		w.Begin(ms, form as string);
@@ -45,10 +48,14 @@ public class NWWW
 			yield return null;
 		object data = null;
 		bool ok = w.error == null;
-		if (ok) {
-			if (w.contentType.StartsWith("image/")) {
+		if (ok)
+		{
+			if (w.contentType.StartsWith("image/"))
+			{
 				ok = w.LoadTexture(ms.ToArray());
-			} else {
+			}
+			else
+			{
 				w.text = Encoding.UTF8.GetString(ms.ToArray());
 				data = JSON.JsonDecode(w.text);
 				ok = data != null;
@@ -60,15 +67,19 @@ public class NWWW
 
 	// Saves url to destFile; onProgress gets the handle whenever more bytes came in. A failed download
 	// leaves no file behind.
-	public static IEnumerator Download(string url, string destFile, NAsyncCallback onDone, MonoBehaviour runner, WWWDisposer.OnDownload onProgress) {
+	public static IEnumerator Download(string url, string destFile, NAsyncCallback onDone, MonoBehaviour runner, WWWDisposer.OnDownload onProgress)
+	{
 		NWWW w = new NWWW(url);
 		string part = destFile + ".part";
 		w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 		while (!w.Poll(onProgress))
 			yield return null;
-		if (w.error == null) {
+		if (w.error == null)
+		{
 			File.Move(part, destFile, true);
-		} else {
+		}
+		else
+		{
 			File.Delete(part);
 			Debug.Log("download failed: " + url + " " + w.error);
 		}
@@ -77,26 +88,34 @@ public class NWWW
 
 	// An image through the disk cache: a file per url and version under persistentDataPath/WebCache;
 	// a new version replaces the old one. crc 0 (all the callers pass) means no check.
-	public static IEnumerator LoadFromCacheOrDownload(string url, int version, uint crc, NAsyncCallback cb, object owner) {
+	public static IEnumerator LoadFromCacheOrDownload(string url, int version, uint crc, NAsyncCallback cb, object owner)
+	{
 		NWWW w = new NWWW(url);
-		if (string.IsNullOrEmpty(url)) {
+		if (string.IsNullOrEmpty(url))
+		{
 			w.error = "no url";
-		} else {
+		}
+		else
+		{
 			string key = MyUtility.Md5(url);
 			string file = CacheFolder() + "/" + key + "_" + version;
-			if (!File.Exists(file)) {
+			if (!File.Exists(file))
+			{
 				// each load has its own part file: tiles showing the same image load it at once
 				string part = file + "." + Guid.NewGuid().ToString("N") + ".part";
 				Directory.CreateDirectory(CacheFolder());
 				w.Begin(new FileStream(part, FileMode.Create, FileAccess.Write), null);
 				while (!w.Poll(null))
 					yield return null;
-				if (w.error == null) {
+				if (w.error == null)
+				{
 					foreach (string old in Directory.GetFiles(CacheFolder(), key + "_*"))
 						if (!old.EndsWith(".part"))
 							File.Delete(old);
 					File.Move(part, file, true);
-				} else {
+				}
+				else
+				{
 					File.Delete(part);
 				}
 			}
@@ -106,13 +125,16 @@ public class NWWW
 		if (cb != null) cb(w.error == null, null, w);
 	}
 
-	static string CacheFolder() {
+	static string CacheFolder()
+	{
 		return Application.persistentDataPath + "/WebCache";
 	}
 
-	bool LoadTexture(byte[] image) {
+	bool LoadTexture(byte[] image)
+	{
 		Texture2D t = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-		if (!t.LoadImage(image)) {
+		if (!t.LoadImage(image))
+		{
 			error = "reply is not an image";
 			return false;
 		}
@@ -121,10 +143,12 @@ public class NWWW
 	}
 
 	// Reports progress when it moved; true once the request has ended.
-	bool Poll(WWWDisposer.OnDownload onProgress) {
+	bool Poll(WWWDisposer.OnDownload onProgress)
+	{
 		bool end = done;
 		long n = Interlocked.Read(ref downloadedSize);
-		if (onProgress != null && n != reported && (!end || error == null)) {
+		if (onProgress != null && n != reported && (!end || error == null))
+		{
 			reported = n;
 			onProgress(this);
 		}
@@ -133,64 +157,86 @@ public class NWWW
 
 	// The request's steps run on worker threads: send the body (POST), get the response, read it in
 	// RequestState-sized pieces into sink, which End closes (also when the coroutine was stopped).
-	void Begin(Stream sink, string body) {
+	void Begin(Stream sink, string body)
+	{
 		this.sink = sink;
 		state = new RequestState();
-		try {
+		try
+		{
 			state.m_request = WebRequest.Create(url);
-			if (body != null) {
+			if (body != null)
+			{
 				state.m_request.Method = "POST";
 				state.m_request.ContentType = "application/json; charset=utf-8";
 				state.m_requestData.Append(body);
 				state.m_request.BeginGetRequestStream(OnRequestStream, state);
-			} else {
+			}
+			else
+			{
 				state.m_request.BeginGetResponse(OnResponse, state);
 			}
-		} catch (Exception e) {
+		}
+		catch (Exception e)
+		{
 			End(e);
 		}
 	}
 
-	void OnRequestStream(IAsyncResult ar) {
-		try {
+	void OnRequestStream(IAsyncResult ar)
+	{
+		try
+		{
 			byte[] b = Encoding.UTF8.GetBytes(state.m_requestData.ToString());
 			using (Stream s = state.m_request.EndGetRequestStream(ar))
 				s.Write(b, 0, b.Length);
 			state.m_request.BeginGetResponse(OnResponse, state);
-		} catch (Exception e) {
+		}
+		catch (Exception e)
+		{
 			End(e);
 		}
 	}
 
-	void OnResponse(IAsyncResult ar) {
-		try {
+	void OnResponse(IAsyncResult ar)
+	{
+		try
+		{
 			state.m_response = state.m_request.EndGetResponse(ar);
 			contentType = state.m_response.ContentType ?? string.Empty;
 			Interlocked.Exchange(ref dataSize, Math.Max(0, state.m_response.ContentLength));
 			state.m_streamResponse = state.m_response.GetResponseStream();
 			state.m_streamResponse.BeginRead(state.m_bufferRead, 0, RequestState.m_buffetSize, OnRead, state);
-		} catch (Exception e) {
+		}
+		catch (Exception e)
+		{
 			End(e);
 		}
 	}
 
-	void OnRead(IAsyncResult ar) {
-		try {
+	void OnRead(IAsyncResult ar)
+	{
+		try
+		{
 			int n = state.m_streamResponse.EndRead(ar);
-			if (n > 0) {
+			if (n > 0)
+			{
 				sink.Write(state.m_bufferRead, 0, n);
 				Interlocked.Add(ref downloadedSize, n);
 				state.m_streamResponse.BeginRead(state.m_bufferRead, 0, RequestState.m_buffetSize, OnRead, state);
 				return;
 			}
 			End(null);
-		} catch (Exception e) {
+		}
+		catch (Exception e)
+		{
 			End(e);
 		}
 	}
 
-	void End(Exception e) {
-		if (e != null) {
+	void End(Exception e)
+	{
+		if (e != null)
+		{
 			WebException we = e as WebException;
 			if (we != null && we.Response != null)
 				we.Response.Close();

@@ -12,13 +12,16 @@ public class Product
 	public static List<Product> products = new List<Product>();
 
 	// Fetches the list; a failed request keeps the old one.
-	public static IEnumerator GetProductsList(string url, MonoBehaviour runner) {
-		NWWW.NAsyncCallback onProducts = delegate (bool success, object data, object extra) {
+	public static IEnumerator GetProductsList(string url, MonoBehaviour runner)
+	{
+		NWWW.NAsyncCallback onProducts = delegate (bool success, object data, object extra)
+		{
 			Hashtable reply = data as Hashtable;
 			if (!success || !(bool)reply["status"])
 				return;
 			products.Clear();
-			foreach (Hashtable p in (ArrayList)((Hashtable)reply["detail"])["products"]) {
+			foreach (Hashtable p in (ArrayList)((Hashtable)reply["detail"])["products"])
+			{
 				MyUtility.HashTableWrapper t = new MyUtility.HashTableWrapper(p);
 				products.Add(new Product { id = t.GetValue("id", string.Empty), name = t.GetValue("name", string.Empty), price = t.GetValue<float>("price", 0) });
 			}

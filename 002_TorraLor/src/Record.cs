@@ -11,18 +11,22 @@ using UnityEngine;
 // to persistentDataPath/GifCapture.gif. Unity also sends Start when the component first
 // runs, so a scene that should record only when asked keeps the component disabled; a second Start
 // begins the recording again.
-public class Record : MonoBehaviour {
+public class Record : MonoBehaviour
+{
 	const int Frames = 30, Fps = 10, Width = 320;
 
-	public void Start() {
+	public void Start()
+	{
 		StopAllCoroutines();
 		StartCoroutine(DoRecord());
 	}
 
-	IEnumerator DoRecord() {
+	IEnumerator DoRecord()
+	{
 		Camera cam = GetComponent<Camera>();
 		List<Image<Rgba32>> frames = new List<Image<Rgba32>>();
-		for (int i = 0; i < Frames; i++) {
+		for (int i = 0; i < Frames; i++)
+		{
 			yield return new WaitForEndOfFrame();
 			frames.Add(Grab(cam != null ? cam.targetTexture : null));
 			if (i < Frames - 1) yield return new WaitForSeconds(1f / Fps);
@@ -31,7 +35,8 @@ public class Record : MonoBehaviour {
 	}
 
 	// Reads the source's pixels and scales them (nearest pixel) to the GIF size, top row first.
-	Image<Rgba32> Grab(RenderTexture source) {
+	Image<Rgba32> Grab(RenderTexture source)
+	{
 		int sw = source != null ? source.width : Screen.width;
 		int sh = source != null ? source.height : Screen.height;
 		RenderTexture old = RenderTexture.active;
@@ -43,9 +48,11 @@ public class Record : MonoBehaviour {
 		Destroy(tex);
 		int w = Math.Min(Width, sw), h = Math.Max(1, sh * w / sw);
 		Image<Rgba32> img = new Image<Rgba32>(w, h);
-		for (int y = 0; y < h; y++) {
+		for (int y = 0; y < h; y++)
+		{
 			int row = (sh - 1 - y * sh / h) * sw;
-			for (int x = 0; x < w; x++) {
+			for (int x = 0; x < w; x++)
+			{
 				Color32 c = px[row + x * sw / w];
 				img[x, y] = new Rgba32(c.r, c.g, c.b, 255);
 			}
@@ -53,11 +60,14 @@ public class Record : MonoBehaviour {
 		return img;
 	}
 
-	void Write(List<Image<Rgba32>> frames, string path) {
-		using (Image<Rgba32> gif = frames[0]) {
+	void Write(List<Image<Rgba32>> frames, string path)
+	{
+		using (Image<Rgba32> gif = frames[0])
+		{
 			gif.Metadata.GetGifMetadata().RepeatCount = 0;
 			gif.Frames.RootFrame.Metadata.GetGifMetadata().FrameDelay = 100 / Fps;
-			for (int i = 1; i < frames.Count; i++) {
+			for (int i = 1; i < frames.Count; i++)
+			{
 				ImageFrame<Rgba32> f = gif.Frames.AddFrame(frames[i].Frames.RootFrame);
 				f.Metadata.GetGifMetadata().FrameDelay = 100 / Fps;
 				frames[i].Dispose();

@@ -12,9 +12,12 @@ public class ResultCommiter : MonoBehaviour
 	public List<GameResult> queue = new List<GameResult>();
 	bool running;
 
-	public static ResultCommiter instance {
-		get {
-			if (_instance == null) {
+	public static ResultCommiter instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
 				GameObject go = new GameObject("ResultCommiter");
 				Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<ResultCommiter>();
@@ -24,30 +27,38 @@ public class ResultCommiter : MonoBehaviour
 	}
 
 	// MD5 (lower-case hex) of the values joined in this order.
-	public static string signParam(string score, string gameTime, string calorie, string playDateTime, string key, string gameName, string token) {
+	public static string signParam(string score, string gameTime, string calorie, string playDateTime, string key, string gameName, string token)
+	{
 		return MyUtility.Md5(score + gameTime + calorie + playDateTime + key + gameName + token);
 	}
 
-	public void BeginCommit() {
-		if (!running) {
+	public void BeginCommit()
+	{
+		if (!running)
+		{
 			running = true;
 			StartCoroutine(DoCommit());
 		}
 	}
 
-	public void AddResult(GameResult r) {
+	public void AddResult(GameResult r)
+	{
 		queue.Add(r);
 	}
 
-	IEnumerator DoCommit() {
-		while (true) {
-			if (queue.Count == 0) {
+	IEnumerator DoCommit()
+	{
+		while (true)
+		{
+			if (queue.Count == 0)
+			{
 				yield return null;
 				continue;
 			}
 			GameResult r = queue[0];
 			bool sent = false;
-			NWWW.NAsyncCallback onDone = delegate (bool success, object data, object extra) {
+			NWWW.NAsyncCallback onDone = delegate (bool success, object data, object extra)
+			{
 				Hashtable reply = data as Hashtable;
 				sent = success && reply != null && reply["status"] is bool && (bool)reply["status"];
 			};

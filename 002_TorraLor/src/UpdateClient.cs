@@ -6,7 +6,8 @@ public class UpdateClient
 {
 	public static UpdateClient Instance = new UpdateClient();
 
-	public void DownloadNewVersion() {
+	public void DownloadNewVersion()
+	{
 		Application.OpenURL(BrarezaSetting.currApiHost + "/download");
 	}
 }

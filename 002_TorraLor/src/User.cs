@@ -14,7 +14,8 @@ public class User
 	// latest results from /learners/records
 	public ArrayList gameRecords { get; set; }
 
-	public User(string token, string username) {
+	public User(string token, string username)
+	{
 		this.token = token;
 		this.username = username;
 		newuser = true;

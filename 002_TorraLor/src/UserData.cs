@@ -13,10 +13,12 @@ public class UserData
 	public Texture2D bannerImage { get; set; }
 	public UserStatistics statistics = new UserStatistics();
 
-	public static UserData Convert(Hashtable response) {
+	public static UserData Convert(Hashtable response)
+	{
 		UserData d = new UserData();
 		Hashtable detail = response["detail"] as Hashtable;
-		if (detail != null) {
+		if (detail != null)
+		{
 			MyUtility.HashTableWrapper t = new MyUtility.HashTableWrapper(detail);
 			d.nickname = t.GetValue("nickname", string.Empty);
 			d.headImageURL = t.GetValue("head_image_url", string.Empty);
@@ -32,7 +34,8 @@ public class UserStatistics
 {
 	public Hashtable values = new Hashtable();
 
-	public void SetData(Hashtable statistics) {
+	public void SetData(Hashtable statistics)
+	{
 		values = statistics ?? new Hashtable();
 	}
 }

@@ -9,7 +9,8 @@ public class UserDialog : MonoBehaviour
 	public UILabel nickname;
 	public UILabel statistics;
 
-	public void SetInfo(UserData data) {
+	public void SetInfo(UserData data)
+	{
 		nickname.text = data.nickname;
 		List<string> lines = new List<string>();
 		foreach (DictionaryEntry e in data.statistics.values)
@@ -18,7 +19,8 @@ public class UserDialog : MonoBehaviour
 		statistics.text = string.Join("\n", lines);
 	}
 
-	public bool IsShow() {
+	public bool IsShow()
+	{
 		return gameObject.activeSelf;
 	}
 }
