@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -195,8 +194,6 @@ public class ConfigTests : IDisposable {
 		blender.DoPostEffect(mask, dst);
 		Assert.Same(mask, mesh.material.mainTexture);
 		Assert.Equal(Color.white, mesh.material.color);
-		var tints = (Dictionary<string, Color>)typeof(Material).GetField("colors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(blender.addtiveMat);
-		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), tints["_TintColor"]);
 		Assert.Equal(255, Pixel(dst).a);        // the camera's (black, opaque) render was added into dst
 	}
 

@@ -36,9 +36,9 @@ static class LessonRig {
 	public static DownloadableGame Install(bool paid, int type = 4) {
 		string dir = Application.persistentDataPath + "/GameInstall/" + Md5;
 		Directory.CreateDirectory(dir);
-		Mp4(dir + "/main.mp4", 8);
-		Mp4(dir + "/side.mp4", 8);
-		Mp4(dir + "/tutorial.mp4", 60);
+		File.WriteAllBytes(dir + "/main.mp4", Mp4(8));
+		File.WriteAllBytes(dir + "/side.mp4", Mp4(8));
+		File.WriteAllBytes(dir + "/tutorial.mp4", Mp4(60));
 		File.WriteAllText(dir + "/Version.txt", "1.0");
 		File.WriteAllText(dir + "/segments.json", Segments);
 		NativeCamera.ImageArray rec = new NativeCamera.ImageArray(new NativeCamera.Size(40, 30), 2);
@@ -63,7 +63,8 @@ static class LessonRig {
 		return g;
 	}
 
-	static void Mp4(string path, int seconds) {
+	// An MP4 header only: moov > mvhd (version 0), timescale 1000, the duration in ms.
+	public static byte[] Mp4(int seconds) {
 		byte[] b = new byte[36];
 		BinaryPrimitives.WriteInt32BigEndian(b, 36);
 		Encoding.ASCII.GetBytes("moov").CopyTo(b, 4);
@@ -71,7 +72,7 @@ static class LessonRig {
 		Encoding.ASCII.GetBytes("mvhd").CopyTo(b, 12);
 		BinaryPrimitives.WriteInt32BigEndian(b.AsSpan(28), 1000);
 		BinaryPrimitives.WriteInt32BigEndian(b.AsSpan(32), seconds * 1000);
-		File.WriteAllBytes(path, b);
+		return b;
 	}
 
 	// Installs the course and starts it as the lobby does (UIGameListItem.LoadNext), in the given mode.

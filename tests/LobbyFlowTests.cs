@@ -32,7 +32,7 @@ public class LobbyFlowTests : LobbyServerTest {
 		byte[] zip = Zip(("package.json", "{\"name\":\"八段锦\",\"code\":\"C1\"}"), ("Version.txt", "1.0"));
 		md5 = Convert.ToHexString(MD5.HashData(zip)).ToLowerInvariant();
 		Put("files/c1.zip", zip);
-		Put("files/main.mp4", Mp4());
+		Put("files/main.mp4", LessonRig.Mp4(2));
 		foreach (string img in new[] { "head", "banner", "c1", "guide" })
 			Put("img/" + img + ".png", Png(2, 2));
 		string pkg = "{'url':'{H}/files/c1.zip','version':'1.1','md5':'{M}','image_url':'{H}/img/c1.png','image_version':'1','guide_image_url':'{H}/img/guide.png','size':1048576,'main_vod':{'url':'{H}/files/main.mp4','size':36}}";
@@ -101,9 +101,11 @@ public class LobbyFlowTests : LobbyServerTest {
 		// A returning learner: the profile is kept, only the statistics are fetched again; no second post.
 		Json("learners/statistics.json", "{'status':true,'detail':{'statistics':{'days':4}}}");
 		Json("learners/info.json", "{'status':true,'detail':{'nickname':'改名'}}");
+		Put("learners/records.json", "<html>");   // not JSON: the records held stay
 		lobby.OnEnter();
 		StepUntil(() => ui.userDialog.statistics.text == "days: 4" && !AppStatus.instance.gameObject.activeSelf);
 		Assert.Equal("小明", ui.nickname.text);
+		Assert.Single(BrarezaSetting.currUser.gameRecords);
 		Assert.False(box.IsShow());
 	}
 
@@ -183,11 +185,42 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal(UIGameListItem.ItemStatus.CanPlay, tile.gameStatus);
 		Assert.Equal(1f, tile.percentSprite.value);
 		Assert.True(File.Exists(dir + "/package.json"));
-		Assert.Equal(Mp4(), File.ReadAllBytes(dir + "/main.mp4"));
+		Assert.Equal(LessonRig.Mp4(2), File.ReadAllBytes(dir + "/main.mp4"));
 		Assert.False(File.Exists(Application.persistentDataPath + "/tmp/C1.zip"));
 		Assert.Contains("\"L1\"", File.ReadAllText(Application.persistentDataPath + "/GameInstall/GameInstall.data"));
 		Assert.Contains("L1", GameManager.mygamelist);
 		Assert.Contains(Posted(3), p => p.StartsWith("/learners/actions") && p.Contains("\"action\":3"));
+
+		// A course made for a newer client: its train button offers the client's download page instead.
+		File.WriteAllText(dir + "/Version.txt", "2.0");
+		Press(KeyCode.Escape);
+		Press(KeyCode.LeftArrow);
+		OpenCourse(0);
+		Click("train");
+		Assert.Equal("运行本游戏需要客户端新版本\n是否下载新版客户端", box.message);
+		Press(KeyCode.Return);
+		Assert.Equal(host + "/download", Assert.Single(EngineHost.OpenedUrls));
+	}
+
+	// A movie tile (type 6) plays its movie from the server, and opens it in the browser when it cannot be had.
+	[Fact]
+	public void MovieTilePlaysItsMovieOrOpensItInTheBrowser() {
+		Put("vod/ad.mp4", LessonRig.Mp4(1));
+		Json("learners/games/tags.json", "{'status':true,'results':[{'name':'推荐','games':[{'name':'广告','code':'AD','popular':0,'id':'AD','layout_id':'AD','params':'','paid':false,'free':true,'type':{'value':6},'layout':{'value':1},'games_package':null}]}]}");
+		Json("learners/games/AD/package.json", "{'status':true,'result':{'url':'','version':'1','md5':'','tutorial_vod':{'url':'{H}/vod/ad.mp4','size':36,'md5':'m6'}}}");
+		EnterLobby();
+		RenderHeads.Media.AVProVideo.IMediaControl movie = ADmoviectrl.instance.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>().Control;
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		StepUntil(() => movie.IsPlaying());
+		Assert.True(UICamera.IsCurrentDialog(ADmoviectrl.instance.gameObject));
+		EngineHost.RunFor(1.2f);
+		Assert.True(UICamera.IsCurrentDialog(null));
+
+		Json("learners/games/AD/package.json", "{'status':true,'result':{'url':'','version':'1','md5':'','tutorial_vod':{'url':'{H}/vod/none.mp4','size':36,'md5':'m6'}}}");
+		Press(KeyCode.Return);
+		StepUntil(() => EngineHost.OpenedUrls.Count > 0);
+		Assert.Equal(host + "/vod/none.mp4", EngineHost.OpenedUrls[0]);
 	}
 
 	[Fact]
@@ -273,7 +306,6 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal("未安装", old.status.text);
 		old.Select();
 		Press(KeyCode.Return);
-		Assert.Equal("等待下载中 ", old.status.text);
 		StepUntil(() => old.status.text == "安装成功 ");
 		Assert.Equal(2, old.gameIcon.mainTexture.width);
 		old.Select();

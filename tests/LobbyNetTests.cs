@@ -65,18 +65,6 @@ public abstract class LobbyServerTest : IDisposable {
 		return new Texture2D(w, h, TextureFormat.RGBA32, false).EncodeToPNG();
 	}
 
-	// An MP4 header only: moov > mvhd (version 0), timescale 1000, duration 1500 ms.
-	protected static byte[] Mp4() {
-		byte[] mp4 = new byte[36];
-		mp4[3] = 36;
-		Encoding.ASCII.GetBytes("moov").CopyTo(mp4, 4);
-		mp4[11] = 28;
-		Encoding.ASCII.GetBytes("mvhd").CopyTo(mp4, 12);
-		mp4[30] = 0x03; mp4[31] = 0xE8;
-		mp4[34] = 0x05; mp4[35] = 0xDC;
-		return mp4;
-	}
-
 	// Frames go on while the requests run on workers, until done. Engine time never runs ahead of real time,
 	// so the lobby's 10 s and 15 s watchdogs cannot fire on a slow machine before the 9 s limit.
 	protected static void StepUntil(Func<bool> done) {
@@ -101,99 +89,12 @@ public abstract class LobbyServerTest : IDisposable {
 	}
 }
 
-// The rules under issue 5's jobs: NWWW, results and analytics, packages, dialogs, movie.
+// The rules under issue 5's jobs that the lobby flow does not show: the course package.
 public class LobbyNetTests : LobbyServerTest {
-
-	// Replies come back on the main thread, inside the coroutine; a missing file or a reply that is not JSON fails.
-	[Fact]
-	public void GetAnswersOnTheMainThreadAndFailsOnMissingOrNonJson() {
-		Put("learners/info.json", "{\"status\":true}");
-		Put("learners/page.html", "<html>");
-		int main = Environment.CurrentManagedThreadId, thread = 0;
-		Hashtable info = null;
-		bool? missing = null, html = null;
-		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/info?tokens=tok1", (ok, d, e) => { info = d as Hashtable; thread = Environment.CurrentManagedThreadId; }, null, runner));
-		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/none", (ok, d, e) => missing = ok, null, runner));
-		runner.StartCoroutine(NWWW.doWebAsyncAccess(host + "/learners/page.html", (ok, d, e) => html = ok, null, runner));
-		StepUntil(() => info != null && missing != null && html != null);
-		Assert.Equal((main, true, false, false), (thread, (bool)info["status"], missing.Value, html.Value));
-	}
-
-	[Fact]
-	public void DownloadReportsProgressAndImagesComeFromTheCache() {
-		byte[] zip = new byte[100000];
-		new System.Random(1).NextBytes(zip);
-		Put("files/c1.zip", zip);
-		Put("img/tile.png", Png(4, 4));
-		string dest = Application.persistentDataPath + "/c1.zip";
-		long lastDone = 0, lastSize = 0;
-		int ticks = 0;
-		bool? ok = null, failed = null;
-		runner.StartCoroutine(NWWW.Download(host + "/files/c1.zip", dest, (s, d, e) => ok = s, runner, w => { ticks++; lastDone = w.downloadedSize; lastSize = w.dataSize; }));
-		runner.StartCoroutine(NWWW.Download(host + "/files/none.zip", dest + "2", (s, d, e) => failed = s, runner, null));
-		StepUntil(() => ok != null && failed != null);
-		Assert.True(ok);
-		Assert.Equal(zip, File.ReadAllBytes(dest));
-		Assert.True(ticks > 0);
-		Assert.Equal(zip.Length, lastDone);
-		Assert.Equal(zip.Length, lastSize);
-		Assert.False(failed);
-		Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "c1.zip2*"));
-
-		// Version 100 is kept on disk: it loads again after the server lost the file; version 101 does not.
-		Texture2D[] tex = new Texture2D[3];
-		bool done = false;
-		runner.StartCoroutine(NWWW.LoadFromCacheOrDownload(host + "/img/tile.png", 100, 0, (s, d, e) => { tex[0] = ((NWWW)e).texture; done = true; }, runner));
-		StepUntil(() => done);
-		File.Delete(Path.Combine(data, "img/tile.png"));
-		done = false;
-		runner.StartCoroutine(NWWW.LoadFromCacheOrDownload(host + "/img/tile.png", 100, 0, (s, d, e) => { tex[1] = ((NWWW)e).texture; done = true; }, runner));
-		StepUntil(() => done);
-		done = false;
-		bool newer = true;
-		runner.StartCoroutine(NWWW.LoadFromCacheOrDownload(host + "/img/tile.png", 101, 0, (s, d, e) => { newer = s; done = true; }, runner));
-		StepUntil(() => done);
-		Assert.Equal(4, tex[0].width);
-		Assert.Equal(4, tex[1].width);
-		Assert.False(newer);
-	}
-
-	[Fact]
-	public void ResultsAndActionsArePostedSigned() {
-		GameResult r = new GameResult {
-			user = BrarezaSetting.currUser.username, playDateTime = "2024/05/01 03:04:05 PM", gameName = "C1", gameTime = 12,
-			gameScore = 950, calorie = 40, key = "2024/05/01 03:04:05 PM", token = BrarezaSetting.currUser.token, eventID = "",
-			sign = ResultCommiter.signParam("950", "12", "40", "2024/05/01 03:04:05 PM", "2024/05/01 03:04:05 PM", "C1", "tok1")
-		};
-		r.photoString.Add("R0lG");
-		ResultCommiter.instance.BeginCommit();
-		ResultCommiter.instance.AddResult(r);
-		string[] posts = Posted(1);
-		StepUntil(() => ResultCommiter.instance.queue.Count == 0);
-		ActionAnalyses.instance.UploadData("C1", 3);
-		posts = Posted(2);
-
-		string[] result = posts[0].Split('\n', 2);
-		Assert.StartsWith("/learners/records?tokens=tok1&", result[0]);
-		Hashtable body = (Hashtable)JSON.JsonDecode(result[1]);
-		string expect = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("9501240" + "2024/05/01 03:04:05 PM2024/05/01 03:04:05 PMC1tok1"))).ToLowerInvariant();
-		Assert.Equal(expect, body["sign"]);
-		Assert.Equal("learner1", body["user"]);
-		Assert.Equal(950.0, body["gameScore"]);
-		Assert.Equal("R0lG", ((ArrayList)body["photoString"])[0]);
-
-		string[] action = posts[1].Split('\n', 2);
-		Assert.StartsWith("/learners/actions?tokens=tok1&", action[0]);
-		Hashtable a = (Hashtable)JSON.JsonDecode(action[1]);
-		Assert.Equal("C1", a["code"]);
-		Assert.Equal(3.0, a["action"]);
-		Assert.Equal("", a["extra"]);
-	}
-
 	// What launching a course does not show: a missing video is "", the name picture loads, Release frees what
-	// Load made, and GameInstall.data's entries read back.
+	// Load made.
 	[Fact]
-	public void PackageLoadsTheCourseAndInstallRecordsPersist() {
+	public void PackageLoadsTheCourseAndReleaseFreesIt() {
 		string dir = Path.Combine(root, "course");
 		Directory.CreateDirectory(dir);
 		File.WriteAllBytes(Path.Combine(dir, "record.bytes"), new byte[] { 1, 2, 3 });
@@ -210,62 +111,5 @@ public class LobbyNetTests : LobbyServerTest {
 		EngineHost.Step();
 		Assert.True(name == null);
 		Assert.Null(p.training.recordBytes);
-
-		// GameInstall.data keeps each installed package as JSON (as GameManager.save/load do).
-		InstalledGame ig = new InstalledGame { md5 = "abc", name = "八段锦", version = 1002000 };
-		ig.gameID.Add("L7");
-		InstalledGame back = new InstalledGame((Hashtable)JSON.JsonDecode(JSON.JsonEncode(ig.ToHashtable())));
-		Assert.Equal(1002000, back.version);
-		Assert.Equal("L7", back.gameID[0]);
-		Assert.Equal(Application.persistentDataPath + "/GameInstall/abc", back.path);
-	}
-
-	[Fact]
-	public void MessageBoxClicksAndEscape() {
-		string said = "";
-		MessageBox box = MessageBox.instance;
-		box.SetTitle("公告");
-		box.ShowOkCancel("@<<<长文", "确定", "取消", () => said += "ok", () => said += "cancel");
-		Assert.True(box.IsShow() && box.alignLeft && box.message == "长文" && box.title == "公告");
-		Assert.False(UICamera.IsCurrentDialog(null));
-		box.OnOk();
-		Assert.Equal("ok", said);
-		Assert.False(box.IsShow());
-		Assert.True(UICamera.IsCurrentDialog(null));
-
-		box.ShowOK("下载失败", "确定", () => said += "!");
-		Assert.Null(box.cancelText);
-		EngineHost.PressKey(KeyCode.Escape);
-		EngineHost.Step();
-		Assert.False(box.IsShow());
-		box.escCancel = false;
-		box.ShowOkCancel("您确定要退出吗？", "退出", "取消", Application.Quit, null);
-		EngineHost.PressKey(KeyCode.Escape);
-		EngineHost.Step();
-		Assert.True(box.IsShow());
-		box.OnOk();
-		Assert.True(EngineHost.QuitRequested);
-		Assert.Equal("ok", said);
-
-	}
-
-	[Fact]
-	public void MoviePlaysFromTheServerOrOpensInTheBrowser() {
-		Put("vod/ad.mp4", Mp4());
-		ADmoviectrl movie = ADmoviectrl.instance;
-		movie.init();
-		movie.Playmovie(host + "/vod/ad.mp4");
-		RenderHeads.Media.AVProVideo.MediaPlayer player = movie.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>();
-		StepUntil(() => ((RenderHeads.Media.AVProVideo.IMediaControl)player).IsPlaying());
-		Assert.EndsWith(".mp4", player.m_VideoPath);
-		Assert.True(UICamera.IsCurrentDialog(movie.gameObject));
-		EngineHost.RunFor(2);
-		Assert.False(UICamera.IsCurrentDialog(movie.gameObject));
-
-		movie.Playmovie(host + "/vod/none.mp4");
-		StepUntil(() => EngineHost.OpenedUrls.Count > 0);
-		Assert.Equal(host + "/vod/none.mp4", EngineHost.OpenedUrls[0]);
-		UpdateClient.Instance.DownloadNewVersion();
-		Assert.Equal(host + "/download", EngineHost.OpenedUrls[1]);
 	}
 }

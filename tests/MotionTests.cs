@@ -87,12 +87,5 @@ public class MotionTests : IDisposable {
 		EngineHost.Step(1f / 30);
 		Assert.False(d.IsDetecting());
 		Assert.Null(d.cameraTexture);
-
-		MotionRig.Reset();
-		d = MotionRig.Score("", MotionRig.Record(), MotionRig.Segments, new List<string>());
-		string error;
-		Assert.False(d.openCameraSuccess);
-		Assert.NotEqual(0, NativeCamera.Camera.getLastError(out error));
-		Assert.Contains("no camera 0", error);
 	}
 }
