@@ -166,7 +166,9 @@ public class LessonTests : IDisposable {
 		Click("commit");
 		GameResult r = Assert.Single(ResultCommiter.instance.queue);
 		Assert.Equal(("C100", score, 0), (r.gameName, r.gameScore, r.gameTime));
-		Assert.Equal(ResultCommiter.signParam(score.ToString(), "0", ui.calorie.text, r.playDateTime, r.key, "C100", "tok"), r.sign);
+		// the sign: the MD5 of score, time, calorie, date, key, course and token written one after another
+		string signed = score + "0" + ui.calorie.text + r.playDateTime + r.key + "C100tok";
+		Assert.Equal(Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(signed))).ToLowerInvariant(), r.sign);
 		Assert.Equal(3, r.photoString.Count);
 		Assert.Equal(File.ReadAllBytes(Application.persistentDataPath + "/GifCapture.gif"), Convert.FromBase64String(r.photoString[0]));
 		Assert.Equal(0x89, Convert.FromBase64String(r.photoString[1])[0]); // PNG
