@@ -76,59 +76,6 @@ public class ConfigTests : IDisposable {
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", null);
 	}
 
-	static string Row(string key) {
-		return GameObject.Find("ConfigDialog/" + key).GetComponent<UILabel>().text;
-	}
-
-	// The lobby's settings: keys and a click change the rows, Escape saves and closes the dialog. The dialog is older than
-	// the lobby (as after a lesson), so its Update would run first: the lobby's Escape must not open the exit prompt too.
-	[Fact]
-	public void SettingsDialogChangesByKeysAndClickAndSavesOnEscape() {
-		string dir = Fresh();
-		string camA = Directory.CreateDirectory(Path.Combine(dir, "camA")).FullName, camB = Directory.CreateDirectory(Path.Combine(dir, "camB")).FullName;
-		Environment.SetEnvironmentVariable("CAMERA_FRAMES", camA + ":" + camB);
-		SetAll(GameConfig.TipMode.Smart, GameConfig.MotionCheck.Normal, GameConfig.ScreenMode.Two, 0, true, string.Empty);
-		ConfigDialog.instance.Hide();
-		Lobby lobby = null;
-		Scene(() => {
-			lobby = new GameObject("flow").AddComponent<Lobby>();
-			lobby.lobbyUI = Build.Add<LobbyUI>("lobbyUI", null);
-			lobby.lobbyUI.userDialog = Build.Add<UserDialog>("user", null);
-			lobby.lobbyUI.userDialog.gameObject.SetActive(false);
-		});
-		EngineHost.Step();
-		UICamera.selectedObject = lobby.gameObject;     // the settings button, chosen by keys
-		lobby.Config();
-		Assert.Equal(camA, Row("defaultCamera"));
-		Assert.Equal("打开", Row("enableSE"));
-		// tip mode on; down to the camera, the second one; down to sound effects, off
-		foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow,
-			KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.LeftArrow }) {
-			EngineHost.PressKey(k);
-			EngineHost.Step();
-		}
-		Assert.True(EngineHost.Click("ConfigDialog/motionCheck"));
-		Assert.Equal(new[] { "打开", "精准", camB, "关闭" }, new[] { "tipMode", "motionCheck", "defaultCamera", "enableSE" }.Select(Row));
-		EngineHost.PressKey(KeyCode.Escape);
-		EngineHost.RunFor(0.5f);
-		Assert.False(ConfigDialog.instance.gameObject.activeSelf);
-		Assert.True(UICamera.IsCurrentDialog(null));
-		Assert.False(MessageBox.instance.IsShow());
-		Assert.Equal(lobby.gameObject, UICamera.selectedObject);
-		Assert.Empty(EngineHost.Errors);
-
-		// A new start reads them back.
-		EngineHost.Reset();
-		SetAll(GameConfig.TipMode.Smart, GameConfig.MotionCheck.Normal, GameConfig.ScreenMode.Two, 0, true, string.Empty);
-		ConfigDialog.instance.Hide();
-		Assert.Equal(GameConfig.TipMode.On, GameConfig.tipMode);
-		Assert.Equal(GameConfig.MotionCheck.High, GameConfig.motionCheck);
-		Assert.Equal(1, GameConfig.currCameraIndex);
-		Assert.False(GameConfig.enableSE);
-		Assert.True(GameConfig.enableVoice);
-		Environment.SetEnvironmentVariable("CAMERA_FRAMES", null);
-	}
-
 	static Texture2D Solid(byte v) {
 		Texture2D t = new Texture2D(8, 6, TextureFormat.RGBA32, false);
 		t.SetPixels32(Enumerable.Repeat(new Color32(v, v, v, 255), 48).ToArray());

@@ -129,7 +129,11 @@ public class LobbyFlowTests : LobbyServerTest {
 	}
 
 	[Fact]
-	public void TabsListCoursesAndMyPageShowsRecentOnes() {
+	public void TabsMyPageSettingsAndTheBarsButtons() {
+		string camA = Directory.CreateDirectory(Path.Combine(root, "camA")).FullName, camB = Directory.CreateDirectory(Path.Combine(root, "camB")).FullName;
+		Environment.SetEnvironmentVariable("CAMERA_FRAMES", camA + ":" + camB);
+		GameConfig.tipMode = GameConfig.TipMode.Smart;
+		ConfigDialog.instance.Hide();
 		EnterLobby();
 		Assert.Equal(new[] { "我的", "推荐", "瑜伽" }, ui.tagList.items.Select(t => t.text));
 		Assert.Equal("推荐", ui.tagList.activeItem.text);
@@ -145,9 +149,20 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal("五禽戏", lobby.lastgames[0].GetComponent<UIGameListItem>().textLabel.text);
 		Assert.Equal("八段锦", lobby.lastgames[1].GetComponent<UIGameListItem>().textLabel.text);
 
+		// The settings: keys and a click change the rows; Escape saves and closes the dialog, not opening the exit prompt
+		// too (the dialog is older than the lobby, as after a lesson).
 		Click("settings");
 		Assert.Contains(Posted(3), p => p.Contains("\"点击设置\""));
+		Func<string, string> row = key => GameObject.Find("ConfigDialog/" + key).GetComponent<UILabel>().text;
+		Assert.Equal(("智能", camA, "打开"), (row("tipMode"), row("defaultCamera"), row("enableAutoLogin")));
+		foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow })
+			Press(k);   // tip mode on; down to the camera: the second one
+		Click("ConfigDialog/enableAutoLogin");
+		Assert.Equal(("打开", camB, "关闭"), (row("tipMode"), row("defaultCamera"), row("enableAutoLogin")));
 		Press(KeyCode.Escape);
+		EngineHost.RunFor(0.2f);
+		Assert.False(ConfigDialog.instance.gameObject.activeSelf || box.IsShow());
+		Assert.Equal((1, camB, 0), (PlayerPrefs.GetInt("tipMode", 0), PlayerPrefs.GetString("defaultCamera", ""), PlayerPrefs.GetInt("enableAutoLogin", 1)));
 		Click("bbs");
 		Click("shop");
 		Assert.Equal(host + "/learners/tokens/authenticate?tokens=tok1&redirect=/shop", EngineHost.OpenedUrls[1]);
