@@ -1,10 +1,12 @@
 // The fitness scenes, laid out as the Inspector wires them (the tests build them here too): "NewGameUI", the
-// common UI and flow, and a level (in the game, a course's FitnessGame or ExerciseGame bundle scene).
+// common UI and flow, and a level (in the game, a course's FitnessGame or ExerciseGame bundle scene): the
+// Exercise's, or the hand-wave game's.
 using System;
 using HutongGames.PlayMaker;
 using OldMoatGames;
 using privodex.fenvitix.fs;
 using QUARORIO_EXERCISE;
+using TorraLor;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -28,11 +30,14 @@ public class FitnessScene {
 	public FitnessResult result;
 	public FitnessResultUI resultUI;
 	public PurchaseUI purchase;
+	public Transform level;
+	public mycontrol control;
 
 	// A level (ex: the Exercise's): its link objects, its camera plane (under "hitcon"), its sound.
 	public FitnessScene Level(bool ex, AudioClip clip) {
 		events = Add<receiveUIEvent>("receiveUIEvent");
-		Go("WebCamera", Go("hitcon").transform).AddComponent<MeshRenderer>();
+		level = Go("hitcon").transform;
+		Go("WebCamera", level).AddComponent<MeshRenderer>();
 		Add<Refactoring.uiControl>("MainControl");
 		sound = Add<QUARORIO_GAME1.soundControl>("soundControl");
 		sound.bgm = sound.gameObject.AddComponent<AudioSource>();
@@ -42,6 +47,32 @@ public class FitnessScene {
 			exercise = Add<Exercise_Control>("Exercise_UI");
 			exercise.cameraView = Add<RawImage>("view");
 			exercise.countLabel = Add<Text>("count");
+		}
+		return this;
+	}
+
+	// The hand-wave game's level (the "FitnessGame" bundle scene of "hitcon"): its control puts up the target (kept
+	// inactive under "targets") in the middle and on the left in turn; a target's two surfaces fade in and out.
+	public FitnessScene HandWave(AudioClip clip) {
+		Level(false, clip);
+		control = GameObject.Find("MainControl").AddComponent<mycontrol>();
+		control.soundcontrol = sound;
+		control.places = new[] { new Vector3(0, 20, 0), new Vector3(-5, 20, 0) };
+		Transform targets = Go("targets", level).transform;
+		handcontrol t = control.target = Go("target", targets, false).AddComponent<handcontrol>();
+		t.hand_eff = Go("effect", targets, false);
+		t.time_stay = 3;
+		t.m_diff = new Material(Shader.Find("Unlit/Texture"));
+		t.m_outside = new Material(Shader.Find("Unlit/Texture"));
+		t.ani = Add<Animation>("ani", t.transform).gameObject;
+		t.control = control.gameObject;
+		t.surfaces = new GameObject[2];
+		for (int i = 0; i < 2; i++) {
+			t.surfaces[i] = Add<MeshRenderer>("surface" + i, t.transform).gameObject;
+			t.surfaces[i].AddComponent<changeALPHA_once>();
+			changeALPHA_once fadeOut = t.surfaces[i].AddComponent<changeALPHA_once>();
+			fadeOut.from = 1;
+			fadeOut.to = 0;
 		}
 		return this;
 	}
@@ -56,6 +87,7 @@ public class FitnessScene {
 		Camera gifCam = Add<Camera>("GifCamera");
 		gifCam.gameObject.AddComponent<Record>().enabled = false;
 		game.gifCamera = gifCam;
+		game.finalCamRoot = Add<UIRoot>("finalCamRoot");
 
 		purchase = Add<PurchaseUI>("Purchase", canvas);
 		purchase.noCameraNotice = Go("noCamera", purchase.transform);

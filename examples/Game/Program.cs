@@ -25,6 +25,9 @@ class Program {
 		EngineHost.RegisterScene("Main", () => s = LobbyScene.Main());
 		EngineHost.RegisterScene("Loading", LobbyScene.Loading);
 		EngineHost.RegisterScene("Game", () => LessonScene.Game(false));
+		EngineHost.RegisterScene("NewGameUI", () => new FitnessScene().NewGameUI());
+		EngineHost.RegisterScene("FitnessGame", () => new FitnessScene().HandWave(null));
+		EngineHost.RegisterScene("ExerciseGame", () => new FitnessScene().Level(true, null).NewGameUI());
 		EngineHost.LoadScene("Main");
 		Wait(seconds);
 		for (string line; (line = Console.ReadLine()) != null; ) {

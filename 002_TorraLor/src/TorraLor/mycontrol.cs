@@ -1,5 +1,6 @@
-// The hand-wave game's control (gaps/own.md 2.9): handcontrol targets score through it, into the common game UI's
-// score (FitnessGameLogical.gameScore).
+// The hand-wave game's control on "MainControl" (gaps/own.md 2.9): Loading hands it the game ("StartHelp") and it
+// hands the flow back; while the session runs it puts up handcontrol targets, one at a time at its places in turn,
+// which score through it into the common game UI's score (FitnessGameLogical.gameScore).
 using UnityEngine;
 
 namespace TorraLor
@@ -9,6 +10,31 @@ namespace TorraLor
 		public QUARORIO_GAME1.soundControl soundcontrol;
 		public int plusScore = 100;
 		public int minusScore = 50;
+		// the target the level holds (inactive), put up at each place in turn
+		public handcontrol target;
+		public Vector3[] places;
+		handcontrol current;
+		int next;
+
+		// Loading turned the flow's object off once the level was in: it is turned on again and the game starts
+		// (calibration, then the session).
+		void StartHelp()
+		{
+			FitnessGameLogical.instance.gameObject.SetActive(true);
+			FitnessGameLogical.instance.StartGame();
+		}
+
+		// While the session runs, the next target goes up when the last one is gone.
+		void Update()
+		{
+			if (current || !FitnessGameLogical.instance || FitnessGameLogical.instance.fsm.ActiveStateName != "Gaming")
+				return;
+			current = Instantiate(target);
+			current.transform.parent = target.transform.parent;
+			current.transform.position = places[next++ % places.Length];
+			current.gameObject.SetActive(true);
+			current.restart();
+		}
 
 		// a target waved away
 		public void score_plus()
