@@ -12,7 +12,8 @@ using UnityEngine.UI;
 using static Build;
 
 public class FitnessScene {
-	// A PlayMaker action that runs a call when its state is entered (the pause dialog's FSM calls ShowPause).
+	// A PlayMaker action that runs a call when its state is entered (the pause dialog's FSM calls ShowPause; the
+	// flow ends the calibration).
 	class Call : FsmStateAction {
 		Action a;
 		public Call(Action a) { this.a = a; }
@@ -164,13 +165,18 @@ public class FitnessScene {
 		fsm.AddState("Start");
 		fsm.AddState("AdjustLeft", new LogicalFlowCaller(left));
 		fsm.AddState("AdjustRight", new LogicalFlowCaller(right));
+		// The right ring's end (an animation event in the game) ends the calibration.
+		fsm.AddState("AdjustEnd", new Call(() => { game.endDisappearRight(); fsm.SendEvent("Next"); }));
 		fsm.AddState("Gaming", new LogicalFlowCaller(gaming));
 		fsm.AddState("Result", new LogicalFlowCaller(result));
 		fsm.AddState("Pause", new LogicalFlowCaller(pause));
 		fsm.AddState("Quit");
 		fsm.AddTransition("Start", "Next", "AdjustLeft");
 		fsm.AddTransition("AdjustLeft", "Next", "AdjustRight");
-		fsm.AddTransition("AdjustRight", "Next", "Gaming");
+		fsm.AddTransition("AdjustLeft", "Pause", "Pause");
+		fsm.AddTransition("AdjustRight", "Next", "AdjustEnd");
+		fsm.AddTransition("AdjustRight", "Pause", "Pause");
+		fsm.AddTransition("AdjustEnd", "Next", "Gaming");
 		fsm.AddTransition("Gaming", "Result", "Result");
 		fsm.AddTransition("Gaming", "Pause", "Pause");
 		fsm.AddTransition("Pause", "Next", "Quit");
