@@ -94,6 +94,7 @@ public class FitnessScene {
 		purchase.noCameraNotice = Go("noCamera", purchase.transform);
 		purchase.notPaidNotice = Go("notPaid", purchase.transform);
 		purchase.startButton = Add<Button>("start", purchase.transform);
+		purchase.startButton.onClick.AddListener(purchase.StartGame);
 		purchase.gameObject.SetActive(false);
 		Image ring = Add<Image>("ring", canvas);
 		left = logic.AddComponent<AdjustLeft>();
@@ -159,7 +160,9 @@ public class FitnessScene {
 		resultUI.scoreLabel = Add<Text>("scoreLabel", r);
 		resultUI.calorieLabel = Add<Text>("calorieLabel", r);
 		resultUI.rankItems = new[] { new FitnessResultUI.RankItem { level = Add<Image>("rank", r), plus = Add<Image>("plus", r) } };
-		resultUI.commitButton = Add<Button>("commit", r).gameObject;
+		Button commit = Add<Button>("commit", r);
+		commit.onClick.AddListener(result.Commit);
+		resultUI.commitButton = commit.gameObject;
 		resultUI.commitButtonLabel = resultUI.commitButton.AddComponent<Text>();
 
 		fsm.AddState("Start");
