@@ -66,8 +66,11 @@ public class MessageBox : MonoBehaviour
 	}
 
 	void Update() {
-		if (escCancel && Input.GetKeyDown(KeyCode.Escape))
+		if (escCancel && Input.GetKeyDown(KeyCode.Escape)) {
+			// The key is used up: what runs after the box in this frame (a game resumed by Cancel) does not see it.
+			Input.ResetInputAxes();
 			OnCancel();
+		}
 	}
 
 	void Show(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel) {
@@ -78,6 +81,8 @@ public class MessageBox : MonoBehaviour
 		this.onOk = onOk;
 		this.onCancel = onCancel;
 		if (!IsShow()) {
+			// The key that opened the box is used up: the box does not take it as Cancel in the same frame.
+			Input.ResetInputAxes();
 			UICamera.PushSelection(gameObject);
 			gameObject.SetActive(true);
 		}

@@ -32,6 +32,10 @@ namespace UnityEngine {
 			return down.Contains(key);
 		}
 		public static bool anyKeyDown { get { return down.Count > 0; } }
+		// No key is down for the rest of the frame.
+		public static void ResetInputAxes() {
+			down.Clear();
+		}
 	}
 
 	// No window: the host sets the screen size (EngineHost.SetScreenSize; 1280 x 720 by default).
