@@ -43,6 +43,9 @@ public class TortaLinCamera : MonoBehaviour
 	public State currentState {
 		get { return state; }
 		set {
+			// Closing lets go of a camera that did not open too, so a later session does not pass calibration for it.
+			if (value == State.NC_CLOSE)
+				disable = false;
 			if (value == state)
 				return;
 			state = value;
