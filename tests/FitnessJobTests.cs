@@ -3,14 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using QUARORIO_EXERCISE;
-using QUARORIO_GAME1.uiControl;
 using TorraLor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Build;
 
-// Issue 7's jobs, driven through the fitness scene ("NewGameUI" with a level, or the Exercise's) as the example lays it out.
+// Issue 7's and 12's jobs, driven through the fitness scenes as the example registers them: "NewGameUI" with the
+// hand-wave level ("FitnessGame"), or the Exercise's "ExerciseGame".
 public class FitnessJobTests : IDisposable {
 	FitnessScene s;
 	PlayMakerFSM fsm => s.fsm;
@@ -24,6 +23,7 @@ public class FitnessJobTests : IDisposable {
 	Exercise_Control exercise => s.exercise;
 	QUARORIO_GAME1.soundControl sound => s.sound;
 	AudioClip clip;
+	DownloadableGame course;
 	List<string> heard = new List<string>();
 
 	// Nothing the scripts ran threw or logged an engine error.
@@ -38,46 +38,44 @@ public class FitnessJobTests : IDisposable {
 		return FitnessRig.Square(29, 2, 36)(k, x, y) || FitnessRig.Square(104, 2, 36)(k, x, y);
 	}
 
-	// The course, launched as the lobby launches it. The Exercise (type 3) goes through Loading, which loads the
-	// course's ExerciseGame bundle scene and sets it up. A fitness game's level is set up here as Loading sets it
-	// up, since Loading then hands it to the level's own scripts (in the course's bundle, not in this code).
+	// The course, launched from its lobby tile as the lobby launches it, through Loading: the Exercise (type 3) loads
+	// its ExerciseGame bundle scene; a fitness game loads "NewGameUI" and its FitnessGame bundle scene, the hand-wave
+	// level, whose control Loading hands the game to.
 	void Course(string level, bool paid, Func<int, int, int, bool> frames) {
 		FitnessRig.Reset();
-		s = null;
 		bool ex = level == "Exercise";
-		Hashtable h = new Hashtable { { "code", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } };
-		DownloadableGame g = new DownloadableGame(h);
-		GameManager.gamelist["fitness"] = new List<DownloadableGame> { g };
+		Hashtable h = new Hashtable { { "code", "C4" }, { "id", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } };
+		course = new DownloadableGame(h);
+		GameManager.gamelist["fitness"] = new List<DownloadableGame> { course };
 		GameConfig.usegif = GameConfig.enableUseGif = GameConfig.enableUpload = GameConfig.enableSE = GameConfig.enableBGM = true;
 		GameConfig.enableKeboard = false;
 		AdjustLeft.useCameraTexture = false;
 		clip = MovieTexture.FromFolder(FitnessRig.Sees(frames), 15).audioClip;
-		Action<bool> build = level1 => {
-			s = new FitnessScene().Level(level1, clip).NewGameUI();
-			s.events.onGame.AddListener(() => heard.Add("game"));
-			s.events.onResult.AddListener(() => heard.Add("result"));
-			s.events.onReturnToGame.AddListener(() => heard.Add("resume"));
+		Action<FitnessScene> listen = f => {
+			f.events.onGame.AddListener(() => heard.Add("game"));
+			f.events.onResult.AddListener(() => heard.Add("result"));
+			f.events.onReturnToGame.AddListener(() => heard.Add("resume"));
 		};
-		if (ex) {
-			string dir = Directory.CreateDirectory(Application.persistentDataPath + "/GameInstall/m4").FullName;
-			File.WriteAllBytes(dir + "/ExerciseGame.unity3d", new byte[1]);
-			EngineHost.RegisterScene("Loading", LobbyScene.Loading);
-			EngineHost.RegisterScene("ExerciseGame", () => build(true));
-			LessonRig.Item(g).Dotrain(null);
-			for (int i = 0; i < 30 && (s == null || GameObject.Find("Loading") != null); i++)
-				EngineHost.Step(0.05f);
-			return;
-		}
-		Loading.loadGameCode = "L4";
-		Loading.myGameCode = "C4";
-		Loading.nextLevel = level;
-		FitnessGaming.disableESC = false;
-		AdjustLeft.useMainUIElementsInGame = true;
-		AdjustRight.adjustEndEventTarget = null;
-		EngineHost.RegisterScene("NewGameUI", () => build(false));
-		EngineHost.LoadScene("NewGameUI");
-		gaming.showMainUI = true;
-		Refactoring.uiControl.instance.MyUI_init(60, ScoreType.score, LevelType.unable, LevelMode.normal, TimingType.countdown, AddMode.smooth, new[] { 1000, 2000 });
+		string dir = Directory.CreateDirectory(Application.persistentDataPath + "/GameInstall/m4").FullName;
+		File.WriteAllBytes(dir + (ex ? "/ExerciseGame.unity3d" : "/FitnessGame.unity3d"), new byte[1]);
+		EngineHost.RegisterScene("Main", () => {});
+		EngineHost.RegisterScene("Loading", LobbyScene.Loading);
+		EngineHost.RegisterScene("ExerciseGame", () => listen(s = new FitnessScene().Level(true, clip).NewGameUI()));
+		EngineHost.RegisterScene("NewGameUI", () => s = new FitnessScene().NewGameUI());
+		EngineHost.RegisterScene("FitnessGame", () => listen(s.HandWave(clip)));
+		Launch();
+	}
+
+	void Launch() {
+		s = null;
+		LessonRig.Item(course).Dotrain(null);
+		for (int i = 0; i < 30 && (s == null || GameObject.Find("Loading") != null); i++)
+			EngineHost.Step(0.05f);
+	}
+
+	static void Press(KeyCode key) {
+		EngineHost.PressKey(key);
+		EngineHost.Step(0.05f);
 	}
 
 	// Steps until the flow is in that state (at most 10 s).
@@ -88,20 +86,11 @@ public class FitnessJobTests : IDisposable {
 	}
 
 	[Fact]
-	public void CalibrationFillsEachRingWhileItsHandWaves() {
-		Course("Exercise", false, Hands);
+	public void CalibrationFillsEachRingThenTheExerciseCountsMovesUntilTimeIsUp() {
+		// The left hand waves; the right one is still until the player waves it.
+		Course("Exercise", true, FitnessRig.Square(29, 2, 36));
 		// Loading gave the session the course's minutes ("time=1") and made the Exercise hear the calibration's end.
 		Assert.Equal((60f, exercise.gameObject), (gaming.gameTime, AdjustRight.adjustEndEventTarget));
-		EngineHost.RunFor(1.5f);
-		Assert.Equal("AdjustLeft", fsm.ActiveStateName);
-		Assert.True(purchase.notPaidNotice.activeSelf && !purchase.startButton.gameObject.activeSelf);
-		Assert.Equal(TortaLinCamera.State.NC_CLOSE, Cam.currentState);
-		purchase.BackToLobby();
-		EngineHost.Step();
-		Assert.Equal("Main", EngineHost.ActiveSceneName);
-
-		// Paid, with a camera: the left hand waves; the right one is still until the player waves it.
-		Course("Exercise", true, FitnessRig.Square(29, 2, 36));
 		RunTo("AdjustLeft");
 		Assert.Equal(new Rect(110, 125, 74, 74), Cam.shakeAreas[0].position);
 		Assert.Same(Cam.cameraTexture, exercise.cameraView.texture);
@@ -129,12 +118,9 @@ public class FitnessJobTests : IDisposable {
 		Assert.Equal("AdjustRight", fsm.ActiveStateName);
 		RunTo("Gaming");
 
-		// The game ends the calibration: the waiting Exercise hears it once, then counts the player's moves.
-		game.endDisappearRight();
-		Assert.Equal("0", exercise.countLabel.text);
-		exercise.countLabel.text = "-";
-		game.endDisappearRight();
-		Assert.Equal("-", exercise.countLabel.text);
+		// The flow's step after the right ring ended the calibration: the waiting Exercise heard it (once) and counts
+		// the player's moves.
+		Assert.Equal(("0", null), (exercise.countLabel.text, AdjustRight.adjustEndEventTarget));
 		Cam.currentState = TortaLinCamera.State.NC_CLOSE;
 		FitnessRig.Sees((k, x, y) => FitnessRig.Square(104 + 2 * Math.Min(k % 8, 3), 0, 36)(k, x, y));
 		Cam.currentState = TortaLinCamera.State.NC_OPEN;
@@ -150,6 +136,7 @@ public class FitnessJobTests : IDisposable {
 	[Fact]
 	public void SessionCountsDownTakesPhotosAndEndsInResult() {
 		Course("hitcon", true, Hands);
+		// Loading handed the game to the level's control, which handed the flow back: calibration starts.
 		RunTo("AdjustLeft");
 		Assert.Contains("game", heard);
 		RunTo("Gaming");
@@ -188,28 +175,29 @@ public class FitnessJobTests : IDisposable {
 	}
 
 	[Fact]
-	public void PauseFreezesResumesAndExitQueuesAZeroResult() {
+	public void EscapePausesCalibrationAndTheSessionAndExitQueuesAZeroResult() {
 		Course("hitcon", true, Hands);
-		EngineHost.RunFor(0.5f);
-		game.Pause();
-		EngineHost.Step();
-		Assert.Equal("Start", fsm.ActiveStateName);
+		// Escape pauses calibration too; Escape on the dialog resumes it.
+		RunTo("AdjustLeft");
+		Press(KeyCode.Escape);
+		Assert.Equal(("Pause", 0f, "暂停"), (fsm.ActiveStateName, Time.timeScale, MessageBox.instance.message));
+		Press(KeyCode.Escape);
+		Assert.Equal(("AdjustLeft", 1f, false), (fsm.ActiveStateName, Time.timeScale, MessageBox.instance.IsShow()));
 		RunTo("Gaming");
 		EngineHost.RunFor(1f);
-		game.Pause();
+		// The dialog (made in the first pause) runs after the flow: the Escape that shows it again is not its Cancel.
+		Press(KeyCode.Escape);
 		Assert.Equal("Pause", fsm.ActiveStateName);
-		Assert.Equal(0f, Time.timeScale);
-		Assert.Equal("暂停", MessageBox.instance.message);
 		float t = gaming.currTime;
 		EngineHost.RunFor(1f);
 		Assert.Equal(t, gaming.currTime);
-		MessageBox.instance.OnCancel();
+		Press(KeyCode.Escape);
 		Assert.Equal(("Gaming", 1f), (fsm.ActiveStateName, Time.timeScale));
 		Assert.Contains("resume", heard);
 		EngineHost.RunFor(0.5f);
 		Assert.True(gaming.currTime > t);
 
-		game.Pause();
+		Press(KeyCode.Escape);
 		MessageBox.instance.OnOk();
 		Assert.Equal(TortaLinCamera.State.NC_CLOSE, Cam.currentState);
 		EngineHost.Step();
@@ -217,15 +205,22 @@ public class FitnessJobTests : IDisposable {
 		Assert.Equal((0, 0, 0, "C4"), (r.gameScore, r.calorie, r.gameTime, r.gameName));
 		Assert.Equal(ResultCommiter.signParam("0", "0", "0", r.playDateTime, r.key, "C4", r.token), r.sign);
 		Assert.Equal(("Main", "Loading"), (Loading.nextLevel, EngineHost.ActiveSceneName));
+
+		// Played again, the dialog runs before the new flow: the Escape it takes as Cancel does not pause again.
+		Launch();
+		RunTo("Gaming");
+		Press(KeyCode.Escape);
+		Press(KeyCode.Escape);
+		Assert.Equal("Gaming", fsm.ActiveStateName);
 	}
 
 	[Fact]
 	public void ResultAddsTimeRanksStampsAndCommits() {
 		Course("hitcon", true, Hands);
 		RunTo("Gaming");
-		game.changeColorAndScore(8000);
 		// Ended by hand after 34.05 s of the minute: 25 unused whole seconds.
 		EngineHost.RunFor(34.02f, 0.05f);
+		game.changeColorAndScore(8000);
 		EngineHost.PressKey(KeyCode.E);
 		EngineHost.Step(0.05f);
 		Assert.Equal("Result", fsm.ActiveStateName);
@@ -241,7 +236,7 @@ public class FitnessJobTests : IDisposable {
 		Assert.Contains("result", heard);
 		Assert.All(new[] { 0, 1 }, i => Assert.True(resultUI.photos[i].photo.texture is RenderTexture && resultUI.photos[i].select.isOn));
 
-		result.Commit();
+		EngineHost.Click("commit");
 		Assert.Equal("上传中", resultUI.commitButtonLabel.text);
 		Assert.False(resultUI.commitButton.GetComponent<Button>().interactable);
 		EngineHost.RunFor(0.3f);
@@ -249,59 +244,73 @@ public class FitnessJobTests : IDisposable {
 		Assert.Equal((score, calorie, 1, "C4"), (r.gameScore, r.calorie, r.gameTime, r.gameName));
 		Assert.Equal(3, r.photoString.Count);
 		Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Application.persistentDataPath + "/GifCapture.gif")), r.photoString[0]);
-		Assert.Equal(("Main", "Loading"), (Loading.nextLevel, EngineHost.ActiveSceneName));
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
 	}
 
-	// A target at x: its two surfaces fade with two changeALPHA_once each.
-	handcontrol Target(float x) {
-		Material m = new Material(Shader.Find("Unlit/Texture"));
-		handcontrol t = Add<handcontrol>("target");
-		t.transform.position = new Vector3(x, 20, 0);
-		t.hand_eff = Go("effect", null, false);
-		t.time_stay = 3;
-		t.m_diff = t.m_outside = m;
-		t.ani = Add<Animation>("ani", t.transform).gameObject;
-		t.control = GameObject.Find("MainControl");
-		t.surfaces = new GameObject[2];
-		for (int i = 0; i < 2; i++) {
-			t.surfaces[i] = Add<MeshRenderer>("surface" + i, t.transform).gameObject;
-			t.surfaces[i].AddComponent<changeALPHA_once>();
-			changeALPHA_once fadeOut = t.surfaces[i].AddComponent<changeALPHA_once>();
-			fadeOut.from = 1;
-			fadeOut.to = 0;
-		}
-		t.restart();
-		return t;
+	// The target the level's control put up.
+	static handcontrol Target() {
+		return Assert.Single(UnityEngine.Object.FindObjectsOfType<handcontrol>());
 	}
 
 	[Fact]
-	public void HandWaveTargetScoresOrDeducts() {
-		// A target at x 0 watches (280,200) and (370,200): the hands there move towards each other.
+	public void HandWaveLevelPutsUpTargetsThatScoreOrDeduct() {
+		// The middle target watches (280,200) and (370,200): the hands there move towards each other.
 		Course("hitcon", true, (k, x, y) => Hands(k, x, y) || FitnessRig.Square(72, 1, 56)(k, x, y) || FitnessRig.Square(105, -1, 56)(k, x, y));
 		RunTo("Gaming");
-		mycontrol control = GameObject.Find("MainControl").AddComponent<mycontrol>();
-		control.soundcontrol = sound;
-		handcontrol hit = Target(0);
+		EngineHost.Step();
+		handcontrol hit = Target();
 		Assert.Equal(3, Cam.shakeAreas.Count);
 		Assert.Equal(new Rect(370, 200, 80, 80), Cam.shakeAreas[1].position);
 		EngineHost.RunFor(2f);
 		Assert.True(hit == null);
-		Assert.Single(Cam.shakeAreas);
 		Assert.Equal(100, game.gameScore);
 		Assert.Same(clip, sound.effect.clip);
 		Assert.Equal("100", gaming.scoreUI.scoreLabel.text);
 
-		// A target where nothing moves runs out: the score drops and the bar flashes.
-		handcontrol miss = Target(-5);
+		// The next one goes up on the left, where nothing moves: it runs out, the score drops and the bar flashes.
+		handcontrol miss = Target();
+		Assert.Equal(new Rect(90, 200, 80, 80), Cam.shakeAreas[1].position);
 		Animation ani = miss.ani.GetComponent<Animation>();
-		EngineHost.RunFor(3.2f);
+		EngineHost.RunFor(2f);
 		Assert.True(ani.isPlaying);
-		EngineHost.RunFor(0.5f);
-		Assert.False(ani.isPlaying);
+		for (int i = 0; i < 60 && game.gameScore == 100; i++)
+			EngineHost.Step();
 		Assert.Equal(50, game.gameScore);
+		Assert.False(ani.isPlaying);
 		Assert.Equal(Color.red, gaming.progress.fillRect.GetComponent<Image>().color);
-		EngineHost.RunFor(0.5f);
+		EngineHost.RunFor(0.6f);
 		Assert.True(miss == null);
-		Assert.Single(Cam.shakeAreas);
+	}
+
+	[Fact]
+	public void AnUnpaidCourseStopsAtItsNoticeEvenAfterASessionWhoseCameraDidNotOpen() {
+		// The camera, opened in calibration, has an empty folder: calibration passes without it. The player leaves.
+		Course("hitcon", true, Hands);
+		Environment.SetEnvironmentVariable("CAMERA_FRAMES", MotionRig.Temp());
+		RunTo("Gaming");
+		Press(KeyCode.Escape);
+		MessageBox.instance.OnOk();
+		EngineHost.RunFor(0.5f);
+
+		// Then an unpaid course (of the same package) stops at its notice.
+		course = new DownloadableGame(new Hashtable { { "code", "C3" }, { "id", "C3" }, { "layout_id", "L3" }, { "name", "定位" }, { "md5", "m4" }, { "type", 5 }, { "param", "time=1" } });
+		GameManager.gamelist["fitness"].Add(course);
+		Launch();
+		RunTo("AdjustLeft");
+		EngineHost.RunFor(3f);
+		Assert.Equal("AdjustLeft", fsm.ActiveStateName);
+		Assert.True(purchase.notPaidNotice.activeSelf && !purchase.startButton.gameObject.activeSelf);
+		Assert.Equal(TortaLinCamera.State.NC_CLOSE, Cam.currentState);
+		Press(KeyCode.Escape);
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Main", EngineHost.ActiveSceneName);
+
+		// A paid course with no camera goes on from its notice's start button.
+		Course("hitcon", true, Hands);
+		Environment.SetEnvironmentVariable("CAMERA_FRAMES", null);
+		RunTo("AdjustLeft");
+		Assert.True(purchase.noCameraNotice.activeSelf);
+		EngineHost.Click("start");
+		RunTo("Gaming");
 	}
 }
