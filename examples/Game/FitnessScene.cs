@@ -79,6 +79,7 @@ public class FitnessScene {
 	}
 
 	public FitnessScene NewGameUI() {
+		Add<UICamera>("UICamera");
 		Transform canvas = Add<CanvasScaler>("Canvas").transform;
 		GameObject logic = Go("FitnessLogic");
 		fsm = logic.AddComponent<PlayMakerFSM>();

@@ -67,6 +67,7 @@ public class LessonScene {
 	// The "Game" scene; oldTutorial puts the Tutorial step where TaiChiTutorial is.
 	public static LessonScene Game(bool oldTutorial) {
 		LessonScene s = new LessonScene();
+		Add<UICamera>("UICamera");
 		Transform canvas = Add<CanvasScaler>("Canvas", null).transform;
 		s.detector = Add<MotionDetector>("Detector", null);
 		Add<ScreenShot>("ScreenShot", null);
