@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// The game's settings and the signed-in user (gaps/own.md 2.3). Sign-in is not part of this code:
+// The game's settings and the signed-in user. Sign-in is not part of this code:
 // the server comes from the setting API_HOST and the user from USER_TOKEN and USER_NAME.
 public class BrarezaSetting
 {
@@ -21,8 +21,10 @@ public class BrarezaSetting
 	public User _currUser;
 
 	// API base URL without a trailing '/'.
-	public static string currApiHost {
-		get {
+	public static string currApiHost
+	{
+		get
+		{
 			string host = Environment.GetEnvironmentVariable("API_HOST");
 			if (string.IsNullOrEmpty(host))
 				host = "http://127.0.0.1:8080";
@@ -31,18 +33,22 @@ public class BrarezaSetting
 	}
 
 	// Root of GameInstall/ (the same folder other files reach through Application.persistentDataPath).
-	public static string gameDataPath {
+	public static string gameDataPath
+	{
 		get { return Application.persistentDataPath; }
 	}
 
 	// The screen's width over its height, for MainGameUI.ActiveTutorial(float).
-	public static float Aspect {
+	public static float Aspect
+	{
 		get { return (float)Screen.width / Screen.height; }
 	}
 
 	// Made from the settings on first use (and again after _currUser is set to null).
-	public static User currUser {
-		get {
+	public static User currUser
+	{
+		get
+		{
 			if (instance._currUser == null)
 				instance._currUser = new User(Environment.GetEnvironmentVariable("USER_TOKEN") ?? string.Empty, Environment.GetEnvironmentVariable("USER_NAME") ?? string.Empty);
 			return instance._currUser;

@@ -1,4 +1,4 @@
-// The fitness games' rank table (gaps/own.md 2.5): the grade of a score, with the thresholds of FitnessGameLogical.setScoreRanking.
+// The fitness games' rank table: the grade of a score, with the thresholds of FitnessGameLogical.setScoreRanking.
 namespace QUARORIOUtils
 {
 	public class FitnessGameInformation

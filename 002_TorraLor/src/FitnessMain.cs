@@ -1,4 +1,4 @@
-// The fitness games' entry (gaps/own.md 2.9): startStateEvent names the event the game's flow starts with next
+// The fitness games' entry: startStateEvent names the event the game's flow starts with next
 // time; QuitGame sets "LobbyMain" to go back to the lobby.
 public class FitnessMain
 {

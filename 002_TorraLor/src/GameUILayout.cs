@@ -1,10 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace privodex.fenvitix.fs {
+namespace privodex.fenvitix.fs
+{
 	// One training layout of the session UI (one per screen mode). Its first three children are the
 	// background, the second camera view and the user camera view, in that order (GameStart.Restart).
-	public class GameUILayout : MonoBehaviour {
+	public class GameUILayout : MonoBehaviour
+	{
 		public GameObject title;
 		public RawImage userCam;
 		public RawImage otherUserCam;

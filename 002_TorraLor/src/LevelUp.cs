@@ -1,4 +1,4 @@
-// The fitness games' level-up notice (gaps/own.md 2.9): shows "LEVEL n" for showTime seconds.
+// The fitness games' level-up notice: shows "LEVEL n" for showTime seconds.
 using UnityEngine;
 using UnityEngine.UI;
 

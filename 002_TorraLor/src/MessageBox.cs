@@ -25,9 +25,12 @@ public class MessageBox : MonoBehaviour
 	UILabel okButton;
 	UILabel cancelButton;
 
-	public static MessageBox instance {
-		get {
-			if (_instance == null) {
+	public static MessageBox instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
 				GameObject go = new GameObject("MessageBox");
 				Object.DontDestroyOnLoad(go);
 				_instance = go.AddComponent<MessageBox>();
@@ -42,45 +45,54 @@ public class MessageBox : MonoBehaviour
 	}
 
 	// The title of the next box.
-	public void SetTitle(string t) {
+	public void SetTitle(string t)
+	{
 		title = t;
 	}
 
-	public void ShowOK(string msg, string okText, ClickHandler onOk) {
+	public void ShowOK(string msg, string okText, ClickHandler onOk)
+	{
 		Show(msg, okText, null, onOk, null);
 	}
 
-	public void ShowOkCancel(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel) {
+	public void ShowOkCancel(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel)
+	{
 		Show(msg, okText, cancelText, onOk, onCancel);
 	}
 
-	public bool IsShow() {
+	public bool IsShow()
+	{
 		return gameObject.activeSelf;
 	}
 
-	public void OnOk() {
+	public void OnOk()
+	{
 		ClickHandler h = onOk;
 		Close();
 		if (h != null)
 			h();
 	}
 
-	public void OnCancel() {
+	public void OnCancel()
+	{
 		ClickHandler h = onCancel;
 		Close();
 		if (h != null)
 			h();
 	}
 
-	void Update() {
-		if (escCancel && Input.GetKeyDown(KeyCode.Escape)) {
+	void Update()
+	{
+		if (escCancel && Input.GetKeyDown(KeyCode.Escape))
+		{
 			// The key is used up: what runs after the box in this frame (a game resumed by Cancel) does not see it.
 			Input.ResetInputAxes();
 			OnCancel();
 		}
 	}
 
-	void Show(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel) {
+	void Show(string msg, string okText, string cancelText, ClickHandler onOk, ClickHandler onCancel)
+	{
 		alignLeft = msg.StartsWith(LeftMark);
 		message = alignLeft ? msg.Substring(LeftMark.Length) : msg;
 		this.okText = okText;
@@ -90,7 +102,8 @@ public class MessageBox : MonoBehaviour
 		okButton.text = okText;
 		cancelButton.text = cancelText ?? string.Empty;
 		cancelButton.gameObject.SetActive(cancelText != null);
-		if (!IsShow()) {
+		if (!IsShow())
+		{
 			// The key that opened the box is used up: the box does not take it as Cancel in the same frame.
 			Input.ResetInputAxes();
 			UICamera.PushSelection(gameObject);
@@ -108,8 +121,10 @@ public class MessageBox : MonoBehaviour
 		return b.AddComponent<UILabel>();
 	}
 
-	void Close() {
-		if (IsShow()) {
+	void Close()
+	{
+		if (IsShow())
+		{
 			gameObject.SetActive(false);
 			UICamera.PopSelection();
 		}

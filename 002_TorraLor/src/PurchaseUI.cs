@@ -5,7 +5,8 @@ using UnityEngine.UI;
 // The notice shown instead of a session when the course is not paid or no camera is there. Its back
 // button leaves for the lobby; its start button goes on without a camera, and only for a paid course:
 // an unpaid course stops here.
-public class PurchaseUI : MonoBehaviour {
+public class PurchaseUI : MonoBehaviour
+{
 	public GameObject noCameraNotice;
 	public GameObject notPaidNotice;
 	public Button startButton;
@@ -15,7 +16,8 @@ public class PurchaseUI : MonoBehaviour {
 
 	bool paid;
 
-	public void SetNoCameraPaidValue(bool noCamera, bool paid) {
+	public void SetNoCameraPaidValue(bool noCamera, bool paid)
+	{
 		this.paid = paid;
 		notPaidNotice.SetActive(!paid);
 		noCameraNotice.SetActive(paid && noCamera);
@@ -23,12 +25,14 @@ public class PurchaseUI : MonoBehaviour {
 	}
 
 	// Back button.
-	public void BackToLobby() {
+	public void BackToLobby()
+	{
 		if (OnBackTolobby != null) OnBackTolobby();
 	}
 
 	// Start button.
-	public void StartGame() {
+	public void StartGame()
+	{
 		if (paid && OnStartGame != null) OnStartGame();
 	}
 }

@@ -1,4 +1,4 @@
-// The fitness games' score display (gaps/own.md 2.9): with tween the number counts to the new score in tweenTime seconds.
+// The fitness games' score display: with tween the number counts to the new score in tweenTime seconds.
 using UnityEngine;
 using UnityEngine.UI;
 

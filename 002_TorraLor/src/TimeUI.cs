@@ -1,4 +1,4 @@
-// The fitness games' clock (gaps/own.md 2.9): shows minutes and seconds as "mm:ss".
+// The fitness games' clock: shows minutes and seconds as "mm:ss".
 using UnityEngine;
 using UnityEngine.UI;
 

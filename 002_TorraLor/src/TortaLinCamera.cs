@@ -1,4 +1,4 @@
-// The fitness games' camera (gaps/own.md 2.9): setting currentState opens or closes the NativeCamera device with the
+// The fitness games' camera: setting currentState opens or closes the NativeCamera device with the
 // options set before it; while open, each frame it shows the picture in cameraTexture and measures every shake area.
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,9 +40,11 @@ public class TortaLinCamera : MonoBehaviour
 	bool kinectOpened;
 	NSize size;
 
-	public State currentState {
+	public State currentState
+	{
 		get { return state; }
-		set {
+		set
+		{
 			// Closing lets go of a camera that did not open too, so a later session does not pass calibration for it.
 			if (value == State.NC_CLOSE)
 				disable = false;
@@ -62,16 +64,20 @@ public class TortaLinCamera : MonoBehaviour
 	{
 		int ret;
 		kinectOpened = useKinectAsWebCamera;
-		if (kinectOpened) {
+		if (kinectOpened)
+		{
 			size = new NSize(640, 480);
 			ret = Kinect.open(0, KinectSize.KS_640X480, false);
-		} else {
+		}
+		else
+		{
 			size = GameConfig.camerasize == 1 ? new NSize(960, 720) : new NSize(640, 480);
 			ret = NCamera.open(useFrontCamera ? GameConfig.currCameraIndex : 0, size, true);
 			size = NCamera.size;
 		}
 		disable = ret != 0;
-		if (disable) {
+		if (disable)
+		{
 			Debug.Log("TortaLinCamera: the camera did not open (" + ret + ")");
 			state = State.NC_CLOSE;
 			return;
@@ -89,13 +95,17 @@ public class TortaLinCamera : MonoBehaviour
 
 	void close()
 	{
-		if (kinectOpened) {
+		if (kinectOpened)
+		{
 			Kinect.close();
 			NCamera.closeWebcamTexture();
-		} else {
+		}
+		else
+		{
 			NCamera.close();
 		}
-		foreach (ShakeArea a in shakeAreas) {
+		foreach (ShakeArea a in shakeAreas)
+		{
 			a.shake = 0;
 			a.direction = new Vector2(0, 0);
 		}
@@ -117,7 +127,8 @@ public class TortaLinCamera : MonoBehaviour
 
 		// The motion is kept unmirrored, so a mirrored picture's area is looked up on the other side.
 		float s = size.w / 640f;
-		foreach (ShakeArea a in shakeAreas) {
+		foreach (ShakeArea a in shakeAreas)
+		{
 			Rect r = a.position;
 			float x = isMirror ? 640 - r.x - r.width : r.x;
 			NPoint c, d;

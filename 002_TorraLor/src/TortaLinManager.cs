@@ -1,4 +1,4 @@
-// The fitness games' camera manager (gaps/own.md 2.9): one object, made on first use and kept across scenes, that holds the web camera and the Kinect.
+// The fitness games' camera manager: one object, made on first use and kept across scenes, that holds the web camera and the Kinect.
 using UnityEngine;
 using Kinect = NativeCamera.Kinect;
 
@@ -15,9 +15,12 @@ public class TortaLinManager : MonoBehaviour
 	public TortaLinCamera webCamera;
 	public KinectSensor kinect = new KinectSensor();
 
-	public static TortaLinManager instance {
-		get {
-			if (!_instance) {
+	public static TortaLinManager instance
+	{
+		get
+		{
+			if (!_instance)
+			{
 				GameObject go = new GameObject("TortaLinManager");
 				DontDestroyOnLoad(go);
 				_instance = go.AddComponent<TortaLinManager>();

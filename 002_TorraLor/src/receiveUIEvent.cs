@@ -1,4 +1,4 @@
-// The fitness game's end of the link with the common game UI (gaps/own.md 2.9): FitnessGameLogical finds it by
+// The fitness game's end of the link with the common game UI: FitnessGameLogical finds it by
 // its object's name "receiveUIEvent" and calls it; each call runs what the scene wired to it.
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,4 @@
-// The exercise game's control on "Exercise_UI" (gaps/own.md 2.9): it shows the camera picture; once calibration
+// The exercise game's control on "Exercise_UI": it shows the camera picture; once calibration
 // ends ("finishAdjust") it counts the player's moves in the shake area until the session time is up, then ends it.
 using UnityEngine;
 using UnityEngine.UI;
@@ -33,12 +33,14 @@ namespace QUARORIO_EXERCISE
 				return;
 			TortaLinCamera cam = TortaLinManager.instance.webCamera;
 			bool now = cam.shakeAreas.Count > 0 && cam.shakeAreas[0].shake > moveValue;
-			if (now && !moving) {
+			if (now && !moving)
+			{
 				FitnessGameLogical.instance.gameCalorie++;
 				countLabel.text = FitnessGameLogical.instance.gameCalorie.ToString();
 			}
 			moving = now;
-			if (FitnessGaming.instance.currTime >= FitnessGaming.instance.gameTime) {
+			if (FitnessGaming.instance.currTime >= FitnessGaming.instance.gameTime)
+			{
 				running = false;
 				FitnessGaming.instance.GameEnd();
 			}

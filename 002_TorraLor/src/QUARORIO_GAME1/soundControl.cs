@@ -1,4 +1,4 @@
-// The fitness games' sound (gaps/own.md 2.9): background music and effect clips on two AudioSources, as the settings allow.
+// The fitness games' sound: background music and effect clips on two AudioSources, as the settings allow.
 using UnityEngine;
 
 namespace QUARORIO_GAME1

@@ -1,4 +1,4 @@
-// The fitness games' UI settings (gaps/own.md 1, 2.9): a namespace of enums, so that `using QUARORIO_GAME1.uiControl;` works.
+// The fitness games' UI settings: a namespace of enums, so that `using QUARORIO_GAME1.uiControl;` works.
 namespace QUARORIO_GAME1.uiControl
 {
 	// the session clock counts the time left, or the time played

@@ -1,4 +1,4 @@
-// The fitness game's link to the common game UI (gaps/own.md 2.9): Loading gives it the session's settings once
+// The fitness game's link to the common game UI: Loading gives it the session's settings once
 // the game's scene is in, and it sets up the session clock, level and score that FitnessGaming shows.
 using UnityEngine;
 using QUARORIO_GAME1.uiControl;

@@ -1,4 +1,4 @@
-// A one-time fade of a renderer's material (gaps/own.md 2.9): runonce takes its alpha from `from` to `to` in `time`
+// A one-time fade of a renderer's material: runonce takes its alpha from `from` to `to` in `time`
 // seconds, then the component disables itself; clear puts it back at `from`.
 using UnityEngine;
 
@@ -32,7 +32,8 @@ namespace TorraLor
 			elapsed += Time.deltaTime;
 			float k = Mathf.Clamp01(elapsed / time);
 			setAlpha(from + (to - from) * k);
-			if (k >= 1) {
+			if (k >= 1)
+			{
 				running = false;
 				enabled = false;
 			}

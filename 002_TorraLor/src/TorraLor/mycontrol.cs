@@ -1,4 +1,4 @@
-// The hand-wave game's control on "MainControl" (gaps/own.md 2.9): Loading hands it the game ("StartHelp") and it
+// The hand-wave game's control on "MainControl": Loading hands it the game ("StartHelp") and it
 // hands the flow back; while the session runs it puts up handcontrol targets, one at a time at its places in turn,
 // which score through it into the common game UI's score (FitnessGameLogical.gameScore).
 using UnityEngine;
