@@ -198,7 +198,7 @@ public class FitnessJobTests : IDisposable {
 		Assert.True(gaming.currTime > t);
 
 		Press(KeyCode.Escape);
-		MessageBox.instance.OnOk();
+		Press(KeyCode.Return);
 		Assert.Equal(TortaLinCamera.State.NC_CLOSE, Cam.currentState);
 		EngineHost.Step();
 		GameResult r = ResultCommiter.instance.queue[ResultCommiter.instance.queue.Count - 1];
@@ -255,9 +255,12 @@ public class FitnessJobTests : IDisposable {
 	[Fact]
 	public void HandWaveLevelPutsUpTargetsThatScoreOrDeduct() {
 		// The middle target watches (280,200) and (370,200): the hands there move towards each other.
+		// The camera size setting 1 opens the camera at 960x720; the areas keep their 640x480 places.
 		Course("hitcon", true, (k, x, y) => Hands(k, x, y) || FitnessRig.Square(72, 1, 56)(k, x, y) || FitnessRig.Square(105, -1, 56)(k, x, y));
+		GameConfig.camerasize = 1;
 		RunTo("Gaming");
 		EngineHost.Step();
+		Assert.Equal(960, Cam.cameraTexture.width);
 		handcontrol hit = Target();
 		Assert.Equal(3, Cam.shakeAreas.Count);
 		Assert.Equal(new Rect(370, 200, 80, 80), Cam.shakeAreas[1].position);
@@ -289,7 +292,7 @@ public class FitnessJobTests : IDisposable {
 		Environment.SetEnvironmentVariable("CAMERA_FRAMES", MotionRig.Temp());
 		RunTo("Gaming");
 		Press(KeyCode.Escape);
-		MessageBox.instance.OnOk();
+		Press(KeyCode.Return);
 		EngineHost.RunFor(0.5f);
 
 		// Then an unpaid course (of the same package) stops at its notice.

@@ -36,15 +36,4 @@ static class FitnessRig {
 	public static string RightHand() {
 		return Sees(Square(104, 2, 36));
 	}
-
-	// The fitness camera with one shake area, opened as AdjustLeft opens it.
-	public static TortaLinCamera Open(params Rect[] areas) {
-		TortaLinCamera cam = TortaLinManager.instance.webCamera;
-		cam.shakeAreas.Clear();
-		foreach (Rect r in areas)
-			cam.shakeAreas.Add(new TortaLinCamera.ShakeArea { position = r, useCenter = true, useDirection = true });
-		cam.useFrontCamera = true;
-		cam.currentState = TortaLinCamera.State.NC_OPEN;
-		return cam;
-	}
 }
