@@ -50,7 +50,8 @@ static class LessonRig {
 			rec.addImage(t);
 		}
 		rec.save(dir + "/record.bytes");
-		File.WriteAllText(dir + "/package.json", "{\"name\":\"晨练\",\"code\":\"C100\",\"tutorial\":{\"front\":\"tutorial.mp4\"},"
+		File.WriteAllBytes(dir + "/name.png", new Texture2D(8, 2, TextureFormat.RGBA32, false).EncodeToPNG());
+		File.WriteAllText(dir + "/package.json", "{\"name\":\"晨练\",\"code\":\"C100\",\"nameTexture\":\"name.png\",\"tutorial\":{\"front\":\"tutorial.mp4\"},"
 			+ "\"training\":{\"front\":\"main.mp4\",\"side\":\"side.mp4\",\"record\":\"record.bytes\",\"segments\":\"segments.json\"},\"photoTimeGroup\":[[1],[2],[3]]}");
 		InstalledGame ig = new InstalledGame { md5 = Md5, name = "晨练", version = 1 };
 		ig.gameID.Add("L100");

@@ -31,7 +31,8 @@ public class LessonTests : IDisposable {
 		EngineHost.RunFor(0.5f);
 		string root = Application.persistentDataPath + "/GameInstall/" + LessonRig.Md5;
 		Assert.Equal(("Game", GameMode.GameModeType.Train, "L100", "C100"), (EngineHost.ActiveSceneName, GameMode.gameMode, Loading.loadGameCode, Loading.myGameCode));
-		Assert.Equal(("晨练", root + "/main.mp4", root + "/tutorial.mp4", 3), (got.name, got.training.front, got.tutorial.front, got.training.recordFrame.Length));
+		Assert.Equal(("晨练", root + "/main.mp4", root + "/tutorial.mp4", "", 3), (got.name, got.training.front, got.tutorial.front, got.tutorial.side, got.training.recordFrame.Length));
+		Assert.Equal(8, got.nameTexture.width);
 		Assert.Equal(2f, (float)((ArrayList)got.photoTimeGroup[1])[0]);
 
 		Loading.LoadLevel("Main");
@@ -174,6 +175,7 @@ public class LessonTests : IDisposable {
 		Assert.Equal(0x89, Convert.FromBase64String(r.photoString[1])[0]); // PNG
 		EngineHost.RunFor(0.5f);
 		Assert.Equal("Main", EngineHost.ActiveSceneName);
+		Assert.Null(s.gaming.gameStart.package.training.recordBytes);   // the scene's end released the package
 	}
 
 	[Fact]

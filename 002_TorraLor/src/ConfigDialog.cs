@@ -4,16 +4,13 @@ using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-// The settings dialog: one object made on first use (kept across scenes), shown and hidden by the
-// lobby and pause screens. Making it reads the settings GameConfig.Save wrote back into GameConfig,
-// so the game's entry (LobbyEntry.OnEnter: Hide) loads them before the lobby reads any.
-// It has a row (a UILabel named after the setting's key) for each setting Save writes but firstRun,
-// showing the setting's choice. Up and down choose a row; left and right, or a click on a row, change
-// it. Escape or its "close" button saves the settings and hides it. While shown it is the current
-// UICamera dialog and its chosen row holds the selection.
+// The settings dialog: one object made on first use (kept across scenes), shown by the lobby and pause
+// screens. Making it loads what GameConfig.Save wrote (the game's entry hides it first thing). A row (a
+// UILabel named by the key) shows each saved setting but firstRun; up and down choose a row, left, right
+// or a click change it; Escape or "close" saves and hides. While shown it is the current UICamera dialog.
 public class ConfigDialog : MonoBehaviour
 {
-	// The GameConfig fields the rows show, named as the keys GameConfig.Save writes.
+	// The GameConfig fields of the rows, named as Save's keys.
 	static readonly string[] keys = { "tipMode", "motionCheck", "enableUpload", "defaultCamera", "screenMode", "camerasize",
 		"usegif", "enableSE", "enableVoice", "enableBGM", "enablePreVoice", "enableSaveLesson", "enableUseGif",
 		"enableCreateNewUser", "enableAutoLogin", "enableKeboard" };
@@ -84,9 +81,8 @@ public class ConfigDialog : MonoBehaviour
 		Hide();
 	}
 
-	// Keys are read after every Update of the frame, so the screens under the dialog (the lobby's
-	// Escape, which opens the exit prompt when no dialog is open) still see it open on the Escape that
-	// closes it.
+	// After every Update: the screens below (the lobby's exit prompt) still see it open on the Escape
+	// that closes it.
 	void LateUpdate()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
@@ -139,16 +135,14 @@ public class ConfigDialog : MonoBehaviour
 		}
 	}
 
-	// The choice a setting holds; a value that is not among them (an unknown or empty camera name)
-	// reads as the first, the device GameConfig.currCameraIndex then uses.
+	// The choice a setting holds; an unknown camera name reads as the first, as currCameraIndex does.
 	static int Index(object[] values, string key)
 	{
 		return Math.Max(0, Array.IndexOf(values, typeof(GameConfig).GetField(key).GetValue(null)));
 	}
 
-	// A setting's choices in order with their labels: the camera's are the devices' names; an enum
-	// setting's are its values, and a bool or int setting's are the numbers of the enum that labels
-	// it (usegif: GifPhoto, camerasize: Camerasize, the others: TurnONOff), each with its Description.
+	// A setting's choices and labels: the devices' names for the camera, else the values of its enum (for
+	// a bool or int: usegif GifPhoto, camerasize Camerasize, the others TurnONOff) with their Descriptions.
 	static object[] Choices(string key, out string[] labels)
 	{
 		Type t = typeof(GameConfig).GetField(key).FieldType;

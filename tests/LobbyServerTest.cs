@@ -88,28 +88,3 @@ public abstract class LobbyServerTest : IDisposable {
 		return read();
 	}
 }
-
-// The rules under issue 5's jobs that the lobby flow does not show: the course package.
-public class LobbyNetTests : LobbyServerTest {
-	// What launching a course does not show: a missing video is "", the name picture loads, Release frees what
-	// Load made.
-	[Fact]
-	public void PackageLoadsTheCourseAndReleaseFreesIt() {
-		string dir = Path.Combine(root, "course");
-		Directory.CreateDirectory(dir);
-		File.WriteAllBytes(Path.Combine(dir, "record.bytes"), new byte[] { 1, 2, 3 });
-		File.WriteAllText(Path.Combine(dir, "segments.json"), "[{\"startTime\":0,\"endTime\":4.5,\"name\":\"a\"},{\"startTime\":4.5,\"endTime\":9}]");
-		File.WriteAllBytes(Path.Combine(dir, "name.png"), Png(8, 2));
-		string json = "{\"name\":\"八段锦\",\"code\":\"B1\",\"nameTexture\":\"name.png\",\"tutorial\":{\"front\":\"tutorial.mp4\"}," +
-			"\"training\":{\"front\":\"main.mp4\",\"side\":\"side.mp4\",\"record\":\"record.bytes\",\"segments\":\"segments.json\"},\"photoTimeGroup\":[[12,15.5],[40]]}";
-		GamePackage p = new GamePackage();
-		runner.StartCoroutine(p.Load(dir, (Hashtable)JSON.JsonDecode(json), runner));
-		Assert.Equal(("", 8, 15.5f), (p.tutorial.side, p.nameTexture.width, (float)((ArrayList)p.photoTimeGroup[0])[1]));
-		Assert.Equal(new byte[] { 1, 2, 3 }, p.training.recordBytes);
-		Texture2D name = p.nameTexture;
-		p.Release();
-		EngineHost.Step();
-		Assert.True(name == null);
-		Assert.Null(p.training.recordBytes);
-	}
-}
