@@ -12,8 +12,7 @@ public class LobbyScene {
 		}
 	}
 
-	// The tile prefab's wiring: a click opens the course (on the delete page's tiles: deletes it); the course page's
-	// tutorial button plays the tutorial and its exit button closes the page.
+	// The tile prefab's wiring: a click opens (on the delete page: deletes) the course; its page's buttons.
 	public class TileWire : MonoBehaviour {
 		public bool delete;
 
@@ -109,7 +108,7 @@ public class LobbyScene {
 			Add<UIButton>(name, u).onClick.Add(new EventDelegate(click));
 		timer clock = Add<timer>("timer", u);
 		clock.timerui = Add<UILabel>("time", clock.transform);
-		// The "我的" page: nine rows (the first two open the my-lessons and delete pages), then the recent courses.
+		// The "我的" page: nine rows (0 and 1 open the two lesson pages), then the recent courses.
 		ui.myInfoUI = Add<UIWidget>("mine", u);
 		string[] rows = { "mylessons", "deletelessons", "row2", "row3", "row4", "row5", "row6", "row7", "row8" };
 		foreach (string row in rows)

@@ -17,10 +17,8 @@ class Program {
 		return 1;
 	}
 
-	// The game's start: the lobby and the scenes its courses lead to, then "Main" (LobbyEntry, then Lobby) for some
-	// seconds of frames at real speed, as the server answers. Then the user's input, a line each: a key name
-	// (pressed for one frame), "click NAME" (a mouse click on the active object of that name or path end),
-	// "wait SECONDS" (frames at real speed) or "show"; at its end, what the screen shows.
+	// The game's start: "Main" and the scenes its courses lead to, some seconds of frames at real speed, then the user's
+	// input, a line each (see the README), and at its end what the screen shows.
 	static int Lobby(float seconds) {
 		LobbyScene s = null;
 		EngineHost.RegisterScene("Main", () => s = LobbyScene.Main());
@@ -55,8 +53,7 @@ class Program {
 		}
 	}
 
-	// The active scene, each flow's state, the lobby's summary while it is up, every label shown, any message box, the
-	// pages opened in the browser and the engine's errors since the last time.
+	// What the screen shows, the pages opened and the engine's errors since the last time.
 	static void Show(LobbyScene s) {
 		Console.WriteLine("scene: " + EngineHost.ActiveSceneName);
 		foreach (PlayMakerFSM f in UnityEngine.Object.FindObjectsOfType<PlayMakerFSM>())

@@ -63,8 +63,7 @@ namespace UnityEngine {
 			Input.pressed.Add(key);
 		}
 
-		// A mouse click on an active object (a name or a path's end, as GameObject.Find): its scripts get OnClick
-		// (NGUI's click), and a UI Button that can be clicked runs its onClick. False when no such object is active.
+		// A mouse click on the active object found by GameObject.Find: OnClick (NGUI's click) and a UI Button's onClick.
 		public static bool Click(string name) {
 			var go = GameObject.Find(name);
 			if (go is null) return false;

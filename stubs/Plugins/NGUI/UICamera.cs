@@ -1,7 +1,7 @@
 // Stand-in for NGUI's UICamera: the selected object and the stack of dialogs that took the selection.
 // Selecting an object hovers it ("OnHover", as keyboard navigation does) and clicks it when its UIKeyNavigation says clickOnSelect.
-// While a scene's UICamera runs, the arrow keys move the selection along the selected object's UIKeyNavigation links and
-// Return clicks it ("OnClick"), when the selection lies in the current dialog (or no dialog is open).
+// A scene's UICamera moves the selection along its UIKeyNavigation links on the arrow keys and clicks it on Return,
+// when it lies in the current dialog (or none is open).
 using System.Collections.Generic;
 using UnityEngine;
 
