@@ -21,9 +21,12 @@ public class UICamera : MonoBehaviour {
 		}
 	}
 
+	// The dialog that took the selection last, or null.
+	static GameObject Top { get { return dialogs.Count > 0 ? dialogs[dialogs.Count - 1].Key : null; } }
+
 	void Update() {
 		if (selected == null || !selected.activeInHierarchy) return;
-		GameObject top = dialogs.Count > 0 ? dialogs[dialogs.Count - 1].Key : null;
+		GameObject top = Top;
 		Transform t = selected.transform;
 		while (top != null && t != null && t.gameObject != top) t = t.parent;
 		if (t == null) return;
@@ -52,7 +55,6 @@ public class UICamera : MonoBehaviour {
 
 	// True when go is the top dialog; null is current when no dialog is open (a destroyed one counts as null).
 	public static bool IsCurrentDialog(GameObject go) {
-		GameObject top = dialogs.Count > 0 ? dialogs[dialogs.Count - 1].Key : null;
-		return top == go;
+		return Top == go;
 	}
 }
