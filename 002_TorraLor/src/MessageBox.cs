@@ -17,8 +17,6 @@ public class MessageBox : MonoBehaviour
 	public string title = string.Empty;
 	public string message = string.Empty;
 	public bool alignLeft;
-	public string okText = string.Empty;
-	public string cancelText;   // null: an OK-only box
 	public ClickHandler onOk;
 	public ClickHandler onCancel;
 	public bool escCancel = true;
@@ -95,8 +93,6 @@ public class MessageBox : MonoBehaviour
 	{
 		alignLeft = msg.StartsWith(LeftMark);
 		message = alignLeft ? msg.Substring(LeftMark.Length) : msg;
-		this.okText = okText;
-		this.cancelText = cancelText;
 		this.onOk = onOk;
 		this.onCancel = onCancel;
 		okButton.text = okText;
