@@ -40,9 +40,10 @@ namespace NativeCamera {
 		public static int open(int index, KinectSize size, bool playerByAlpha) {
 			if (index >= count) return 1;
 			lines = File.ReadAllLines(file);
+			if (lines.Length == 0) lines = null;
 			openTime = Time.time;
 			frame = 0;
-			return lines.Length == 0 ? 2 : 0;
+			return lines == null ? 2 : 0;
 		}
 
 		public static void update(Texture2D target) {
