@@ -63,8 +63,9 @@ class Program {
 			Console.WriteLine("nickname: " + ui.nickname.text + (ui.vipImg.gameObject.activeSelf ? " (VIP)" : ""));
 			Console.WriteLine("statistics: " + ui.userDialog.statistics.text);
 			Console.WriteLine("tabs: " + string.Join(" ", ui.tagList.items.Select(t => t == ui.tagList.activeItem ? "[" + t.text + "]" : t.text)));
-			foreach (UIGameListItem t in ui.gameListNormal.items)
-				Console.WriteLine("course: " + t.textLabel.text + " " + t.star.text + " " + t.gameStatus);
+			if (ui.gameListNormal.gameObject.activeInHierarchy)
+				foreach (UIGameListItem t in ui.gameListNormal.items)
+					Console.WriteLine("course: " + t.textLabel.text + " " + t.star.text + " " + t.gameStatus);
 		}
 		if (UICamera.selectedObject != null)
 			Console.WriteLine("selected: " + UICamera.selectedObject.name);
