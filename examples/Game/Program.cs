@@ -104,6 +104,8 @@ class Program {
 	static int Record(string movieDir, string outDir, int keyFps, string job) {
 		Movie.JobType type = job == "check" ? Movie.JobType.CheckRecord : job == "use" ? Movie.JobType.UseRecord : Movie.JobType.Record;
 		MovieTexture movie = MovieTexture.FromFolder(movieDir, MotionScenes.MovieFps);
+		string cameras = Environment.GetEnvironmentVariable("CAMERA_FRAMES");
+		if (cameras != null) Environment.SetEnvironmentVariable("CAMERA_FRAMES", string.Join(":", cameras.Split(':', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath)));
 		Environment.CurrentDirectory = Directory.CreateDirectory(outDir).FullName;
 		Movie m = null;
 		EngineHost.RegisterScene("Movie", () => m = MotionScenes.Recorder(movie, type, keyFps));
