@@ -194,6 +194,12 @@ public class LessonTests : IDisposable {
 		EngineHost.PressKey(KeyCode.LeftArrow);
 		EngineHost.Step();
 		Assert.InRange(v.Control.GetCurrentTimeMs(), at + 20000, at + 20200);
+		// A drag of the slider seeks; the slider then follows the video, which plays on from there.
+		EngineHost.Drag("slider", 0.75f);
+		EngineHost.Step();
+		Assert.InRange(v.Control.GetCurrentTimeMs(), 45000, 45100);
+		EngineHost.RunFor(1f);
+		Assert.InRange(v.Control.GetCurrentTimeMs(), 45900, 46200);
 		EngineHost.PressKey(KeyCode.Space);
 		EngineHost.Step();
 		Assert.True(v.Control.IsPaused());

@@ -164,6 +164,7 @@ public class LessonScene {
 			b.gameUI = ui;
 			b.pauseUI = t;
 			b.us = Add<Slider>("slider", b.transform);
+			b.us.onValueChanged.AddListener(v => b.seek());
 			b.nowtime = Add<Text>("now", b.transform);
 			b.remaintime = Add<Text>("remain", b.transform);
 			b.jiaoxuebutton = Add<Button>("playPause", b.transform);

@@ -36,6 +36,10 @@ class Program {
 			else if (w[0] == "click" && w.Length > 1) {
 				if (!EngineHost.Click(w[1].Trim())) Console.WriteLine("no active object: " + w[1]);
 				EngineHost.Step(1f / 30);
+			} else if (w[0] == "drag" && w.Length > 1) {
+				string[] d = w[1].Trim().Split(' ');
+				if (!EngineHost.Drag(d[0], float.Parse(d[d.Length - 1]))) Console.WriteLine("no active slider: " + d[0]);
+				EngineHost.Step(1f / 30);
 			} else if (w[0].Length > 0 && char.IsLetter(w[0][0]) && Enum.TryParse(w[0], out KeyCode key)) {
 				EngineHost.PressKey(key);
 				EngineHost.Step(1f / 30);

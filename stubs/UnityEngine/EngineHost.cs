@@ -73,6 +73,14 @@ namespace UnityEngine {
 			return true;
 		}
 
+		// A mouse drag of the active slider found by GameObject.Find to a fraction of its length.
+		public static bool Drag(string name, float fraction) {
+			var s = GameObject.Find(name)?.GetComponent<UI.Slider>();
+			if (s is null) return false;
+			s.value = fraction;
+			return true;
+		}
+
 		public static void SetScreenSize(int width, int height) {
 			Screen.width = width;
 			Screen.height = height;

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
 
+	public delegate void UnityAction<T0>(T0 arg0);
+
 	public class UnityEvent {
 		List<UnityAction> calls = new List<UnityAction>();
 
@@ -19,6 +21,18 @@ namespace UnityEngine.Events {
 		// Drops the listeners added in code (Unity keeps those its Inspector made; the stand-in does not tell them apart).
 		public void RemoveAllListeners() {
 			calls.Clear();
+		}
+	}
+
+	public class UnityEvent<T0> {
+		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call) {
+			calls.Add(call);
+		}
+
+		public void Invoke(T0 arg0) {
+			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
 		}
 	}
 }
@@ -74,7 +88,17 @@ namespace UnityEngine.UI {
 		float v;
 
 		public RectTransform fillRect { get; set; }
-		public float value { get { return v; } set { v = Math.Clamp(value, 0f, 1f); } }
+		public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
+		// Like the engine, a changed value raises onValueChanged, whether a drag or a script set it.
+		public float value {
+			get { return v; }
+			set {
+				float n = Math.Clamp(value, 0f, 1f);
+				if (n == v) return;
+				v = n;
+				onValueChanged.Invoke(v);
+			}
+		}
 	}
 
 	public class CanvasScaler : MonoBehaviour {
