@@ -101,8 +101,10 @@ public class ActiveCameraMathTests {
 		var d = new byte[4];
 		m.downscaleY(d, src, 2, 2, 5, 5);
 		Assert.Equal(new byte[] { 4, 25, 0, 100 }, d);
-		m.downscaleY(d, new byte[] { 9, 8, 7, 6 }, 2, 2, 2, 2);	// same size copies
+		m.downscaleY(d, new byte[] { 9, 8, 7, 6, 5 }, 2, 2, 2, 2);	// same size copies the first 2x2 of a longer source
 		Assert.Equal(new byte[] { 9, 8, 7, 6 }, d);
+		m.upscaleY(d, new byte[] { 1, 2, 3, 4, 5 }, 2, 2, 2, 2);
+		Assert.Equal(new byte[] { 1, 2, 3, 4 }, d);
 
 		// 3x2 to 8x5: 2x2 blocks, 2 leftover columns repeat the row's last pixel, 1 leftover row the last row.
 		var u = new byte[40];
@@ -124,8 +126,9 @@ public class ActiveCameraMathTests {
 		// 4x3; the 2x2 rectangle at (1,0) holds 127, 128, 0, 128.
 		var img = new byte[] { 0, 127, 128, 255, 200, 0, 128, 9, 255, 255, 255, 255 };
 		Assert.Equal(2, m.count(img, 4, new Point(1, 0), new Size(2, 2)));
-		Assert.Equal(2, m.countWithCenter(img, 4, new Point(1, 0), new Size(2, 2), out _));
 		Point c;
+		Assert.Equal(2, m.countWithCenter(img, 4, new Point(1, 0), new Size(2, 2), out c));
+		Assert.Equal(new Point(2, 0), c);	// mean position of the bright pixels (2,0) and (2,1)
 		Assert.Equal(0, m.countWithCenter(img, 4, new Point(0, 0), new Size(2, 1), out c));
 		Assert.Equal(new Point(1, 0), c);	// nothing bright: middle of the rectangle
 

@@ -83,9 +83,8 @@ namespace ActiveCamera {
 		}
 
 		/// <summary>
-		/// cnt counts pixels of 128 or more, but sumx and sumy are weighted by the full value of
-		/// every pixel, dark ones included. w is the row stride, and wi and h are absolute image
-		/// coordinates.
+		/// cnt counts pixels of 128 or more, and center is the mean position of those pixels. w is
+		/// the row stride, and wi and h are absolute image coordinates.
 		/// </summary>
 		public int countWithCenter(byte[] data, int w, Point pos, Size size, out Point center) {
 			int cnt = 0;
@@ -98,8 +97,8 @@ namespace ActiveCamera {
 				for(int wi = pos.x; wi < rightw; ++wi) {
 					int val = (int)data[count + wi];
 					cnt += val >> 7;
-					sumy += h * val;
-					sumx += wi * val;
+					sumy += h * (val >> 7);
+					sumx += wi * (val >> 7);
 				}
 				count += w;
 			}
@@ -565,7 +564,7 @@ namespace ActiveCamera {
 				dstw <= 0 || dsth <= 0 || srcw < dstw || srch < dsth) return;
 			
 			if(dstw == srcw && dsth == srch) {
-				src.CopyTo(dst, 0);
+				Array.Copy(src, dst, srcw * srch);
 				return;
 			}
 			
@@ -608,7 +607,7 @@ namespace ActiveCamera {
 				srcw <= 0 || srch <= 0 || dstw < srcw || dsth < srch) return;
 			
 			if(dstw == srcw && dsth == srch) {
-				src.CopyTo(dst, 0);
+				Array.Copy(src, dst, srcw * srch);
 				return;
 			}
 			

@@ -132,13 +132,9 @@ namespace NativeCamera {
 			ActiveCamera.Point p = new ActiveCamera.Point(x0, y0);
 			ActiveCamera.Size s = new ActiveCamera.Size(x1 - x0, y1 - y0);
 			if (s.w < 5 || s.h < 3) return 0;
-			// countWithCenter weighs the centre by pixel value but divides by the count, so it is given 0/255 pixels and the centre divided by 255.
-			byte[] bin = (byte[])diff.Clone();
-			m.operateYScalar(bin, 128, 0, math.MathOperation.LtParam1ToParam2);
-			m.operateYScalar(bin, 127, 255, math.MathOperation.GtParam1ToParam2);
 			ActiveCamera.Point c;
-			int n = m.countWithCenter(bin, inner.w, p, s, out c);
-			if (n > 0) center = new Point(c.x / 255 * opSize.w / inner.w, c.y / 255 * opSize.h / inner.h);
+			int n = m.countWithCenter(diff, inner.w, p, s, out c);
+			if (n > 0) center = new Point(c.x * opSize.w / inner.w, c.y * opSize.h / inner.h);
 			ActiveCamera.Point d = m.calcDirection(diff, inner.w, p, s);
 			direction = new Point(d.x, d.y);
 			return n;
