@@ -106,8 +106,10 @@ static class MotionRig {
 		EngineHost.LoadScene("Scoring");
 		MotionDetector d = t.director;
 		d.onFrameChange = m => events.Add(m.currRecFrame.name + " " + m.currRecFrame.result);
-		d.onNeedMotion = (m, on) => { if (on) events.Add("need motion"); };
-		d.onNeedStop = (m, on) => { if (on) events.Add("need stop"); };
+		// A prompt is logged when it is shown, and its hiding while it is shown.
+		bool motion = false, stop = false;
+		d.onNeedMotion = (m, on) => { if (on || motion) events.Add(on ? "need motion" : "motion hidden"); motion = on; };
+		d.onNeedStop = (m, on) => { if (on || stop) events.Add(on ? "need stop" : "stop hidden"); stop = on; };
 		EngineHost.RunFor(4.6f, 1f / 30);
 		return d;
 	}

@@ -398,11 +398,11 @@ public class MotionDetector : MonoBehaviour
 
 
         //  need stop/motion reminding
-        if(needStopTime == 0 && onNeedMotion != null)
+        if(needMotionTime == 0 && onNeedMotion != null)
         {
             onNeedMotion(this, false);
         }
-        if(needMotionTime == 0 && onNeedStop != null)
+        if(needStopTime == 0 && onNeedStop != null)
         {
             onNeedStop(this, false);
         }
