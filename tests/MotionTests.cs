@@ -71,6 +71,11 @@ public class MotionTests : IDisposable {
 		List<string> events = new List<string>();
 		MotionRig.Score(MotionRig.Moving(), TextAsset.FromFile(f), MotionRig.Segments, events);
 		Assert.Equal(new[] { "A Improve", "need stop", "B Improve" }, events);
+		// Standing still in a still part is a full match, though such frames add no sample.
+		events.Clear();
+		MotionRig.Reset();
+		MotionRig.Score(MotionRig.Still(), TextAsset.FromFile(f), MotionRig.Segments, events);
+		Assert.Equal(new[] { "A Excellent", "B Excellent" }, events);
 	}
 
 	[Fact]

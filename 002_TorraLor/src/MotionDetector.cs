@@ -352,9 +352,9 @@ public class MotionDetector : MonoBehaviour
                     subWord = 0.05f * (int)GameConfig.motionCheck;
                 }
 
-                // A segment left before any sample was added has totalCnt 0, so this divides by
-                // zero.
-                float avgSimilar = currRecFrame.totalSimilar / currRecFrame.totalCnt;
+                // A segment left before any sample was added had only skipped idle frames, each a
+                // full match.
+                float avgSimilar = currRecFrame.totalCnt > 0 ? currRecFrame.totalSimilar / currRecFrame.totalCnt : 1;
                 if(avgSimilar >= currRecFrame.excellent + subWord)
                 {
                     currRecFrame.result = MotionSegment.Result.Excellent;
