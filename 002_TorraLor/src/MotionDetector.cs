@@ -602,6 +602,7 @@ public class MotionDetector : MonoBehaviour
     /// </summary>
     public void Fini()
     {
+        isInit = false;
         Camera.close();
 
         if (loadedImageArr != null)
@@ -619,6 +620,9 @@ public class MotionDetector : MonoBehaviour
         this.safeReleaseBM(ref tmpAllImage);
         this.safeReleaseBM(ref tmpDiffImage);
   
+        Destroy(movementTexture);
+        Destroy(recTex);
+        Destroy(cameraTexture);
         cameraTexture = null;
     }
 
