@@ -43,10 +43,6 @@ public class CameraSceneTests : IDisposable {
 		MotionRig.RunMovie(dir, Movie.JobType.UseRecord);
 		Match m = Regex.Match(GameObject.Find("Score").GetComponent<Text>().text, @"相似性:(\d+\.\d\d)%");
 		Assert.True(m.Success && float.Parse(m.Groups[1].Value) > 80, m.Value);
-		// Until the first key interval ends, useRecordJob copies the key's BitMat while it is still null (Movie.cs,
-		// first commit; the score does not depend on it): the engine logs those frames' exceptions.
-		Assert.All(EngineHost.Errors, e => Assert.Contains("at Movie.useRecordJob()", e));
-		EngineHost.Errors.Clear();
 	}
 
 	[Fact]

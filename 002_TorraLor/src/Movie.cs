@@ -238,6 +238,10 @@ public class Movie : MonoBehaviour {
 				similarV = 0;
 			}
 
+			// Nothing to compare with until the first key loads.
+			if (bm == null) {
+				return;
+			}
 			int countRight = tmpRightBM.copy(bm).and(cameraBM).count();
 			int countWrong = tmpWrongBM.copy(bm).inv().and(cameraBM).count();
 			int countAll = tmpAllBM.copy(bm).or(cameraBM).count();
