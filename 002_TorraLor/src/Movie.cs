@@ -249,10 +249,10 @@ public class Movie : MonoBehaviour {
 
 			// With an empty video frame, under 10 camera cells counts as fully right and anything
 			// more as zero, avoiding a divide by zero.
-			float tmpRightMovement = countVideo == 0 ? (countRight < 10 ? 100 : 0) : countRight * 100.0f / countVideo;
+			float tmpRightMovement = countVideo == 0 ? (countCamera < 10 ? 100 : 0) : countRight * 100.0f / countVideo;
 			// Wrong is measured against the cells the video leaves empty; if the video fills the
-			// grid the same under-10 rule applies.
-			float tmpWrongMovement = countVideo == size ? (countWrong < 10 ? 100 : 0) : countWrong * 100.0f / (size - countVideo);
+			// grid no camera cell can be wrong.
+			float tmpWrongMovement = countVideo == size ? 0 : countWrong * 100.0f / (size - countVideo);
 			// similarH is left out of the combined score, which averages only vertical and width
 			// similarity.
 			float tmpSimilar = (similarV + similarW) / 2;
