@@ -352,9 +352,9 @@ public class MotionDetector : MonoBehaviour
                     subWord = 0.05f * (int)GameConfig.motionCheck;
                 }
 
-                // A segment left before any sample was added has totalCnt 0, so this divides by
-                // zero.
-                float avgSimilar = currRecFrame.totalSimilar / currRecFrame.totalCnt;
+                // A segment left before any sample was added had only skipped idle frames, each a
+                // full match.
+                float avgSimilar = currRecFrame.totalCnt > 0 ? currRecFrame.totalSimilar / currRecFrame.totalCnt : 1;
                 if(avgSimilar >= currRecFrame.excellent + subWord)
                 {
                     currRecFrame.result = MotionSegment.Result.Excellent;
@@ -398,11 +398,11 @@ public class MotionDetector : MonoBehaviour
 
 
         //  need stop/motion reminding
-        if(needStopTime == 0 && onNeedMotion != null)
+        if(needMotionTime == 0 && onNeedMotion != null)
         {
             onNeedMotion(this, false);
         }
-        if(needMotionTime == 0 && onNeedStop != null)
+        if(needStopTime == 0 && onNeedStop != null)
         {
             onNeedStop(this, false);
         }
@@ -602,6 +602,7 @@ public class MotionDetector : MonoBehaviour
     /// </summary>
     public void Fini()
     {
+        isInit = false;
         Camera.close();
 
         if (loadedImageArr != null)
@@ -619,6 +620,9 @@ public class MotionDetector : MonoBehaviour
         this.safeReleaseBM(ref tmpAllImage);
         this.safeReleaseBM(ref tmpDiffImage);
   
+        Destroy(movementTexture);
+        Destroy(recTex);
+        Destroy(cameraTexture);
         cameraTexture = null;
     }
 
