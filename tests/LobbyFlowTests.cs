@@ -243,6 +243,7 @@ public class LobbyFlowTests : LobbyServerTest {
 		EnterLobby();
 		// A cached zip with the right MD5 is used; the server has none.
 		Directory.CreateDirectory(Application.persistentDataPath + "/tmp");
+		byte[] zip = File.ReadAllBytes(Path.Combine(data, "files/c1.zip"));
 		File.Move(Path.Combine(data, "files/c1.zip"), Application.persistentDataPath + "/tmp/C2.zip");
 		UIGameListItem c2 = OpenCourse(1);
 		Install(c2);
@@ -262,15 +263,44 @@ public class LobbyFlowTests : LobbyServerTest {
 		c1.SetGame(GameManager.GetGameInfo("L1"));
 		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
 
-		// The zip cannot be had: the failure notice, then NeedUpdate.
+		// The zip cannot be had, then it does not match its MD5, then a video cannot be had: the failure notice,
+		// then NeedUpdate, nothing installed and the download offered again.
 		GameManager.installGames.Clear();
 		Press(KeyCode.Escape);
 		Press(KeyCode.LeftArrow);
 		c1 = OpenCourse(0);
-		Install(c1);
-		Assert.Equal("下载失败, 请稍候再试", box.message);
+		for (int i = 0; i < 3; i++) {
+			if (i > 0)
+				Put("files/c1.zip", i == 1 ? Zip(("Version.txt", "2.0")) : zip);
+			if (i == 2)
+				File.Delete(Path.Combine(data, "files/main.mp4"));
+			Click("download");
+			Press(KeyCode.Return);
+			StepUntil(() => !GameManager.IsInstalling());
+			Assert.Equal("下载失败, 请稍候再试", box.message);
+			Press(KeyCode.Return);
+			Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+			Assert.Empty(GameManager.installGames);
+			Assert.True(c1.dlbtn.activeSelf && !c1.jindutiao.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void PackageThatCannotBeUnpackedIsNotInstalled() {
+		// The zip's files lie outside a top folder; the package info has its MD5.
+		MemoryStream ms = new MemoryStream();
+		using (ZipOutputStream z = new ZipOutputStream(ms))
+			z.PutNextEntry(new ZipEntry("Version.txt"));
+		Put("files/c1.zip", ms.ToArray());
+		string f = Path.Combine(data, "learners/games/C1/package.json");
+		Put("learners/games/C1/package.json", File.ReadAllText(f).Replace(md5, Convert.ToHexString(MD5.HashData(ms.ToArray())).ToLowerInvariant()));
+		EnterLobby();
+		UIGameListItem c1 = OpenCourse(0);
+		Click("download");
 		Press(KeyCode.Return);
+		StepUntil(() => !GameManager.IsInstalling());
 		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+		Assert.Empty(GameManager.installGames);
 	}
 
 	[Fact]

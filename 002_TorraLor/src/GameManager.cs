@@ -370,6 +370,7 @@ public class GameManager
         string file = tmpDownloadPath + "/" + g.code + ".zip";
         var zipPath = file;
         var downloadOk = false;
+        var downloadFail = false;
         bool fileExist = System.IO.File.Exists(zipPath);
         if (fileExist)   // found a cached package, check md5 here.
         {
@@ -401,6 +402,7 @@ public class GameManager
             }
             else
             {
+                downloadFail = true;
                 MessageBox.instance.ShowOK("下载失败, 请稍候再试", "确定", () =>
                 {
                     d.SendInstallEvent(InstallEvent.DownloadFail, null);
@@ -418,6 +420,15 @@ public class GameManager
             {
                 Debug.Log("start download gamepackage at " + g.url);
                 yield return m.StartCoroutine(NWWW.Download(g.url, file, onFileDownload, m, onDownload));
+                if (downloadOk && g.md5.ToLower() != GetMD5(zipPath))
+                {
+                    downloadOk = false;
+                    onFileDownload(false, null, null);
+                }
+            }
+            if (!downloadOk)
+            {
+                yield break;
             }
         }
         string exportLocation = BrarezaSetting.gameDataPath + "/GameInstall/";
@@ -438,20 +449,22 @@ public class GameManager
             ZipEntry zip = null;
             ZipInputStream zipInStream = null;
             zipInStream = new ZipInputStream(File.OpenRead(zipfilePath));
-            while ((zip = zipInStream.GetNextEntry()) != null)
-            {
-                Debug.Log("name is:" + zip.Name + " zipStream " + zipInStream);
-                UnzipFile(zip, zipInStream, packagePath);
-                yield return new WaitForEndOfFrame();
-            }
             try
             {
-                zipInStream.Close();
+                while ((zip = zipInStream.GetNextEntry()) != null)
+                {
+                    Debug.Log("name is:" + zip.Name + " zipStream " + zipInStream);
+                    if (!UnzipFile(zip, zipInStream, packagePath))
+                    {
+                        d.SendInstallEvent(InstallEvent.InstallFail, null);
+                        yield break;
+                    }
+                    yield return new WaitForEndOfFrame();
+                }
             }
-            catch (Exception ex)
+            finally
             {
-                Debug.Log(ex.Message);
-                throw ex;
+                zipInStream.Close();
             }
             Debug.Log("解压完成：");
             if (File.Exists(zipfilePath))
@@ -486,6 +499,10 @@ public class GameManager
         {
             yield return m.StartCoroutine(NWWW.Download(g.tutorial_vod, packagePath + "/tutorial.mp4", onFileDownload, m, onDownload3));
         }
+        if (downloadFail)
+        {
+            yield break;
+        }
         InstalledGame ig = getInstallGame(g.md5);
         if (ig == null)
         {
@@ -499,7 +516,7 @@ public class GameManager
         Save();
         d.SendInstallEvent(InstallEvent.EndInstall, null);
     }
-    static void UnzipFile(ZipEntry zip , ZipInputStream zipInStream, string dirPath)
+    static bool UnzipFile(ZipEntry zip , ZipInputStream zipInStream, string dirPath)
     {
         try
         {
@@ -515,7 +532,7 @@ public class GameManager
                     if (!IsInsideFolder(unzipUrl, dirPath))
                     {
                         Debug.Log("Skip zip entry outside package folder: " + zip.Name);
-                        return;
+                        return true;
                     }
                 }
                 //判断文件是否是目录
@@ -559,8 +576,9 @@ public class GameManager
         catch (Exception ex)
         {
             Debug.Log(ex.Message);
+            return false;
         }
-
+        return true;
     }
     static bool IsInsideFolder(string path, string baseDir)
     {

@@ -821,6 +821,8 @@ public class UIGameListItem : MonoBehaviour
         else if (evt == GameManager.InstallEvent.DownloadFail || evt ==GameManager.InstallEvent.InstallFail)
         {
             endInstall();
+            jindutiao.SetActive(false);
+            dlbtn.SetActive(true);
 			// A failed download or install leaves the item in NeedUpdate, so the next click offers
 			// the download again.
 			gameStatus = ItemStatus.NeedUpdate;//设为可更新状态
