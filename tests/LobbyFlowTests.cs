@@ -195,6 +195,9 @@ public class LobbyFlowTests : LobbyServerTest {
 		EnterLobby();
 		UIGameListItem tile = OpenCourse(0);
 		Assert.Equal("下载课程(1M)", tile.dlbtn.GetComponentInChildren<UILabel>().text);
+		// A cached zip that another program holds (it cannot be read) is downloaded again.
+		Directory.CreateDirectory(Application.persistentDataPath + "/tmp");
+		using FileStream held = new FileStream(Application.persistentDataPath + "/tmp/C1.zip", FileMode.Create, FileAccess.Write, FileShare.None);
 		Install(tile);
 		string dir = Application.persistentDataPath + "/GameInstall/" + md5;
 		Assert.Equal(UIGameListItem.ItemStatus.CanPlay, tile.gameStatus);

@@ -350,13 +350,14 @@ public class GameManager
     }
     static string GetMD5(string path)
     {
-        FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-        MD5 md = new MD5CryptoServiceProvider();
-        byte[] retVal = md.ComputeHash(file);
-        string a = BitConverter.ToString(retVal);
-        a = a.Replace("-", "").ToLower();
-        file.Close();
-        return a;
+        using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+        {
+            MD5 md = new MD5CryptoServiceProvider();
+            byte[] retVal = md.ComputeHash(file);
+            string a = BitConverter.ToString(retVal);
+            a = a.Replace("-", "").ToLower();
+            return a;
+        }
     }
     static IEnumerator DoInstallGame(GameInstallData d, MonoBehaviour m)
     {
@@ -378,10 +379,17 @@ public class GameManager
             bool finish = false;
 			//创建一个线程
 			Thread checkthread =new Thread(() => {
-                string a = GetMD5(zipPath);
-                if (g.md5.ToLower() == a.ToLower())
+                try
                 {
-                    downloadOk = true;
+                    string a = GetMD5(zipPath);
+                    if (g.md5.ToLower() == a.ToLower())
+                    {
+                        downloadOk = true;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Debug.Log(ex.Message);
                 }
                 finish = true;
             });
@@ -552,24 +560,30 @@ public class GameManager
                         File.Delete(unzipUrl);
                     }
                     fileObj = File.Create(unzipUrl);
-                    int count = 2048;
-                    byte[] data = new byte[2048];
-                    //用ZipInputStream读取流
-                    while (true)
+                    try
                     {
-                        count = zipInStream.Read(data, 0, data.Length);
-                        if (count > 0)
+                        int count = 2048;
+                        byte[] data = new byte[2048];
+                        //用ZipInputStream读取流
+                        while (true)
                         {
-                            //如果当前数据大于0 比如是2048
-                            //那么按照文件对象信息数据流进行写入数据
-                            fileObj.Write(data, 0, count);
-                        }
-                        else
-                        {
-                            break;
+                            count = zipInStream.Read(data, 0, data.Length);
+                            if (count > 0)
+                            {
+                                //如果当前数据大于0 比如是2048
+                                //那么按照文件对象信息数据流进行写入数据
+                                fileObj.Write(data, 0, count);
+                            }
+                            else
+                            {
+                                break;
+                            }
                         }
                     }
-                    fileObj.Close();
+                    finally
+                    {
+                        fileObj.Close();
+                    }
                 }
             }
         }
