@@ -220,6 +220,32 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal(host + "/download", Assert.Single(EngineHost.OpenedUrls));
 	}
 
+	// A course's package info that says no, and later one that never comes: retry or quit after 10 s.
+	[Fact]
+	public void FailedOrSilentCoursePageRequestGetsRetryOrQuit() {
+		Json("learners/games/C1/package.json", "{'status':false}");
+		EnterLobby();
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		StepUntil(() => !AppStatus.instance.gameObject.activeSelf);
+		EngineHost.RunFor(10, 0.5f);
+		Assert.Equal("网络连接不稳定\n请重新连接网络后重试", box.message);
+		File.Copy(Path.Combine(data, "learners/games/C2/package.json"), Path.Combine(data, "learners/games/C1/package.json"), true);
+		Press(KeyCode.Return);   // retry
+		StepUntil(() => ui.gameListNormal.items[0].infopage.activeSelf && !AppStatus.instance.gameObject.activeSelf);
+		Press(KeyCode.Escape);
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		Environment.SetEnvironmentVariable("API_HOST", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+		try {
+			Press(KeyCode.Return);
+			EngineHost.RunFor(10, 0.5f);
+			Assert.True(box.IsShow());
+		} finally {
+			silent.Stop();
+		}
+	}
+
 	// A movie tile (type 6) plays its movie from the server, and opens it in the browser when it cannot be had.
 	[Fact]
 	public void MovieTilePlaysItsMovieOrOpensItInTheBrowser() {

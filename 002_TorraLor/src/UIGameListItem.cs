@@ -228,7 +228,8 @@ public class UIGameListItem : MonoBehaviour
     IEnumerator getGameData(bool isDel)
     {
         // This watchdog stops every coroutine on this item after 10 seconds, unless the request
-        // below finishes first and sets _isRefreshed.
+        // below brings the course's package first and sets _isRefreshed.
+        _isRefreshed = false;
         StartCoroutine(WaitForStop()); 
         NWWW.NAsyncCallback getGD = delegate(bool success, object data, object extra)
         {
@@ -241,6 +242,7 @@ public class UIGameListItem : MonoBehaviour
                 bool result = (bool)dictData["status"];
                 if (result)
                 {
+                    _isRefreshed = true;
                     Hashtable res = dictData["result"] as Hashtable;
                     Hashtable main_vod = res["main_vod"] as Hashtable;
                     Hashtable side_vod = res["side_vod"] as Hashtable;
@@ -306,10 +308,6 @@ public class UIGameListItem : MonoBehaviour
 
         string url = string.Format("{0}/learners/games/{1}/package?tokens={2}&version=3&auth_string={3}", BrarezaSetting.currApiHost, dlg.id, BrarezaSetting.currUser.token,BrarezaSetting.sParam);
         yield return StartCoroutine (NWWW.doWebAsyncAccess (url, getGD, null, this));
-
-        // _isRefreshed is set once the request coroutine returns, even if it failed. It is never
-        // reset to false, so later calls lose the watchdog.
-        _isRefreshed=true;
     }
     bool _isRefreshed=false;
     IEnumerator WaitForStop()
