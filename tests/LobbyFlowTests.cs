@@ -340,6 +340,10 @@ public class LobbyFlowTests : LobbyServerTest {
 		ig.gameID.Add("C2");
 		GameManager.installGames[md5] = ig;
 		EnterLobby();
+		// After a purchase the lobby's next entry reloads the catalogue.
+		GameManager.hasbuygame = true;
+		lobby.OnEnter();
+		StepUntil(() => !AppStatus.instance.gameObject.activeSelf);
 		Press(KeyCode.UpArrow);
 		Press(KeyCode.Return);
 		Click("mylessons");

@@ -501,9 +501,11 @@ public class Lobby : LogicalFlowAction
     }
     IEnumerator loadTag()
     {
-        // "我的课程" is created empty here and filled later by SetMyLesson from installed courses.
+        // "我的课程" and its ids (mygamelist) start empty here; SetMyLesson fills them later from
+        // installed courses.
         GameManager.gamelist.Clear();
         GameManager.gamelist.Add("我的课程", new List<DownloadableGame>());
+        GameManager.mygamelist.Clear();
 
         String url = string.Format("{0}/learners/games/tags?tokens={1}&version=3&auth_string={2}", BrarezaSetting.currApiHost, BrarezaSetting.currUser.token, BrarezaSetting.sParam);
         yield return StartCoroutine(GameTag.GetTagsList(url, this, new GameTag.DataConverter(tagDataConverter)));
