@@ -735,6 +735,7 @@ public class UIGameListItem : MonoBehaviour
             if (!string.IsNullOrEmpty(oldMD5))
             {
                 StartCoroutine(GameManager.doUninstallOneGame(this, oldMD5, null));
+                oldMD5 = null;
             }
         }
         else if (evt == GameManager.InstallEvent.Download)
@@ -874,6 +875,7 @@ public class UIGameListItem : MonoBehaviour
             }
             installGame.gameID = ids;
             GameManager.installGames[dlg.md5] = installGame;
+            GameManager.mygamelist.Remove(dlg.layoutID);
             RefereshMyLesson();           
         }
         else
