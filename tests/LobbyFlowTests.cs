@@ -195,6 +195,9 @@ public class LobbyFlowTests : LobbyServerTest {
 		EnterLobby();
 		UIGameListItem tile = OpenCourse(0);
 		Assert.Equal("下载课程(1M)", tile.dlbtn.GetComponentInChildren<UILabel>().text);
+		// A cached zip that another program holds (it cannot be read) is downloaded again.
+		Directory.CreateDirectory(Application.persistentDataPath + "/tmp");
+		using FileStream held = new FileStream(Application.persistentDataPath + "/tmp/C1.zip", FileMode.Create, FileAccess.Write, FileShare.None);
 		Install(tile);
 		string dir = Application.persistentDataPath + "/GameInstall/" + md5;
 		Assert.Equal(UIGameListItem.ItemStatus.CanPlay, tile.gameStatus);
@@ -215,6 +218,32 @@ public class LobbyFlowTests : LobbyServerTest {
 		Assert.Equal("运行本游戏需要客户端新版本\n是否下载新版客户端", box.message);
 		Press(KeyCode.Return);
 		Assert.Equal(host + "/download", Assert.Single(EngineHost.OpenedUrls));
+	}
+
+	// A course's package info that says no, and later one that never comes: retry or quit after 10 s.
+	[Fact]
+	public void FailedOrSilentCoursePageRequestGetsRetryOrQuit() {
+		Json("learners/games/C1/package.json", "{'status':false}");
+		EnterLobby();
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		StepUntil(() => !AppStatus.instance.gameObject.activeSelf);
+		EngineHost.RunFor(10, 0.5f);
+		Assert.Equal("网络连接不稳定\n请重新连接网络后重试", box.message);
+		File.Copy(Path.Combine(data, "learners/games/C2/package.json"), Path.Combine(data, "learners/games/C1/package.json"), true);
+		Press(KeyCode.Return);   // retry
+		StepUntil(() => ui.gameListNormal.items[0].infopage.activeSelf && !AppStatus.instance.gameObject.activeSelf);
+		Press(KeyCode.Escape);
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		Environment.SetEnvironmentVariable("API_HOST", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+		try {
+			Press(KeyCode.Return);
+			EngineHost.RunFor(10, 0.5f);
+			Assert.True(box.IsShow());
+		} finally {
+			silent.Stop();
+		}
 	}
 
 	// A movie tile (type 6) plays its movie from the server, and opens it in the browser when it cannot be had.
@@ -243,6 +272,7 @@ public class LobbyFlowTests : LobbyServerTest {
 		EnterLobby();
 		// A cached zip with the right MD5 is used; the server has none.
 		Directory.CreateDirectory(Application.persistentDataPath + "/tmp");
+		byte[] zip = File.ReadAllBytes(Path.Combine(data, "files/c1.zip"));
 		File.Move(Path.Combine(data, "files/c1.zip"), Application.persistentDataPath + "/tmp/C2.zip");
 		UIGameListItem c2 = OpenCourse(1);
 		Install(c2);
@@ -262,15 +292,44 @@ public class LobbyFlowTests : LobbyServerTest {
 		c1.SetGame(GameManager.GetGameInfo("L1"));
 		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
 
-		// The zip cannot be had: the failure notice, then NeedUpdate.
+		// The zip cannot be had, then it does not match its MD5, then a video cannot be had: the failure notice,
+		// then NeedUpdate, nothing installed and the download offered again.
 		GameManager.installGames.Clear();
 		Press(KeyCode.Escape);
 		Press(KeyCode.LeftArrow);
 		c1 = OpenCourse(0);
-		Install(c1);
-		Assert.Equal("下载失败, 请稍候再试", box.message);
+		for (int i = 0; i < 3; i++) {
+			if (i > 0)
+				Put("files/c1.zip", i == 1 ? Zip(("Version.txt", "2.0")) : zip);
+			if (i == 2)
+				File.Delete(Path.Combine(data, "files/main.mp4"));
+			Click("download");
+			Press(KeyCode.Return);
+			StepUntil(() => !GameManager.IsInstalling());
+			Assert.Equal("下载失败, 请稍候再试", box.message);
+			Press(KeyCode.Return);
+			Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+			Assert.Empty(GameManager.installGames);
+			Assert.True(c1.dlbtn.activeSelf && !c1.jindutiao.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void PackageThatCannotBeUnpackedIsNotInstalled() {
+		// The zip's files lie outside a top folder; the package info has its MD5.
+		MemoryStream ms = new MemoryStream();
+		using (ZipOutputStream z = new ZipOutputStream(ms))
+			z.PutNextEntry(new ZipEntry("Version.txt"));
+		Put("files/c1.zip", ms.ToArray());
+		string f = Path.Combine(data, "learners/games/C1/package.json");
+		Put("learners/games/C1/package.json", File.ReadAllText(f).Replace(md5, Convert.ToHexString(MD5.HashData(ms.ToArray())).ToLowerInvariant()));
+		EnterLobby();
+		UIGameListItem c1 = OpenCourse(0);
+		Click("download");
 		Press(KeyCode.Return);
+		StepUntil(() => !GameManager.IsInstalling());
 		Assert.Equal(UIGameListItem.ItemStatus.NeedUpdate, c1.gameStatus);
+		Assert.Empty(GameManager.installGames);
 	}
 
 	[Fact]
@@ -281,6 +340,10 @@ public class LobbyFlowTests : LobbyServerTest {
 		ig.gameID.Add("C2");
 		GameManager.installGames[md5] = ig;
 		EnterLobby();
+		// After a purchase the lobby's next entry reloads the catalogue.
+		GameManager.hasbuygame = true;
+		lobby.OnEnter();
+		StepUntil(() => !AppStatus.instance.gameObject.activeSelf);
 		Press(KeyCode.UpArrow);
 		Press(KeyCode.Return);
 		Click("mylessons");

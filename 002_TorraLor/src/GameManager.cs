@@ -350,13 +350,14 @@ public class GameManager
     }
     static string GetMD5(string path)
     {
-        FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-        MD5 md = new MD5CryptoServiceProvider();
-        byte[] retVal = md.ComputeHash(file);
-        string a = BitConverter.ToString(retVal);
-        a = a.Replace("-", "").ToLower();
-        file.Close();
-        return a;
+        using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+        {
+            MD5 md = new MD5CryptoServiceProvider();
+            byte[] retVal = md.ComputeHash(file);
+            string a = BitConverter.ToString(retVal);
+            a = a.Replace("-", "").ToLower();
+            return a;
+        }
     }
     static IEnumerator DoInstallGame(GameInstallData d, MonoBehaviour m)
     {
@@ -370,6 +371,7 @@ public class GameManager
         string file = tmpDownloadPath + "/" + g.code + ".zip";
         var zipPath = file;
         var downloadOk = false;
+        var downloadFail = false;
         bool fileExist = System.IO.File.Exists(zipPath);
         if (fileExist)   // found a cached package, check md5 here.
         {
@@ -377,10 +379,17 @@ public class GameManager
             bool finish = false;
 			//创建一个线程
 			Thread checkthread =new Thread(() => {
-                string a = GetMD5(zipPath);
-                if (g.md5.ToLower() == a.ToLower())
+                try
                 {
-                    downloadOk = true;
+                    string a = GetMD5(zipPath);
+                    if (g.md5.ToLower() == a.ToLower())
+                    {
+                        downloadOk = true;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Debug.Log(ex.Message);
                 }
                 finish = true;
             });
@@ -401,6 +410,7 @@ public class GameManager
             }
             else
             {
+                downloadFail = true;
                 MessageBox.instance.ShowOK("下载失败, 请稍候再试", "确定", () =>
                 {
                     d.SendInstallEvent(InstallEvent.DownloadFail, null);
@@ -418,6 +428,15 @@ public class GameManager
             {
                 Debug.Log("start download gamepackage at " + g.url);
                 yield return m.StartCoroutine(NWWW.Download(g.url, file, onFileDownload, m, onDownload));
+                if (downloadOk && g.md5.ToLower() != GetMD5(zipPath))
+                {
+                    downloadOk = false;
+                    onFileDownload(false, null, null);
+                }
+            }
+            if (!downloadOk)
+            {
+                yield break;
             }
         }
         string exportLocation = BrarezaSetting.gameDataPath + "/GameInstall/";
@@ -438,20 +457,22 @@ public class GameManager
             ZipEntry zip = null;
             ZipInputStream zipInStream = null;
             zipInStream = new ZipInputStream(File.OpenRead(zipfilePath));
-            while ((zip = zipInStream.GetNextEntry()) != null)
-            {
-                Debug.Log("name is:" + zip.Name + " zipStream " + zipInStream);
-                UnzipFile(zip, zipInStream, packagePath);
-                yield return new WaitForEndOfFrame();
-            }
             try
             {
-                zipInStream.Close();
+                while ((zip = zipInStream.GetNextEntry()) != null)
+                {
+                    Debug.Log("name is:" + zip.Name + " zipStream " + zipInStream);
+                    if (!UnzipFile(zip, zipInStream, packagePath))
+                    {
+                        d.SendInstallEvent(InstallEvent.InstallFail, null);
+                        yield break;
+                    }
+                    yield return new WaitForEndOfFrame();
+                }
             }
-            catch (Exception ex)
+            finally
             {
-                Debug.Log(ex.Message);
-                throw ex;
+                zipInStream.Close();
             }
             Debug.Log("解压完成：");
             if (File.Exists(zipfilePath))
@@ -486,6 +507,10 @@ public class GameManager
         {
             yield return m.StartCoroutine(NWWW.Download(g.tutorial_vod, packagePath + "/tutorial.mp4", onFileDownload, m, onDownload3));
         }
+        if (downloadFail)
+        {
+            yield break;
+        }
         InstalledGame ig = getInstallGame(g.md5);
         if (ig == null)
         {
@@ -499,7 +524,7 @@ public class GameManager
         Save();
         d.SendInstallEvent(InstallEvent.EndInstall, null);
     }
-    static void UnzipFile(ZipEntry zip , ZipInputStream zipInStream, string dirPath)
+    static bool UnzipFile(ZipEntry zip , ZipInputStream zipInStream, string dirPath)
     {
         try
         {
@@ -515,7 +540,7 @@ public class GameManager
                     if (!IsInsideFolder(unzipUrl, dirPath))
                     {
                         Debug.Log("Skip zip entry outside package folder: " + zip.Name);
-                        return;
+                        return true;
                     }
                 }
                 //判断文件是否是目录
@@ -535,32 +560,39 @@ public class GameManager
                         File.Delete(unzipUrl);
                     }
                     fileObj = File.Create(unzipUrl);
-                    int count = 2048;
-                    byte[] data = new byte[2048];
-                    //用ZipInputStream读取流
-                    while (true)
+                    try
                     {
-                        count = zipInStream.Read(data, 0, data.Length);
-                        if (count > 0)
+                        int count = 2048;
+                        byte[] data = new byte[2048];
+                        //用ZipInputStream读取流
+                        while (true)
                         {
-                            //如果当前数据大于0 比如是2048
-                            //那么按照文件对象信息数据流进行写入数据
-                            fileObj.Write(data, 0, count);
-                        }
-                        else
-                        {
-                            break;
+                            count = zipInStream.Read(data, 0, data.Length);
+                            if (count > 0)
+                            {
+                                //如果当前数据大于0 比如是2048
+                                //那么按照文件对象信息数据流进行写入数据
+                                fileObj.Write(data, 0, count);
+                            }
+                            else
+                            {
+                                break;
+                            }
                         }
                     }
-                    fileObj.Close();
+                    finally
+                    {
+                        fileObj.Close();
+                    }
                 }
             }
         }
         catch (Exception ex)
         {
             Debug.Log(ex.Message);
+            return false;
         }
-
+        return true;
     }
     static bool IsInsideFolder(string path, string baseDir)
     {
