@@ -176,6 +176,13 @@ public class LessonTests : IDisposable {
 		EngineHost.RunFor(0.5f);
 		Assert.Equal("Main", EngineHost.ActiveSceneName);
 		Assert.Null(s.gaming.gameStart.package.training.recordBytes);   // the scene's end released the package
+
+		// With skipCommit the result step moves the flow straight on to its end.
+		Result.skipCommit = true;
+		s = LessonRig.Play(true, GameMode.GameModeType.Train);
+		EngineHost.RunFor(9.5f);
+		Result.skipCommit = false;
+		Assert.Equal("End", s.fsm.ActiveStateName);
 	}
 
 	[Fact]

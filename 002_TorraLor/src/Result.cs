@@ -109,7 +109,8 @@ public class Result : LogicalFlowAction
 	{
 		base.OnExit();
 		
-		UICanvasRoot.matchWidthOrHeight = 1;
+		if (UICanvasRoot)
+			UICanvasRoot.matchWidthOrHeight = 1;
 		
 		if (gameUI && gameUI.mainGameUI && gameUI.resultUI)
 		{
