@@ -267,8 +267,8 @@ public class Result : LogicalFlowAction
 		
 		int calorie = Mathf.FloorToInt((float)score / (float)max * 65f);
 		
-		// gameTime is already in minutes here, so this splits minutes, not seconds.
-		string timestr = string.Format("{0:d}分{1:d}秒", gameTime/60, gameTime%60);
+		// gameTime is in minutes; the seconds come from the duration.
+		string timestr = string.Format("{0:d}分{1:d}秒", gameTime, (int)gameUI.mainGameUI.frontVideo.Info.GetDurationMs() / 1000 % 60);
 		string remark = string.Format("我进行了{3}运动，花了{0}，消耗{2}卡路里，总分{1}", 
 			timestr, score.ToString(), calorie.ToString(), gameStart.package.name);
 		

@@ -100,8 +100,7 @@ public class TaiChiTutorial : LogicalFlowAction
         string tokens = BrarezaSetting.currUser.token;
         string gameName = "A2";
         string evtID = string.Empty;
-        // Whole minutes watched, e.g. 150000 ms gives 2; the timeStr below then divides minutes by
-        // 60 again.
+        // Whole minutes watched, e.g. 150000 ms gives 2; the timeStr below adds the seconds.
         int gameTime = (int)mainUI.tutorialVideo.Control.GetCurrentTimeMs() / 60000;
         var g = GameManager.GetGameInfo(Loading.loadGameCode);
         gameName = g.code;
@@ -126,7 +125,7 @@ public class TaiChiTutorial : LogicalFlowAction
         }
         string now = string.Format("{0:D4}/{1:D2}/{2:D2} {3:D2}:{4:D2}:{5:D2} {6}", n.Year, n.Month, n.Day, hour, n.Minute, n.Second, prefix);
 
-        string timeStr = string.Format("{0:d}分{1:d}秒", gameTime / 60, gameTime % 60);
+        string timeStr = string.Format("{0:d}分{1:d}秒", gameTime, (int)mainUI.tutorialVideo.Control.GetCurrentTimeMs() / 1000 % 60);
         string remark = string.Format("认真的观看了{0}教学视频，马上又要跃跃欲试去拿个高分啦", gameName);
 
         // Watched-video record with zero score and calories; the timestamp is both playDateTime
