@@ -222,6 +222,7 @@ public class LessonTests : IDisposable {
 		s = LessonRig.Play(true, GameMode.GameModeType.Tutorial, true);
 		Assert.Equal(("Tutorial", "晨练"), (s.fsm.ActiveStateName, s.tutorial.gameNameText.text));
 		s.tutorial.PauseShow();
+		s.tutorial.PauseShow();   // shown twice, its start button still goes on once
 		Click("tutorialPause/row/first");
 		EngineHost.RunFor(0.2f);
 		Assert.Equal("Gaming", s.fsm.ActiveStateName);

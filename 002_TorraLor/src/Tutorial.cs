@@ -88,12 +88,11 @@ public class Tutorial : LogicalFlowAction
     public void PauseShow()
     {
         PauseUI.gameObject.SetActive(true);
+        StartGame.onClick.RemoveAllListeners();
         // A client whose version is older than the game's local version is sent to the update
         // prompt instead of starting.
         if (Loading.gameLocalVersion <= BrarezaSetting.CurrentVesion)
         {
-            // A listener is added on every PauseShow and none is removed, so repeated pauses stack
-            // handlers.
             StartGame.onClick.AddListener(Quit);
         }
         else
