@@ -32,6 +32,7 @@ public class helpmoviectrl : MonoBehaviour
             case MediaPlayerEvent.EventType.ReadyToPlay:
                 mp.Control.Play();
                 mp.Control.SeekFast(mp.starttime);
+                videolength = mp.Info.GetDurationMs();
                 break;
         }
     }
