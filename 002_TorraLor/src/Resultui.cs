@@ -27,8 +27,8 @@ public class ResultUI : MonoBehaviour
         // The GIF is loaded a second after enable, and each load error schedules another attempt,
         // so loading repeats until the file reads.
         Invoke("TryLoadGif", 1f);
-        // This subscribes on every enable and is never removed, so re-enabling adds another retry
-        // handler.
+        // Removed first, so re-enabling keeps one retry handler.
+        gifPlayer.OnLoadError -= TryLoadGif;
         gifPlayer.OnLoadError += TryLoadGif;
         // With GIFs in use the third photo button gives way to the GIF; otherwise the GIF object
         // is hidden.
