@@ -47,10 +47,11 @@ public class ShortMovieContrl : MonoBehaviour
         }
     }
     /// <summary>
-    /// Closes the video so re-enabling opens it afresh.
+    /// Closes the video and drops the listener so re-enabling opens it afresh.
     /// </summary>
     private void OnDisable()
     {
         frontMediaPlayer.CloseVideo();
+        frontMediaPlayer.Events.RemoveListener(OnVideoEvent);
     }
 }

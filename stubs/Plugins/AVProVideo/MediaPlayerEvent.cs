@@ -15,6 +15,10 @@ namespace RenderHeads.Media.AVProVideo {
 			listeners.Add(call);
 		}
 
+		public void RemoveListener(Action<MediaPlayer, EventType, ErrorCode> call) {
+			listeners.Remove(call);
+		}
+
 		public void Invoke(MediaPlayer mp, EventType et, ErrorCode code) {
 			foreach (Action<MediaPlayer, EventType, ErrorCode> call in listeners.ToArray()) call(mp, et, code);
 		}
