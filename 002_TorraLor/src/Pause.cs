@@ -51,8 +51,8 @@ public class Pause : LogicalFlowAction
 			label.text = GameMode.gameMode == GameMode.GameModeType.Train ? "课程锻炼暂停中" : "观看视频暂停中";
 		}
 		
-		// PushSelection here is matched by PopSelection in OnExit, which also happens only when
-		// pause is set.
+		// PushSelection here is matched by PopSelection in OnExit, which pops only while the dialog
+		// is shown.
 		if (pause && PauseConfig.showPause)
 		{
 			UICamera.PushSelection(gameObject);
@@ -94,7 +94,7 @@ public class Pause : LogicalFlowAction
 	{
 		// showPause is reset on every exit, so suppressing the dialog lasts for one pause only.
 		PauseConfig.showPause = true;
-		if (pause)
+		if (pause && pause.activeSelf)
 		{
 			pause.SetActive(false);
 			UICamera.PopSelection();
