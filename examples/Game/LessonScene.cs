@@ -101,7 +101,6 @@ public class LessonScene {
 		helpmoviectrl hm = m.helpVideo.gameObject.AddComponent<helpmoviectrl>();
 		hm.gameUI = ui;
 		hm.us = Add<Slider>("helpSlider", m.help.transform);
-		hm.us.onValueChanged.AddListener(v => hm.seek());
 		m.helpVideo.Events.AddListener(hm.OnVideoEvent);
 
 		Transform rc = Add<CanvasScaler>("ResultCanvas", null).transform;
