@@ -183,6 +183,12 @@ public class FitnessJobTests : IDisposable {
 		Assert.Equal(("Pause", 0f, "暂停"), (fsm.ActiveStateName, Time.timeScale, MessageBox.instance.message));
 		Press(KeyCode.Escape);
 		Assert.Equal(("AdjustLeft", 1f, false), (fsm.ActiveStateName, Time.timeScale, MessageBox.instance.IsShow()));
+		// And the right ring's.
+		RunTo("AdjustRight");
+		Press(KeyCode.Escape);
+		Assert.Equal(("Pause", 0f), (fsm.ActiveStateName, Time.timeScale));
+		Press(KeyCode.Escape);
+		Assert.Equal(("AdjustRight", 1f), (fsm.ActiveStateName, Time.timeScale));
 		RunTo("Gaming");
 		EngineHost.RunFor(1f);
 		// The dialog (made in the first pause) runs after the flow: the Escape that shows it again is not its Cancel.

@@ -62,7 +62,7 @@ public class AdjustRight : LogicalFlowAction
     }
     public void disappearRight()
     {
-        right.raycastTarget = true;
+        right.raycastTarget = false;
     }
     public void endDisappearRight()
     {
@@ -82,22 +82,24 @@ public class AdjustRight : LogicalFlowAction
 
     public override void OnUpdate()
     {
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (TortaLinManager.instance.webCamera.shakeAreas[0].shake > shakeValue)
+            FitnessGameLogical.instance.Pause();
+        }
+        if (TortaLinManager.instance.webCamera.shakeAreas[0].shake > shakeValue)
+        {
+            delta = 1f;
+            currFailTime = failTime;
+        }
+        else
+        {
+            if (currFailTime <= 0)
             {
-                delta = 1f;
-                currFailTime = failTime;
+                delta = -1f;
             }
             else
             {
-                if (currFailTime <= 0)
-                {
-                    delta = -1f;
-                }
-                else
-                {
-                    currFailTime -= Time.deltaTime;
-                }
+                currFailTime -= Time.deltaTime;
             }
         }
 
