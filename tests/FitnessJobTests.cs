@@ -160,13 +160,18 @@ public class FitnessJobTests : IDisposable {
 		Assert.Single(gaming.photos);
 		EngineHost.RunFor(10f, 0.05f);
 		Assert.Equal(2, gaming.photos.Count);
-		// The first shot with more than 30 s left starts the GIF; with the GIF, the next one replaces the oldest of two.
+		// The first shot with more than 30 s left starts the GIF; with the GIF, the next one replaces the oldest of two,
+		// which moves to the end and holds the new shot; the other keeps its own.
+		Texture oldest = gaming.photos[0].texture, other = gaming.photos[1].texture;
 		game.ScreenShot();
 		game.ScreenShot();
 		EngineHost.Step();
 		Assert.Equal(2, gaming.photos.Count);
+		Assert.Same(other, gaming.photos[0].texture);
+		Assert.NotSame(oldest, gaming.photos[1].texture);
 		EngineHost.RunFor(5f, 0.05f);
 		Assert.Equal(3, gaming.photos.Count);
+		Assert.DoesNotContain(gaming.photos, p => p.texture == null);
 		for (int i = 0; i < 700 && fsm.ActiveStateName == "Gaming"; i++)
 			EngineHost.Step(0.05f);
 		Assert.Equal("Result", fsm.ActiveStateName);

@@ -89,6 +89,10 @@ public class FitnessGaming : LogicalFlowAction
     private void OnDestroy()
     {
         instance = null;
+        foreach (FitnessCapturePhoto p in photos)
+        {
+            p.Release();
+        }
         // Closing the camera here means leaving the scene any way at all stops the webcam feed.
         TortaLinManager.instance.webCamera.currentState = TortaLinCamera.State.NC_CLOSE;
     }
@@ -143,9 +147,8 @@ public class FitnessGaming : LogicalFlowAction
         int sec = t % 60;
 
         timeUI.SetTime(min, sec);
-        // The 0.1 second window plus the flag make the GIF recorder start once, and only if a
-        // frame falls inside that window.
-        if (currTime >= 10 && currTime < 10.1f && !isGifBack)
+        // The flag makes the GIF recorder start once, on the first frame at or after 10 seconds.
+        if (currTime >= 10 && !isGifBack)
         {
             GifCamera.GetComponent<Record>().Start();
             isGifBack = true;
@@ -290,16 +293,16 @@ public class FitnessGaming : LogicalFlowAction
             ret = new FitnessCapturePhoto();
         }
         int i = 0;
-        // Slots cycle 0, 1, 2, so the fourth capture writes into index 0 again.
+        // i numbers the shots 0, 1, 2, 0, ... for the log.
         i = photoCount % 3;
         photoCount++;
         // The capture is asynchronous; the returned photo has no texture until the end of the
         // frame.
-        StartCoroutine(CaptureByRect(i));
+        StartCoroutine(CaptureByRect(ret, i));
         ret.used = true;
         return ret;
     }
-    IEnumerator CaptureByRect(int i)
+    IEnumerator CaptureByRect(FitnessCapturePhoto p, int i)
     {
         float heighRect;
         float rectColumn;
@@ -347,12 +350,10 @@ public class FitnessGaming : LogicalFlowAction
         Texture2D mTexture = new Texture2D((int)widthFloat, (int)heightFloat, TextureFormat.RGB24, false);
         mTexture.ReadPixels(mRect, 0, 0);
         mTexture.Apply();
-        // The texture goes into slot i only if that many photos exist, which ties slot indices to
-        // list positions.
-        if (photos.Count > i)
-        {
-            photos[i].texture = mTexture;
-        }
+        // The texture goes into the photo just taken, wherever the list has moved it; its
+        // previous texture is released.
+        p.Release();
+        p.texture = mTexture;
         Debug.Log("ScreenShot" + i);
     }
 }
