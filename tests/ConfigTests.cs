@@ -103,41 +103,44 @@ public class ConfigTests : IDisposable {
 		take(30, 2, 30);
 		Assert.Equal(new[] { 70, 50, 30 }, shots.capturePhotos.Select(p => p.score));
 		Assert.Equal(320, shots.capturePhotos[0].texture.width);
-		take(60, 3, 60);                      // below the best, above the middle: replaces the middle
-		take(80, 4, 80);                      // a new best replaces the best
-		take(40, 5, 40);                      // between the kept ones: dropped
-		take(10, 6, 10);                      // a new lowest replaces the lowest
-		Assert.Equal(new[] { 80, 60, 10 }, shots.capturePhotos.Select(p => p.score));
-		Assert.Equal(new byte[] { 80, 60, 10 }, shots.capturePhotos.Select(p => Pixel(p.texture).r));
+		take(60, 3, 60);                      // above the lowest: replaces the lowest
+		take(80, 4, 80);                      // a new best also replaces the lowest
+		take(40, 5, 40);                      // below the lowest: dropped
+		Assert.Equal(new[] { 80, 70, 60 }, shots.capturePhotos.Select(p => p.score));
+		Assert.Equal(new byte[] { 80, 70, 60 }, shots.capturePhotos.Select(p => Pixel(p.texture).r));
 		Assert.All(shots.capturePhotos, p => Assert.True(p.used));
 	}
 
 	[Fact]
 	public void MaskBlenderAddsTintedRenderWhenEnabled() {
 		Fresh();
-		MaskBlender blender = null;
+		MaskBlender blender = null, stopped = null;
 		MeshRenderer mesh = null;
 		Scene(() => {
-			GameObject go = new GameObject("maskCamera");
-			go.AddComponent<Camera>();
-			mesh = new GameObject("quad").AddComponent<MeshRenderer>();
-			mesh.material = new Material(null);
-			blender = go.AddComponent<MaskBlender>();
-			blender.meshRenderer = mesh;
-			blender.addtiveMat = new Material(null);
-			blender.instensity = 0.5f;
+			foreach (bool stop in new[] { true, false }) {
+				GameObject go = new GameObject("maskCamera");
+				go.AddComponent<Camera>();
+				mesh = new GameObject("quad").AddComponent<MeshRenderer>();
+				mesh.material = new Material(null);
+				stopped = blender;
+				blender = go.AddComponent<MaskBlender>();
+				blender.stopOnStart = stop;
+				blender.meshRenderer = mesh;
+				blender.addtiveMat = new Material(null);
+				blender.instensity = 0.5f;
+			}
 		});
 		EngineHost.Step();
-		Assert.False(blender.enabled);        // Start turns it off
+		// Start turns off only the one that stops on start; the cameras draw only when asked.
+		Assert.Equal((false, true), (stopped.enabled, blender.enabled));
 		Assert.False(blender.GetComponent<Camera>().enabled);
 
 		Texture2D mask = Solid(200);
 		RenderTexture dst = new RenderTexture(4, 4, 0);
-		blender.DoPostEffect(mask, dst);
-		Assert.Null(mesh.material.mainTexture);
+		stopped.DoPostEffect(mask, dst);
+		Assert.Null(stopped.meshRenderer.material.mainTexture);
 		Assert.Equal(0, Pixel(dst).a);
 
-		blender.enabled = true;
 		blender.DoPostEffect(mask, dst);
 		Assert.Same(mask, mesh.material.mainTexture);
 		Assert.Equal(Color.white, mesh.material.color);

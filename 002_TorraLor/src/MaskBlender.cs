@@ -16,7 +16,6 @@ public class MaskBlender : MaskPostEffect
 	
 	void Start ()
 	{
-		this.enabled = false;
 		if(stopOnStart)
 		{
 			this.enabled = false;

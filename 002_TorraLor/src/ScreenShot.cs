@@ -66,15 +66,7 @@ public class ScreenShot : MonoBehaviour
 			freePhoto = new CapturePhoto();
 			capturePhotos.Add(freePhoto);
 		}
-		else if (score > capturePhotos[0].score)
-		{
-			freePhoto = capturePhotos[0];
-		}
-		else if (score > capturePhotos[1].score)
-		{
-			freePhoto = capturePhotos[1];
-		}
-		else if (score < capturePhotos[2].score)
+		else if (score > capturePhotos[2].score)
 		{
 			freePhoto = capturePhotos[2];
 		}
