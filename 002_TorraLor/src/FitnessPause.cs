@@ -57,8 +57,7 @@ public class FitnessPause : LogicalFlowAction
             onResume.SendMessage(onResumeMessage, SendMessageOptions.DontRequireReceiver);
             onResume = null;
         }
-        // isQuiting is never set in the code shown, so this depends only on the previous state
-        // being "Gaming".
+        // Quitting to the lobby (Exit sets isQuiting) does not tell the game play has resumed.
         if (prevStateName == "Gaming" && isQuiting == false)
         {
             if (FitnessGameLogical.instance.receiveUIEventObject)
@@ -120,6 +119,7 @@ public class FitnessPause : LogicalFlowAction
 
     public void Exit()
     {
+        isQuiting = true;
         // GoNext runs before the scene load so the flow leaves Pause and OnExit restores
         // timeScale.
         GoNext();

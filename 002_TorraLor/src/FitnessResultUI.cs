@@ -54,6 +54,11 @@ public class FitnessResultUI : MonoBehaviour {
         }
     }
 
+    private void OnDisable()
+    {
+        gifPlayer.OnLoadError -= TryLoadGif;
+    }
+
     void TryLoadGif()
     {
         StartCoroutine(DoTryLoadGif());

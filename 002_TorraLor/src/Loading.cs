@@ -125,6 +125,7 @@ public class Loading : MonoBehaviour {
 				AsyncOperation async1 = SceneManager.LoadSceneAsync("FitnessGame", LoadSceneMode.Additive);
                 if (async1 == null) {
          	        MessageBox.instance.ShowOK("游戏包上传错误", "返回大厅", () => { BackToLobby();});
+                    if (ab) ab.Unload(false);
                     yield return null;
 				}else {
 					yield return async1;
