@@ -46,9 +46,9 @@ namespace ActiveCamera {
 			int sub = 0;
 			
 			for(; count < len; ++count) {
-				sub = (int)a[count];
-				sub -= (int)b[count];
-				o[count] = (sub > th || sub < nth) ? (byte)0xff : (byte)((int)o[count] >> 1);
+				sub = a[count];
+				sub -= b[count];
+				o[count] = (sub > th || sub < nth) ? (byte)0xff : (byte)(o[count] >> 1);
 			}
 		}
 		
@@ -75,7 +75,7 @@ namespace ActiveCamera {
 			for(int h = 0; h < size.h; ++h) {
 				for(int wi = 0; wi < size.w; ++wi) {
 					int val = data[count + wi];
-					cnt += (int)val >> 7;
+					cnt += val >> 7;
 				}
 				count += w;
 			}
@@ -95,7 +95,7 @@ namespace ActiveCamera {
 			int rightw = pos.x + size.w;
 			for(int h = pos.y; h < bottomh; ++h) {
 				for(int wi = pos.x; wi < rightw; ++wi) {
-					int val = (int)data[count + wi];
+					int val = data[count + wi];
 					cnt += val >> 7;
 					sumy += h * (val >> 7);
 					sumx += wi * (val >> 7);
@@ -303,14 +303,14 @@ namespace ActiveCamera {
 			{
 				a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = src[wl + 1];
 				a[2, 0] = a[2, 1];		a[2, 1] = a[2, 2];		a[2, 2] = src[w + wl + 1];
-				sum = add + (int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] +
-							(int)a[2, 0] * core[2, 0] + (int)a[2, 1] * core[2, 1] + (int)a[2, 2] * core[2, 2];
+				sum = add + a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] +
+							a[2, 0] * core[2, 0] + a[2, 1] * core[2, 1] + a[2, 2] * core[2, 2];
 				dst[wl] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 			}
 			a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = borderfill;
 			a[2, 0] = a[2, 1];		a[2, 1] = a[2, 2];		a[2, 2] = borderfill;
-			sum = add + (int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] +
-						(int)a[2, 0] * core[2, 0] + (int)a[2, 1] * core[2, 1] + (int)a[2, 2] * core[2, 2];
+			sum = add + a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] +
+						a[2, 0] * core[2, 0] + a[2, 1] * core[2, 1] + a[2, 2] * core[2, 2];
 			dst[w - 1] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 			
 			for(int hl = 1; hl < (h - 1); ++hl) {
@@ -322,17 +322,17 @@ namespace ActiveCamera {
 					a[0, 0] = a[0, 1];		a[0, 1] = a[0, 2];		a[0, 2] = src[w * (hl - 1)  + wl + 1];
 					a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = src[w * hl        + wl + 1];
 					a[2, 0] = a[2, 1];		a[2, 1] = a[2, 2];		a[2, 2] = src[w * (hl + 1)  + wl + 1];
-					sum = (int)a[0, 0] * core[0, 0] + (int)a[0, 1] * core[0, 1] + (int)a[0, 2] * core[0, 2] +
-								(int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] +
-								(int)a[2, 0] * core[2, 0] + (int)a[2, 1] * core[2, 1] + (int)a[2, 2] * core[2, 2];
+					sum = a[0, 0] * core[0, 0] + a[0, 1] * core[0, 1] + a[0, 2] * core[0, 2] +
+								a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] +
+								a[2, 0] * core[2, 0] + a[2, 1] * core[2, 1] + a[2, 2] * core[2, 2];
 					dst[hl * w + wl] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 				}
 				a[0, 0] = a[0, 1];		a[0, 1] = a[0, 2];		a[0, 2] = borderfill;
 				a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = borderfill;
 				a[2, 0] = a[2, 1];		a[2, 1] = a[2, 2];		a[2, 2] = borderfill;
-				sum = (int)a[0, 0] * core[0, 0] + (int)a[0, 1] * core[0, 1] + (int)a[0, 2] * core[0, 2] +
-							(int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] +
-							(int)a[2, 0] * core[2, 0] + (int)a[2, 1] * core[2, 1] + (int)a[2, 2] * core[2, 2];
+				sum = a[0, 0] * core[0, 0] + a[0, 1] * core[0, 1] + a[0, 2] * core[0, 2] +
+							a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] +
+							a[2, 0] * core[2, 0] + a[2, 1] * core[2, 1] + a[2, 2] * core[2, 2];
 				dst[hl * w + w - 1] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 			}
 			// The row below the bottom row is all borderfill, so its contribution uses core row 2.
@@ -343,14 +343,14 @@ namespace ActiveCamera {
 			{
 				a[0, 0] = a[0, 1];		a[0, 1] = a[0, 2];		a[0, 2] = src[w * (h - 2) + wl + 1];
 				a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = src[w * (h - 1) + wl + 1];
-				sum = (int)a[0, 0] * core[0, 0] + (int)a[0, 1] * core[0, 1] + (int)a[0, 2] * core[0, 2] +
-							(int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] + add;
+				sum = a[0, 0] * core[0, 0] + a[0, 1] * core[0, 1] + a[0, 2] * core[0, 2] +
+							a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] + add;
 				dst[w * (h - 1) + wl] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 			}
 			a[0, 0] = a[0, 1];		a[0, 1] = a[0, 2];		a[0, 2] = borderfill;
 			a[1, 0] = a[1, 1];		a[1, 1] = a[1, 2];		a[1, 2] = borderfill;
-			sum = (int)a[0, 0] * core[0, 0] + (int)a[0, 1] * core[0, 1] + (int)a[0, 2] * core[0, 2] +
-						(int)a[1, 0] * core[1, 0] + (int)a[1, 1] * core[1, 1] + (int)a[1, 2] * core[1, 2] + add;
+			sum = a[0, 0] * core[0, 0] + a[0, 1] * core[0, 1] + a[0, 2] * core[0, 2] +
+						a[1, 0] * core[1, 0] + a[1, 1] * core[1, 1] + a[1, 2] * core[1, 2] + add;
 			dst[w * h - 1] = (byte)(sum > 255 ? 255 : sum < 0 ? 0 : sum);
 		}
 		
@@ -408,50 +408,50 @@ namespace ActiveCamera {
 				break;
 			case MathOperation.And:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
-					int src2 = (int)src[count];
+					int src1 = dst[count];
+					int src2 = src[count];
 					dst[count] = (byte)(src1 & src2);
 				}
 				break;
 			case MathOperation.Or:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
-					int src2 = (int)src[count];
+					int src1 = dst[count];
+					int src2 = src[count];
 					dst[count] = (byte)(src1 | src2);
 				}
 				break;
 			case MathOperation.Xor:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
-					int src2 = (int)src[count];
+					int src1 = dst[count];
+					int src2 = src[count];
 					dst[count] = (byte)(src1 ^ src2);
 				}
 				break;
 			case MathOperation.Add:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
-					val += (int)src[count];
+					int val = dst[count];
+					val += src[count];
 					dst[count] = (byte)(val > 255 ? 255 : val);
 				}
 				break;
 			case MathOperation.DstSubSrc:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
-					val -= (int)src[count];
+					int val = dst[count];
+					val -= src[count];
 					dst[count] = (byte)(val < 0 ? 0 : val);
 				}
 				break;
 			case MathOperation.SrcSubDst:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)src[count];
-					val -= (int)dst[count];
+					int val = src[count];
+					val -= dst[count];
 					dst[count] = (byte)(val < 0 ? 0 : val);
 				}
 				break;
 			case MathOperation.AbsSub:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)src[count];
-					val -= (int)dst[count];
+					int val = src[count];
+					val -= dst[count];
 					dst[count] = (byte)(val < 0 ? -val : val);
 				}
 				break;
@@ -468,40 +468,40 @@ namespace ActiveCamera {
 			switch(operate) {
 			case MathOperation.AndParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
+					int src1 = dst[count];
 					dst[count] = (byte)(src1 & param1);
 				}
 				break;
 			case MathOperation.OrParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
+					int src1 = dst[count];
 					dst[count] = (byte)(src1 | param1);
 				}
 				break;
 			case MathOperation.XorParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int src1 = (int)dst[count];
+					int src1 = dst[count];
 					dst[count] = (byte)(src1 ^ param1);
 				}
 				break;
 			case MathOperation.AddParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
-					val += (int)param1;
+					int val = dst[count];
+					val += param1;
 					dst[count] = (byte)(val > 255 ? 255 : val);
 				}
 				break;
 			case MathOperation.SubParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
-					val -= (int)param1;
+					int val = dst[count];
+					val -= param1;
 					dst[count] = (byte)(val < 0 ? 0 : val);
 				}
 				break;
 			case MathOperation.MultiParam1:
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
-					val *= (int)param1;
+					int val = dst[count];
+					val *= param1;
 					dst[count] = (byte)(val > 255 ? 255 : val);
 				}
 				break;
@@ -512,7 +512,7 @@ namespace ActiveCamera {
 				// 400 is stored as 144.
 				if(param1 > 7) param1 = 7;
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
+					int val = dst[count];
 					val <<= param1;
 					dst[count] = (byte)val;
 				}
@@ -522,7 +522,7 @@ namespace ActiveCamera {
 				// A shift of 8 turns every pixel into 0.
 				if(param1 > 8) param1 = 8;
 				for(int count = 0; count < dst.Length; ++count) {
-					int val = (int)dst[count];
+					int val = dst[count];
 					val >>= param1;
 					dst[count] = (byte)val;
 				}
@@ -614,8 +614,8 @@ namespace ActiveCamera {
 			// Each source pixel is repeated as a kmax-by-lmax block. The kdot leftover columns
 			// copy the row's last pixel, and the ldot leftover rows copy the last source row. For
 			// example, srcw 3 and dstw 8 give kmax 2 and kdot 2.
-			int kmax = (int)(dstw / srcw);
-			int lmax = (int)(dsth / srch);
+			int kmax = dstw / srcw;
+			int lmax = dsth / srch;
 			int kdot = dstw - (kmax * srcw);
 			int ldot = dsth - (lmax * srch);
 			int pos = 0;
@@ -683,10 +683,10 @@ namespace ActiveCamera {
 			// up to (2 * radius + 1) * 255.
 			byte[] div = new byte[((radius + size) * 255) + 1];
 			int loc = 0;
-			int tmp = radius + size ;
+			int windowLength = radius + size ;
 			int loopmax = (radius + size) * 255;
 			while(loc <= loopmax) {
-				div[loc] = (byte)((float)loc / (float)tmp);
+				div[loc] = (byte)((float)loc / windowLength);
 				++loc;
 			}
 			
