@@ -346,24 +346,24 @@ public class MotionDetector : MonoBehaviour
             if (currRecFrame != newFrame && currRecFrame != null)
             {
                 // A stricter motion check raises every grade threshold by 0.05 per enum step.
-                float subWord = 0;
+                float thresholdRaise = 0;
                 if (GameConfig.motionCheck != GameConfig.MotionCheck.None)
                 {
-                    subWord = 0.05f * (int)GameConfig.motionCheck;
+                    thresholdRaise = 0.05f * (int)GameConfig.motionCheck;
                 }
 
                 // A segment left before any sample was added had only skipped idle frames, each a
                 // full match.
                 float avgSimilar = currRecFrame.totalCnt > 0 ? currRecFrame.totalSimilar / currRecFrame.totalCnt : 1;
-                if(avgSimilar >= currRecFrame.excellent + subWord)
+                if(avgSimilar >= currRecFrame.excellent + thresholdRaise)
                 {
                     currRecFrame.result = MotionSegment.Result.Excellent;
                 }
-                else if (avgSimilar >= currRecFrame.good + subWord)
+                else if (avgSimilar >= currRecFrame.good + thresholdRaise)
                 {
                     currRecFrame.result = MotionSegment.Result.Good;
                 }
-                else if (avgSimilar >= currRecFrame.normal + subWord)
+                else if (avgSimilar >= currRecFrame.normal + thresholdRaise)
                 {
                     currRecFrame.result = MotionSegment.Result.Normal;
                 }

@@ -8,7 +8,8 @@ public class MotionSegment
 {
 	/// <summary>
 	/// Stored as ints in declaration order; MotionDetector grades only Improve through Excellent
-	/// and ClearGroup restores NoResult, while NoMotionCheck is never assigned in the shown code.
+	/// and ClearGroup restores NoResult, while NoMotionCheck is only the overall rank Result gives
+	/// when no motion check is done.
 	/// </summary>
 	public enum Result {
 		NoResult = -1,

@@ -159,8 +159,7 @@ public class Movie : MonoBehaviour {
 	void checkRecordJob() {
 		if (recordJob()) {
 			// recordJob has already advanced keyIndex, so the key just added is keyIndex - 1.
-			int i = keyIndex - 1;
-			Camera.arrayBit1ToTexture(key2Texture.GetNativeTexturePtr(), imageSize, loadedImageArr.getImage(i));
+			Camera.arrayBit1ToTexture(key2Texture.GetNativeTexturePtr(), imageSize, loadedImageArr.getImage(keyIndex - 1));
 		}
 	}
 
@@ -296,7 +295,7 @@ public class Movie : MonoBehaviour {
 		// extension.
 		if (playTime >= movieTexture.duration) {
 			finish = 1;
-			if ((int)jobType == (int)JobType.Record) {
+			if (jobType == JobType.Record) {
 				imageArr.save(recordFile + ".bytes");
 				Debug.Log(playTime + "     " + movieTexture.duration + "    " + imageArr.len + "    " + imageArr.fps);
 			}
