@@ -38,7 +38,7 @@ public class GameItem : MonoBehaviour
             }
         };
 
-        yield return StartCoroutine(NWWW.LoadFromCacheOrDownload(g.imageUrl, g.imageVersion, 0, onLoad, (System.Object)this));
+        yield return StartCoroutine(NWWW.LoadFromCacheOrDownload(g.imageUrl, g.imageVersion, 0, onLoad, this));
     }
 
     public void SetGame(DownloadableGame g)

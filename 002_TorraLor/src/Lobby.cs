@@ -116,10 +116,10 @@ public class Lobby : LogicalFlowAction
         // Index 1 is the default focus and tab, skipping the first tag.
         if (lobbyUI.tagList.items.Count > 1)
         {
-            GameObject gameItem = lobbyUI.tagList.items[1].gameObject;
-            lobbyUI.gameListHelper.onUp = gameItem;
-            lobbyUI.icon.GetComponent<UIKeyNavigation>().onDown = gameItem;
-            UICamera.selectedObject = gameItem;
+            GameObject tagItem = lobbyUI.tagList.items[1].gameObject;
+            lobbyUI.gameListHelper.onUp = tagItem;
+            lobbyUI.icon.GetComponent<UIKeyNavigation>().onDown = tagItem;
+            UICamera.selectedObject = tagItem;
         }
         // The system notice is shown once, on a new user's first refresh, and the flag is cleared
         // before fetching so it won't repeat.
@@ -295,9 +295,9 @@ public class Lobby : LogicalFlowAction
 
     IEnumerator doDeleteGame()
     {
-        Action<string> onShow = delegate (string obj)
+        Action<string> onShow = delegate (string message)
         {
-            AppStatus.instance.Show(obj);
+            AppStatus.instance.Show(message);
         };
 
         yield return StartCoroutine(GameManager.DoUnintall(this, onShow));

@@ -115,7 +115,7 @@ public class UIGameListItem : MonoBehaviour
         // This checks whether the layout id is in the game list for this md5. An installed package
         // that this entry does not list yet gives NeedContinue, which offers install without a
         // download.
-        bool fonLoaded = GameManager.IsInTheGameList(dlg.md5, dlg.layoutID);
+        bool isInGameList = GameManager.IsInTheGameList(dlg.md5, dlg.layoutID);
 
         cornerTexture.gameObject.SetActive(false);
         if (g.free)
@@ -150,7 +150,7 @@ public class UIGameListItem : MonoBehaviour
         }
         else
         {
-            if (isInstalled && fonLoaded)
+            if (isInstalled && isInGameList)
             {
                 gameStatus = ItemStatus.CanPlay;
             }
@@ -239,8 +239,7 @@ public class UIGameListItem : MonoBehaviour
                 ActionAnalyses.instance.UploadData(dlg.code, 0, string.Empty);
 
                 Hashtable dictData = data as Hashtable;
-                bool result = (bool)dictData["status"];
-                if (result)
+                if ((bool)dictData["status"])
                 {
                     _isRefreshed = true;
                     Hashtable res = dictData["result"] as Hashtable;
@@ -741,37 +740,37 @@ public class UIGameListItem : MonoBehaviour
         else if (evt == GameManager.InstallEvent.Download)
         {
             NWWW nwww = param as NWWW;
-            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / (float)nwww.dataSize) : 0;   
+            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / nwww.dataSize) : 0;   
             // Download is the first file, so with filenum = 4 and half of it fetched the bar reads
             // 0.5 / 4 = 0.125. If filenum is 0 the division gives infinity or NaN.
-            percentSprite.value = v/(float)filenum;               
+            percentSprite.value = v/filenum;               
             progressLabel.text = "下载中";
         }
         else if (evt == GameManager.InstallEvent.Download1)
         {
             NWWW nwww = param as NWWW;
-            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / (float)nwww.dataSize) : 0;
+            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / nwww.dataSize) : 0;
             // Download1 is the second file. One whole file is already counted, so with filenum = 4
             // and v = 0.5 the bar reads 1.5 / 4 = 0.375.
-            percentSprite.value = (v + 1) / (float)filenum;
+            percentSprite.value = (v + 1) / filenum;
             progressLabel.text = "下载中";
         }
         else if (evt == GameManager.InstallEvent.Download2)
         {
             NWWW nwww = param as NWWW;
-            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / (float)nwww.dataSize) : 0;
+            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / nwww.dataSize) : 0;
             // Download2 is the third file. Two whole files are already counted, so with filenum =
             // 4 and v = 0.5 the bar reads 2.5 / 4 = 0.625.
-            percentSprite.value = (v + 2) / (float)filenum;
+            percentSprite.value = (v + 2) / filenum;
             progressLabel.text = "下载中";
         }
         else if (evt == GameManager.InstallEvent.Download3)
         {
             NWWW nwww = param as NWWW;
-            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / (float)nwww.dataSize) : 0;
+            float v = nwww.dataSize > 0 ? ((float)nwww.downloadedSize / nwww.dataSize) : 0;
             // Download3 is scaled as the last file, so it reaches 1.0 when v = 1. With filenum = 4
             // and v = 0.5 the bar reads 3.5 / 4 = 0.875.
-            percentSprite.value = (v + filenum-1) / (float)filenum;
+            percentSprite.value = (v + filenum-1) / filenum;
             progressLabel.text = "下载中";
         }
         else if (evt == GameManager.InstallEvent.EndInstall)
@@ -971,8 +970,7 @@ public class UIGameListItem : MonoBehaviour
             float y = transform.position.y - 0.38f - 0.8f;
            
           
-            float z =-y;
-            if (z > 1.6f)
+            if (-y > 1.6f)
             {
                 scrollView.MoveRelative(new Vector3(0f, 460, 0f));
             }

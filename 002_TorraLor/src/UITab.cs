@@ -74,15 +74,15 @@ public class UITab : MonoBehaviour
     }
     public void Add(string v)
     {
-        var obj = GameObject.Instantiate(itemPrototype.gameObject);
-        obj.name = v;
-        var item = obj.GetComponent<UITabItem>();
+        var go = GameObject.Instantiate(itemPrototype.gameObject);
+        go.name = v;
+        var item = go.GetComponent<UITabItem>();
         item.text = v;
         item.parent = this;
         item.transform.parent = root.transform;
         item.transform.localPosition = Vector3.zero;
         item.transform.localScale = Vector3.one;
-        obj.SetActive(true);
+        go.SetActive(true);
         // An empty label gets no active collider, so blank entries can't be clicked.
         item.GetComponent<Collider>().enabled = v != string.Empty;
         item.GetComponent<UIToggle>().value = false;
@@ -103,7 +103,7 @@ public class UITab : MonoBehaviour
     public UITabItem FindItem(string v)
     {
         // Returns the first item whose label matches, or null if none do.
-        return items.Find(new System.Predicate<UITabItem>(obj => obj.text == v));
+        return items.Find(new System.Predicate<UITabItem>(item => item.text == v));
     }
 
     public void ActiveItem(string v)

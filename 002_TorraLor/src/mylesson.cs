@@ -68,10 +68,10 @@ public class mylesson : MonoBehaviour
         // Clears first so reopening does not duplicate entries.
         page.Clear();
         
-        var tempList = GameManager.GetGameListWithTag("我的课程");
-        for (int i = 0; i < tempList.Count; i++)
+        var myLessons = GameManager.GetGameListWithTag("我的课程");
+        for (int i = 0; i < myLessons.Count; i++)
         {
-            page.Add(tempList[i], false);
+            page.Add(myLessons[i], false);
         }
         page.SetupLessonButtonKey(deletKeyNavigation, isMyLesson);//课程列表的向下导航
         // Without items the navigation target keeps its old onDown, but it is hidden below.
@@ -107,7 +107,7 @@ public class mylesson : MonoBehaviour
             Debug.Log("Free disk space:" + tempFreebytesavailable / 1024 / 1024 / 1024 + "GB");
 
             page.transform.parent.transform.Find("TopPanel/text/DiskLabel").GetComponent<UILabel>().text = "剩余空间：" + tempFreebytesavailable / 1024 / 1024 / 1024 + "GB";
-            page.transform.parent.transform.Find("TopPanel/text/DiskBar").GetComponent<UISprite>().fillAmount = (float)(tempFreebytesavailable) / (float)(temptotalNumberofbytes);
+            page.transform.parent.transform.Find("TopPanel/text/DiskBar").GetComponent<UISprite>().fillAmount = (float)(tempFreebytesavailable) / temptotalNumberofbytes;
         }
 
         // Delayed 0.1 s so the scroll view resets after layout settles.
