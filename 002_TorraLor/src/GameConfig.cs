@@ -91,8 +91,8 @@ public class GameConfig
         PlayerPrefs.SetInt("enableUpload", enableUpload? 1 : 0);
         PlayerPrefs.SetString("defaultCamera", defaultCamera);
         PlayerPrefs.SetInt("screenMode", (int)screenMode);
-        PlayerPrefs.SetInt("camerasize", (int)camerasize);
-        PlayerPrefs.SetInt("usegif", (int)((usegif)?1 : 0));
+        PlayerPrefs.SetInt("camerasize", camerasize);
+        PlayerPrefs.SetInt("usegif", (usegif)?1 : 0);
         PlayerPrefs.SetInt("enableSE", enableSE? 1 : 0);
         PlayerPrefs.SetInt("enableVoice", enableVoice? 1 : 0);
         PlayerPrefs.SetInt("enableBGM", enableBGM? 1 : 0);

@@ -80,7 +80,7 @@ public class GameManager
 
     public static void UpdateInstall(DownloadableGame g, OnInstallEvent onInstall)
     {
-        GameInstallData d = installQueue.Find((obj) => { return obj.game.md5 == g.md5; });
+        GameInstallData d = installQueue.Find((entry) => { return entry.game.md5 == g.md5; });
         if (d != null)
         {
             d.onInstall = onInstall; // update install call back
@@ -227,8 +227,7 @@ public class GameManager
             InstalledGame g = installGames[md5];
             if (g.path.Length > 0 && Directory.Exists(g.path))
             {
-                ArrayList gameidlist = g.gameID;
-                if (gameidlist.Contains(gameid))
+                if (g.gameID.Contains(gameid))
                 {
                     return true;
                 }
@@ -270,16 +269,14 @@ public class GameManager
             InstalledGame g = installGames[md5];
             if (g.path.Length > 0 && Directory.Exists(g.path))
             {
-                ArrayList gameidlist = g.gameID;
-                return gameidlist.Count;
+                return g.gameID.Count;
              }
         }
         return 0;
     }
     public static string GetGameRootPath(string game)
     {
-        bool isInstalled = IsInstalled(game);
-        if (isInstalled)
+        if (IsInstalled(game))
         {
             InstalledGame g = installGames[game];
             return g.path;
@@ -329,7 +326,7 @@ public class GameManager
     }
     public static bool IsInstalling(DownloadableGame g)
     {
-        return installQueue.FindIndex((obj)=>{return obj.game.code == g.code;}) >= 0;
+        return installQueue.FindIndex((entry)=>{return entry.game.code == g.code;}) >= 0;
     }
     public static void InstallGame(DownloadableGame g, OnInstallEvent onInstall)
     {
@@ -353,8 +350,8 @@ public class GameManager
         using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
             MD5 md = new MD5CryptoServiceProvider();
-            byte[] retVal = md.ComputeHash(file);
-            string a = BitConverter.ToString(retVal);
+            byte[] hash = md.ComputeHash(file);
+            string a = BitConverter.ToString(hash);
             a = a.Replace("-", "").ToLower();
             return a;
         }

@@ -13,20 +13,20 @@ public class ShortMovieContrl : MonoBehaviour
     void OnEnable()
     {
         frontMediaPlayer = GetComponent<MediaPlayer>();
-        string path1 = string.Empty;
-        path1 = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/tutorial.mp4";
+        string tutorialPath = string.Empty;
+        tutorialPath = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/tutorial.mp4";
 
-        string path2 = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/main.mp4";
+        string mainPath = Application.persistentDataPath + "/GameInstall/" + Loading.gameMD5 + "/main.mp4";
 
-        if (File.Exists(path1))
+        if (File.Exists(tutorialPath))
         {
             frontMediaPlayer.Events.AddListener(OnVideoEvent);
-            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, path1, true);
+            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, tutorialPath, true);
         }
-        else if (File.Exists(path2))
+        else if (File.Exists(mainPath))
         {
             frontMediaPlayer.Events.AddListener(OnVideoEvent);
-            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, path2, true);
+            frontMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, mainPath, true);
         }
 
     }
