@@ -209,7 +209,7 @@ public class GameStart : LogicalFlowAction {
 
             detector.StartDetect(package.training.recordBytes, package.training.recordFrame);
 			int index;
-			List<int>  temScale=new List<int>();
+			List<int>  pickedGroups=new List<int>();
 			System.Collections.ArrayList times=new System.Collections.ArrayList();
 			// Picks up to three different groups at random, then one random time inside each
 			// group, as the snapshot times in seconds. With 5 groups, 3 are picked; with 2 groups,
@@ -217,21 +217,21 @@ public class GameStart : LogicalFlowAction {
 			if(package.photoTimeGroup.Count>0)
 			{
 				// Stops at the group count, so the loop for unique indices always ends.
-				while(temScale.Count<3 && temScale.Count<package.photoTimeGroup.Count)
+				while(pickedGroups.Count<3 && pickedGroups.Count<package.photoTimeGroup.Count)
 				{	
 					index=UnityEngine.Random.Range(0,package.photoTimeGroup.Count);
 				{
-					if(!temScale.Contains(index))
+					if(!pickedGroups.Contains(index))
 					{
-						temScale.Add(index);
+						pickedGroups.Add(index);
 					}
 				}
 				}
-				for(int i=0;i<temScale.Count;i++)
+				for(int i=0;i<pickedGroups.Count;i++)
 				{
 					// Each group is expected to be an ArrayList of boxed float values; other
 					// element types fail the casts.
-					times=(System.Collections.ArrayList)package.photoTimeGroup[temScale[i]];
+					times=(System.Collections.ArrayList)package.photoTimeGroup[pickedGroups[i]];
 					index=UnityEngine.Random.Range(0,times.Count);
 					gaming.takeShotTime[i]=(float)times[index];
 				}
@@ -252,9 +252,8 @@ public class GameStart : LogicalFlowAction {
 
 		// Watermark text with the package name and today's date; {1:d} prints the year in full,
 		// e.g. 2024.
-		string wrapedText =
+		waterText.text =
 			string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日", name, now.Year, now.Month, now.Day);
-		waterText.text = wrapedText;
     }
 
 	public void StopAll(){

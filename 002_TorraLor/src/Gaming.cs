@@ -25,7 +25,7 @@ public class Gaming : LogicalFlowAction
     public int currTakeShotIndex = 0;
     private int lastTime = 0;
     public float gametime = 0f;
-    private bool IsGif = false;
+    private bool gifRecordStarted = false;
     private bool enabeTip = true;
     private MotionSegment lastSegment;
 
@@ -127,7 +127,7 @@ public class Gaming : LogicalFlowAction
                                         (detector.currRecFrame.endTime - detector.currRecFrame.startTime);
                 segmentProgress = Mathf.Clamp01(segmentProgress);
                 gameUI.mainGameUI.currentTrainLayout.segmentTime.fillAmount = segmentProgress;
-                float progress = (float)detector.similar / 100;
+                float progress = detector.similar / 100;
                 float hp = 0, vp = 0;
                 // Raw similarity (0..100, scaled to 0..1) is put into one of five steps against
                 // the segment thresholds; each check level fills its own bar with its own values
@@ -240,11 +240,11 @@ public class Gaming : LogicalFlowAction
 
             // In GIF mode the first time starts the recording once; the two other times take
             // stills with indices 0 and 1.
-            if (time >= takeShotTime[0] & IsGif == false)
+            if (time >= takeShotTime[0] & gifRecordStarted == false)
             {
                 record.Start();
                 Debug.Log("start Record Gif");
-                IsGif = true;
+                gifRecordStarted = true;
             }
             for (int i = 0; i < 2; i++)
             {
@@ -303,7 +303,7 @@ public class Gaming : LogicalFlowAction
             // readable.
             enabeTip = false;
             // Assumes Tip.TipInfo values match MotionSegment.Result values in number.
-            Tip.TipInfo tipInfo = (Tip.TipInfo)((int)detector.currRecFrame.result);
+            Tip.TipInfo tipInfo = (Tip.TipInfo)detector.currRecFrame.result;
 
             gameUI.mainGameUI.currentTrainLayout.tip.Show(tipInfo);
             Invoke("restoreEnableTip", 2.5f);

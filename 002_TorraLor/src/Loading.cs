@@ -147,11 +147,11 @@ public class Loading : MonoBehaviour {
 					int[] scoreTbl = {1000,2000,3000,4000,5000,6000,7000,8000,9000,11000};
 					myUiControl.gameLevel = 1;
 					myUiControl.MyUI_init (mGametime*60, QUARORIO_GAME1.uiControl.ScoreType.score , QUARORIO_GAME1.uiControl.LevelType.unable, QUARORIO_GAME1.uiControl.LevelMode.normal, QUARORIO_GAME1.uiControl.TimingType.countdown, QUARORIO_GAME1.uiControl.AddMode.smooth, scoreTbl);
-					GameObject tempTran=GameObject.Find(gameName);
+					GameObject gameRoot=GameObject.Find(gameName);
 					
-					for(int i=0;i<tempTran.transform.childCount;i++)
+					for(int i=0;i<gameRoot.transform.childCount;i++)
 					{
-						tempTran.transform.GetChild(i).gameObject.SetActive(true);
+						gameRoot.transform.GetChild(i).gameObject.SetActive(true);
 					}
 					FitnessGameLogical.instance.gameObject.SetActive(false);
 					GameObject.Find("soundControl").SendMessage("playback1");
@@ -173,22 +173,22 @@ public class Loading : MonoBehaviour {
     void CheckParam() {
         var info = GameManager.GetGameInfo(loadGameCode);
         string paramText = info.param;
-        string[] taskPwd = paramText.Split ('&');  //用&分割字符串
-		foreach (string val in taskPwd)
+        string[] pairs = paramText.Split ('&');  //用&分割字符串
+		foreach (string pair in pairs)
 		{
-			string[]  taskPwdVal = val.Split ('=');  //用=分割需要的时间
-			if (taskPwdVal.Length > 1)
+			string[]  keyValue = pair.Split ('=');  //用=分割需要的时间
+			if (keyValue.Length > 1)
 			{
-				string runParameter = taskPwdVal[0];
-				string valVal = taskPwdVal[1];
+				string runParameter = keyValue[0];
+				string value = keyValue[1];
 				switch(runParameter)
 				{
 				case "time":  
-					mGametime=int.Parse(valVal);
+					mGametime=int.Parse(value);
 					Debug.Log("RealTime" + mGametime);
 					break;
 				case "fitnessType":
-					FitnessGameLogical.exerciseMode = valVal;
+					FitnessGameLogical.exerciseMode = value;
 					break;
 				}
 			}

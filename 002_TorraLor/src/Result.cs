@@ -93,7 +93,7 @@ public class Result : LogicalFlowAction
 		r = countFinalRank(out score, out rank, out max);
 		
 		// Calories scale score/max to 65: 8000 of 10000 gives floor(52.0) = 52.
-		calorie = Mathf.FloorToInt((float)score / (float)max * 65f);
+		calorie = Mathf.FloorToInt((float)score / max * 65f);
 		
 		gameUI.resultUI.SetHistory(-1, true, string.Empty, rank, (int)gameUI.mainGameUI.frontVideo.Info.GetDurationMs() / 1000, r, calorie, score);
 		
@@ -143,8 +143,8 @@ public class Result : LogicalFlowAction
 		}
 		// Tops up the photo list with camera frames until it reaches cout; each group number
 		// differs, so ScreenShot's same-group check lets every frame through.
-		int ml = cout - ScreenShot.instance.capturePhotos.Count;
-		for (int i = ml; i > 0; i--)
+		int missing = cout - ScreenShot.instance.capturePhotos.Count;
+		for (int i = missing; i > 0; i--)
 		{
 			ScreenShot.instance.TakeScreenShot(detector.cameraTexture, 1f, 0, i, MotionSegment.Result.Improve);
 			yield return new WaitForSeconds(0.1f);
@@ -182,10 +182,8 @@ public class Result : LogicalFlowAction
 		string name = gameStart.package.name;
 		DateTime dt = DateTime.Now;
 		
-		string txt = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日  成绩：{4}",
+		info.text = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日  成绩：{4}",
 				name, dt.Year, dt.Month, dt.Day, rank);
-		
-		info.text = txt;
 		
 		infoResult.color = new Color(255f, 255f, 255f, 255f);
 		// Range(2, 4) on ints excludes 4, so only resultTex[2] or resultTex[3] is chosen.
@@ -211,7 +209,7 @@ public class Result : LogicalFlowAction
 	{
 		btn.photo.texture = tex;
 		
-		float displayRatio = (float)Screen.width / (float)Screen.height;
+		float displayRatio = (float)Screen.width / Screen.height;
 		float w = btn.photo.texture.height * displayRatio;
 		
 		btn.select.isOn = sel;
@@ -265,7 +263,7 @@ public class Result : LogicalFlowAction
 		
 		countFinalRank(out score, out rank, out max);
 		
-		int calorie = Mathf.FloorToInt((float)score / (float)max * 65f);
+		int calorie = Mathf.FloorToInt((float)score / max * 65f);
 		
 		// gameTime is in minutes; the seconds come from the duration.
 		string timestr = string.Format("{0:d}分{1:d}秒", gameTime, (int)gameUI.mainGameUI.frontVideo.Info.GetDurationMs() / 1000 % 60);
@@ -397,8 +395,7 @@ public class Result : LogicalFlowAction
 	
 	private string convertDate(DateTime date)
 	{
-		string str = string.Format("{0:D4}.{1:D2}.{2:D2}",date.Year, date.Month, date.Day);
-		return str;
+		return string.Format("{0:D4}.{1:D2}.{2:D2}",date.Year, date.Month, date.Day);
 	}
 	
 	private string convertDate(string d)

@@ -16,9 +16,9 @@ public class helpmoviectrl : MonoBehaviour
         float xpos = us.value;
         if (xpos > 0)
         {
-            float temppos = Mathf.Abs(xpos * gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - gameUI.mainGameUI.tutorialVideo.Control.GetCurrentTimeMs());
+            float gapMs = Mathf.Abs(xpos * gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - gameUI.mainGameUI.tutorialVideo.Control.GetCurrentTimeMs());
             // Seeks only when the slider is more than 10 s from the playhead.
-            if (temppos > 10000)
+            if (gapMs > 10000)
             {
                 gameUI.mainGameUI.tutorialVideo.Control.SeekFast(xpos * videolength);
             }

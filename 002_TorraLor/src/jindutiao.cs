@@ -30,10 +30,10 @@ public class jindutiao : MonoBehaviour {
         float xpos = us.value;
         if (xpos > 0)
         {
-            float temppos = Mathf.Abs(xpos * gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - gameUI.mainGameUI.tutorialVideo.Control.GetCurrentTimeMs());
+            float gapMs = Mathf.Abs(xpos * gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - gameUI.mainGameUI.tutorialVideo.Control.GetCurrentTimeMs());
             // A gap over 100 ms counts as a user drag; smaller gaps come from Update moving the
             // slider.
-            if (temppos > 100)
+            if (gapMs > 100)
             {
                 gameUI.mainGameUI.tutorialVideo.Control.SeekFast(xpos * duration);
             }
@@ -95,11 +95,11 @@ public class jindutiao : MonoBehaviour {
             int nowsec = (int)(nowtimefloat / 1000) - nowmin * 60;
             nowtime.text = (nowmin > 9 ? "" : "0") + nowmin + (nowsec > 9 ? ":" : ":0") + nowsec;
 
-            // Holds milliseconds despite its name; e.g. 95000 gives 01:35.
-            int remainsec = (int)(gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - nowtimefloat);
+            // Milliseconds left; e.g. 95000 gives 01:35.
+            int remainMs = (int)(gameUI.mainGameUI.tutorialVideo.Info.GetDurationMs() - nowtimefloat);
 
-            int reaminmin = remainsec/ 60000;
-            int remaimsec = remainsec/ 1000 - reaminmin * 60;
+            int reaminmin = remainMs/ 60000;
+            int remaimsec = remainMs/ 1000 - reaminmin * 60;
             remaintime.text = (reaminmin > 9 ? "" : "0") + reaminmin + (remaimsec > 9 ? ":" : ":0") + remaimsec;
         }
     }
