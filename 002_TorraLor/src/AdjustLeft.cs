@@ -76,13 +76,13 @@ public class AdjustLeft : LogicalFlowAction
 
         // The background sprite index follows the matching game's position in gGameNameTbl, so
         // bgImages must be ordered the same way and be at least as long.
-        for (int scanDlNowIndex = 0; scanDlNowIndex < Loading.gGameNameTbl.Length; scanDlNowIndex++)
+        for (int gameIndex = 0; gameIndex < Loading.gGameNameTbl.Length; gameIndex++)
         {
-            if (Loading.gGameNameTbl[scanDlNowIndex].gameName == Loading.gameName)
+            if (Loading.gGameNameTbl[gameIndex].gameName == Loading.gameName)
             {
                 if (BackGroundImage)
                 {
-                    BackGroundImage.sprite = bgImages[scanDlNowIndex];
+                    BackGroundImage.sprite = bgImages[gameIndex];
                 }
             } 
         }

@@ -22,7 +22,7 @@ public class AdjustRight : LogicalFlowAction
     public Transform arrow;
     public float circleAmount = 0f;
     private float currFailTime = 0f;
-    private Rect leftShakeArea = new Rect(410, 125, 74, 74);
+    private Rect rightShakeArea = new Rect(410, 125, 74, 74);
 
     public float fillTime = 2f;
     public float failTime = 0.2f;
@@ -42,7 +42,7 @@ public class AdjustRight : LogicalFlowAction
         {
             cam.shakeAreas.Add(new TortaLinCamera.ShakeArea());
         }
-        cam.shakeAreas[0].position = leftShakeArea;
+        cam.shakeAreas[0].position = rightShakeArea;
 
         peopleAniLeftHand.enabled = false;
         peopleAniRightHand.enabled = true;

@@ -175,26 +175,26 @@ public class FitnessGameLogical : MonoBehaviour
                 continue;
             }
 
-            //aaa應該要印出 2016-03-24
-            string aaa = m["created_at"].ToString().Substring(0, 10);
+            //recordDate應該要印出 2016-03-24
+            string recordDate = m["created_at"].ToString().Substring(0, 10);
 
             int score = int.Parse(m["score"].ToString());
 
-            if (aaa == today)
+            if (recordDate == today)
             {
                 continue;
             }
 
-            if (highScoreInDay.ContainsKey(aaa))
+            if (highScoreInDay.ContainsKey(recordDate))
             {
-                if (score > highScoreInDay[aaa])
+                if (score > highScoreInDay[recordDate])
                 {
-                    highScoreInDay[aaa] = score;
+                    highScoreInDay[recordDate] = score;
                 }
             }
             else
             {
-                highScoreInDay[aaa] = score;
+                highScoreInDay[recordDate] = score;
             }
         }
     }
@@ -472,16 +472,14 @@ public class FitnessGameLogical : MonoBehaviour
         DateTime now = DateTime.Now;
         // Watermark text with the game name and the local date, e.g. year 2024 month 3 day 5
         // prints without zero padding.
-        string output = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日", gameName, now.Year, now.Month, now.Day);
-
-        GifWaterText.text = output;
+        GifWaterText.text = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日", gameName, now.Year, now.Month, now.Day);
         if (Loading.nextLevel == "Exercise")
             gifCamera.rect = new Rect(0f, 0f, 1f, 1f);
         else
         {
             // Outside exercise mode the GIF camera covers a 4:3 area from the left edge; e.g. a
             // 1080-high, 1920-wide screen gives a width fraction of about 0.75.
-            gifCamera.rect = new Rect(0f, 0f, (((float)Screen.height) * 1.333f) / ((float)Screen.width), 1f);
+            gifCamera.rect = new Rect(0f, 0f, (Screen.height * 1.333f) / Screen.width, 1f);
         }
         Debug.Log("Height:" + Screen.height + "Width:" + Screen.width);
 

@@ -304,7 +304,7 @@ public class FitnessGaming : LogicalFlowAction
     }
     IEnumerator CaptureByRect(FitnessCapturePhoto p, int i)
     {
-        float heighRect;
+        float rectRow;
         float rectColumn;
         float defuectWidth;
         float defuectHigh;
@@ -317,7 +317,7 @@ public class FitnessGaming : LogicalFlowAction
             defuectWidth = Screen.height * 1.333f;
             rectColumn = (Screen.width - defuectWidth) / 2;
             defuectHigh = Screen.height;
-            heighRect = 0f;
+            rectRow = 0f;
         }
         //竖屏的设置------------
         else
@@ -325,11 +325,11 @@ public class FitnessGaming : LogicalFlowAction
             // Exercise crops a centred 16:9 band of full width.
             rectColumn = 0f;
             defuectWidth = Screen.width;
-            defuectHigh = Screen.width * (float)0.5625;
-            heighRect = (Screen.height - defuectHigh) / (float)2;
+            defuectHigh = Screen.width * 0.5625f;
+            rectRow = (Screen.height - defuectHigh) / 2f;
         }
 
-        Rect mRect = new Rect(rectColumn, heighRect, defuectWidth, defuectHigh);
+        Rect mRect = new Rect(rectColumn, rectRow, defuectWidth, defuectHigh);
         // ReadPixels has to wait for the end of the frame so the rendered image is complete.
         yield return new WaitForEndOfFrame();
 
@@ -339,7 +339,7 @@ public class FitnessGaming : LogicalFlowAction
         if (Loading.nextLevel == "Exercise")
         {
             widthFloat = Screen.width;
-            heightFloat = widthFloat * (float)0.5625;
+            heightFloat = widthFloat * 0.5625f;
         }
         else
         {

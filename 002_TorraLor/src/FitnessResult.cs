@@ -41,7 +41,7 @@ public class FitnessResult : LogicalFlowAction
             QUARORIO_GAME1.soundControl.instance.playBgSound(0);
 
         //处理计时器问题
-        string name = Loading.nextLevel;
+        string levelName = Loading.nextLevel;
         int minute = Loading.mGametime;
         int resultScore = FitnessGameLogical.instance.gameScore;
         // Unused session seconds are added to the score; with 3 minutes and currTime 150.4,
@@ -60,7 +60,7 @@ public class FitnessResult : LogicalFlowAction
 
         UnityEngine.Debug.Log("FitnessResultUi.score=" + FitnessResultUi.score);
 
-        FitnessResultUi.calorie = name == "Exercise" ? FitnessGameLogical.instance.gameCalorie : getCalorie(Loading.myGameCode, FitnessResultUi.score);
+        FitnessResultUi.calorie = levelName == "Exercise" ? FitnessGameLogical.instance.gameCalorie : getCalorie(Loading.myGameCode, FitnessResultUi.score);
         FitnessResultUi.time = minute * 60;
 
         setRanking(FitnessResultUi.score);
@@ -94,19 +94,18 @@ public class FitnessResult : LogicalFlowAction
         int length = GameConfig.usegif ? 2 : 3;
         for (int i = 0; i < length; i++)
         {
-            UnityEngine.Texture tex_ = FitnessGaming.instance.photos[i].texture;
-            yield return StartCoroutine(waterMarkPhoto(tex_, i));
+            yield return StartCoroutine(waterMarkPhoto(FitnessGaming.instance.photos[i].texture, i));
         }
     }
 
     IEnumerator waterMarkPhoto(Texture tex, int i)
     {
-        RenderTexture ret = new RenderTexture(Screen.width, Screen.height, 16);
-        if (!ret.IsCreated())
+        RenderTexture markedPhoto = new RenderTexture(Screen.width, Screen.height, 16);
+        if (!markedPhoto.IsCreated())
         {
-            ret.Create();
+            markedPhoto.Create();
         }
-        ret.DiscardContents();
+        markedPhoto.DiscardContents();
 
         waterImage.texture = tex;
         // Waits briefly so the raw image shows the new texture before the watermark camera
@@ -117,15 +116,14 @@ public class FitnessResult : LogicalFlowAction
         DownloadableGame g = GameManager.GetGameInfo(Loading.loadGameCode);
         string gameName = g.name;
         System.DateTime t = System.DateTime.Now;
-        string txt = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日  成绩：{4}", gameName, t.Year, t.Month, t.Day, rankLevel.levelName + rankLevel.plusName);
-        waterText.text = txt;
-        waterCamera.targetTexture = ret;
+        waterText.text = string.Format("运动吧认证：{0}  {1:d}年{2:d}月{3:d}日  成绩：{4}", gameName, t.Year, t.Month, t.Day, rankLevel.levelName + rankLevel.plusName);
+        waterCamera.targetTexture = markedPhoto;
         // Two frames pass so the text layout is updated before the render.
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         waterCamera.Render();
         waterCamera.targetTexture = null;
-        SetPhotoButton(FitnessResultUi.photos[i], ret, GameConfig.enableUpload);
+        SetPhotoButton(FitnessResultUi.photos[i], markedPhoto, GameConfig.enableUpload);
     }
 
     void SetPhotoButton(ResultPhotoButton btn, Texture tex, bool sel)
@@ -287,7 +285,6 @@ public class FitnessResult : LogicalFlowAction
 
     private string convertDate(DateTime date)
     {
-        string result = string.Format("{0:D4}.{1:D2}.{2:D2}", date.Year, date.Month, date.Day);
-        return result;
+        return string.Format("{0:D4}.{1:D2}.{2:D2}", date.Year, date.Month, date.Day);
     }
 }

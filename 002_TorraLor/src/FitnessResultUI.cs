@@ -88,8 +88,8 @@ public class FitnessResultUI : MonoBehaviour {
 	public void SetHistory(int idx,bool show,string date,string level,string plus)
 	{
 		RankItem rankItem = rankItems[0];
-        rankItem.level.sprite = levelSprites[getLevelSpriteName(level)];
-		rankItem.plus.sprite = PlusSprites[getPlusSpriteName(plus)];
+        rankItem.level.sprite = levelSprites[getLevelSpriteIndex(level)];
+		rankItem.plus.sprite = PlusSprites[getPlusSpriteIndex(plus)];
 		rankItem.plus.enabled = (plus.Length > 0);
 
     }
@@ -97,7 +97,7 @@ public class FitnessResultUI : MonoBehaviour {
     /// <summary>
     /// Unknown grades fall back to sprite 0, the same as "A".
     /// </summary>
-    int getLevelSpriteName(string level)
+    int getLevelSpriteIndex(string level)
     {
         int result = 0;
         switch (level)
@@ -120,7 +120,7 @@ public class FitnessResultUI : MonoBehaviour {
         return result;
     }
 
-    int getPlusSpriteName(string plus)
+    int getPlusSpriteIndex(string plus)
     {
         int result = 0;
 

@@ -60,14 +60,14 @@ namespace TorraLor
 			a = (gameObject.transform.position.x+xx)/(xx*2)*560+90;
 			// y is measured from a baseline of 20, and -yy..+yy maps onto 400 high with y inverted
 			// (higher world y gives a smaller b). Example: y=20, yy=5 gives b=200.
-			b = (float)(yy-(gameObject.transform.position.y-20))/(yy*2)*400;
+			b = (yy-(gameObject.transform.position.y-20))/(yy*2)*400;
 			sa1.position = new Rect (a,b,80,80) ;                                                   
 			TortaLinManager.instance.webCamera.shakeAreas.Add (sa1);
 			sa1.useCenter = true;
 			sa1.useDirection =true;
 			sa2 = new TortaLinCamera.ShakeArea ();
 			a = (gameObject.transform.position.x+xx)/(xx*2)*560;
-			b = (float)(yy-(gameObject.transform.position.y-20))/(yy*2)*400;
+			b = (yy-(gameObject.transform.position.y-20))/(yy*2)*400;
 			sa2.position = new Rect (a,b,80,80) ;                                                   
 			TortaLinManager.instance.webCamera.shakeAreas.Add (sa2);
 			sa2.useCenter = true;
@@ -101,7 +101,7 @@ namespace TorraLor
 					// resets the count, so the waving must be sustained.
 					if(count>10){
 						control.GetComponent<mycontrol>().soundcontrol.playEffectSound(1);
-						GameObject hand_eff_instance = (GameObject)Instantiate (hand_eff);
+						GameObject hand_eff_instance = Instantiate (hand_eff);
 						hand_eff_instance.transform.parent = gameObject.transform.parent;
 						hand_eff_instance.transform.localPosition = gameObject.transform.localPosition;
 						for(int i=0;i<surfaces.Length;i++){
