@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3's jobs: settings, screenshots, the mask blender and the small scripts.
+// Settings, screenshots, the mask blender and the small scripts.
 public class ConfigTests : IDisposable {
 	// Nothing the scripts ran threw or logged an engine error.
 	public void Dispose() {

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7's and 12's jobs, driven through the fitness scenes as the example registers them: "NewGameUI" with the
+// Fitness courses from calibration to result, driven through the fitness scenes as the example registers them: "NewGameUI" with the
 // hand-wave level ("FitnessGame"), or the Exercise's "ExerciseGame".
 public class FitnessJobTests : IDisposable {
 	FitnessScene s;
@@ -44,8 +44,7 @@ public class FitnessJobTests : IDisposable {
 	void Course(string level, bool paid, Func<int, int, int, bool> frames) {
 		FitnessRig.Reset();
 		bool ex = level == "Exercise";
-		Hashtable h = new Hashtable { { "code", "C4" }, { "id", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } };
-		course = new DownloadableGame(h);
+		course = new DownloadableGame(new Hashtable { { "code", "C4" }, { "id", "C4" }, { "layout_id", "L4" }, { "name", "连击" }, { "paid", paid }, { "md5", "m4" }, { "type", ex ? 3 : 5 }, { "param", "time=1" } });
 		GameManager.gamelist["fitness"] = new List<DownloadableGame> { course };
 		GameConfig.usegif = GameConfig.enableUseGif = GameConfig.enableUpload = GameConfig.enableSE = GameConfig.enableBGM = true;
 		GameConfig.enableKeboard = false;

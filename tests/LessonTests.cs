@@ -5,7 +5,7 @@ using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: video lessons, driven as the scenes drive them (LessonRig builds the scenes).
+// Video lessons, driven as the scenes drive them (LessonRig builds the scenes).
 public class LessonTests : IDisposable {
 	// Nothing the scripts ran threw or logged an engine error.
 	public void Dispose() {

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using static Build;
 
-// Issue 5's jobs: entry and lobby refresh, tag tabs, course install, delete and my lessons, the old tile
+// Entry and lobby refresh, tag tabs, course install, delete and my lessons, the old tile
 // and the clock, through the lobby scene as the Inspector wires it, driven by the user's keys and clicks.
 public class LobbyFlowTests : LobbyServerTest {
 	LobbyScene s;
